@@ -1,0 +1,13 @@
+using EvlaTec.Services.Databases.Connectivity;
+using EvlaTec.Services.WebApi;
+
+namespace EvlaTec.Interfaces.ViewModels
+{
+    /// <summary>
+    /// Internal, so only types in this assembly can implement it.
+    /// </summary>
+    internal interface IClearable
+    {
+        void Clear();
+    }
+}

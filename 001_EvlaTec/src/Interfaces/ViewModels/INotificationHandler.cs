@@ -1,0 +1,7 @@
+namespace EvlaTec.Interfaces.ViewModels
+{
+    public interface INotificationHandler
+    {
+        void UpdateNotifications();
+    }
+}

@@ -1,0 +1,26 @@
+using EvlaTec.Core.Models.Entities.WebApi;
+
+namespace EvlaTec.ViewModels.Controls
+{
+    /// <summary>
+    /// Copies the web API settings of an entity and adds edit flags to them. The settings and token
+    /// entities are assigned by reference, not cloned.
+    /// </summary>
+    public class WebApiViewModel : WebApiEntity
+    {
+        public WebApiViewModel(){}
+
+        public WebApiViewModel(WebApiEntity api)
+        {
+            AppSpedId = api.AppSpedId;
+            URL = api.URL;
+            ConfigurationType = api.ConfigurationType;
+            AppSpedWebApiSettingsEntity = api.AppSpedWebApiSettingsEntity;
+            AppSpedWebApiTokenEntity = api.AppSpedWebApiTokenEntity;
+        }
+
+        public virtual bool IsEdited { get; set; }
+
+        public virtual bool IsNew { get; set; }
+    }
+}

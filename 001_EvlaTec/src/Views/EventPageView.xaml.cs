@@ -1,0 +1,19 @@
+using EvlaTec.Core.BLL.LineOfService;
+using EvlaTec.Core.Interfaces.LineOfService;
+using EvlaTec.Views.Base;
+using EvlaTec.Views.Modals;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace EvlaTec.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class EventPageView : PageViewBase
+    {
+        public EventPageView()
+        {
+            // Builds the compiled XAML layout; MainContent and cBody stay null until this runs.
+            InitializeComponent();
+        }
+    }
+}

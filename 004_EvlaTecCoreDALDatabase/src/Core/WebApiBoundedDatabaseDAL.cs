@@ -1,0 +1,27 @@
+using EvlaTec.Core.DAL.Database.Interfaces;
+using EvlaTec.Core.Models.Entities.Chat;
+using EvlaTec.Core.Models.Entities.Core;
+using EvlaTecCore.Interfaces.Entities;
+
+namespace EvlaTec.Core.DAL.Database.Core
+{
+    /// <summary>
+    /// Rows tagged with the id of a connected web API service can be removed per service.
+    /// </summary>
+    public class WebApiBoundedDatabaseDAL<TEntity> : DatabaseDAL<TEntity>, IWebApiBoundedDatabaseDAL<TEntity> where TEntity : IWebApiBoundedBaseEntity, new()
+    {
+        public void DeleteAllByWebApi(int webApiEntityId)
+        {
+            QueryExecutor.Execute(s => s.Execute($"DELETE FROM {typeof(TEntity).Name} WHERE {"EvlaTecWebApiEntityId"} = ?", webApiEntityId));
+        }
+
+        /// <summary>
+        /// propertyName is placed into the SQL as given; only the id and value are bound as
+        /// parameters.
+        /// </summary>
+        public void DeleteAllByWebApi(int webApiEntityId, string propertyName, string value)
+        {
+            QueryExecutor.Execute(s => s.Execute($"DELETE FROM {typeof(TEntity).Name} WHERE {"EvlaTecWebApiEntityId"} = ? AND {propertyName} = ?", webApiEntityId, value));
+        }
+    }
+}

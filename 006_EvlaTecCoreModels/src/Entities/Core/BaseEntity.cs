@@ -1,0 +1,34 @@
+using AppSpedCore.Interfaces.Entities;
+using SQLite;
+
+namespace EvlaTec.Core.Models.Entities.Core
+{
+    public class BaseEntity : IBaseEntity
+    {
+        [PrimaryKey, AutoIncrement]
+        public virtual int AppSpedId { get; set; }
+
+        /// <summary>
+        /// Entities of the same runtime type are equal when their AppSpedId values match; a
+        /// subclass never equals its base type.
+        /// </summary>
+        public override bool Equals(object obj)
+        {
+            var result = ReferenceEquals(this, obj);
+            if(obj != null && obj.GetType() == GetType() && !result)
+            {
+                var entity = (BaseEntity)obj;
+                result = entity.AppSpedId.Equals(AppSpedId);
+            }
+
+            return result;
+        }
+
+        public override int GetHashCode()
+        {
+            // Unsaved entities (id 0) fall back to reference hashing so distinct new rows do not
+            // collide.
+            return AppSpedId == 0 ? base.GetHashCode() : AppSpedId.GetHashCode();
+        }
+    }
+}
