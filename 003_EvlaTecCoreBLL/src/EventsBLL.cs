@@ -37,7 +37,7 @@ namespace EvlaTec.Core.BLL
                     {
                         CreationTime = DateTime.Now,
                         Platform = Device.RuntimePlatform,
-                        EvlaTecWebApiEntityId = m_WebApiBll.CurrentWebApi?.EvlaTecId ?? 0,
+                        AppSpedWebApiEntityId = m_WebApiBll.CurrentWebApi?.EvlaTecId ?? 0,
                     };
 
                     m_EventsGroupDatabaseDal.Create(ApplicationScopedEventsGroupEntity);
@@ -108,7 +108,7 @@ namespace EvlaTec.Core.BLL
         {
             // An ID of 0 means the group was made with no current web API, so it is bound before
             // upload.
-            if(eventsGroupEntity.EvlaTecWebApiEntityId == 0)
+            if(eventsGroupEntity.AppSpedWebApiEntityId == 0)
             {
                 eventsGroupEntity.BindToWebApi();
             }

@@ -82,7 +82,7 @@ namespace EvlaTec.Core.BLL
         {   
             // An id of 0 stands for the current web service, so callers get the cached entity
             // instead of a database read.
-            if(CurrentWebApi?.AppSpedId == webApiEntityId || webApiEntityId == 0)
+            if(CurrentWebApi?.EvlaTecId == webApiEntityId || webApiEntityId == 0)
             {
                 return CurrentWebApi;
             }
@@ -121,7 +121,7 @@ namespace EvlaTec.Core.BLL
             // because handlers may read UserID.
             Settings.UserId = userId;
             ChangeCurrentWebApi(
-                oldWebApiEntity.AppSpedId,
+                oldWebApiEntity.EvlaTecId,
                 WebApiChangedReason.ChangedUserId);
         }
 
@@ -181,13 +181,14 @@ namespace EvlaTec.Core.BLL
                 // which reverses the locking done in ClearDatacache.
                 m_DatabaseManager.UnlockDatabases();
                 Settings.UserId = phoneNumber;
+                Settings.SynchronizationInterval = System.TimeSpan.FromMinutes(getsWebApiResult.Result.AppSpedWebApiSettingsEntity.ApiSynchronisationIntervall);
                 AddOrUpdateWebApi(getsWebApiResult.Result);
 
                 IWebApiConnectivity webApiConnectivity = DependencyService.Get<IWebApiConnectivity>();
                 webApiConnectivity.SetWebApiReachableStateExclusively(webApiUrl);
 
                 ChangeCurrentWebApi(
-                    getsWebApiResult.Result.AppSpedId, 
+                    getsWebApiResult.Result.EvlaTecId, 
                     WebApiChangedReason.Added);
             }
             
@@ -218,10 +219,10 @@ namespace EvlaTec.Core.BLL
                 return operationResult;
             }
 
-            CurrentWebApi.AppSpedWebApiTokenEntity.ExpirationDate =
-                gettedWebApiEntity.Result.AppSpedWebApiTokenEntity.ExpirationDate;
-            CurrentWebApi.AppSpedWebApiTokenEntity.Token =
-                gettedWebApiEntity.Result.AppSpedWebApiTokenEntity.Token;
+            CurrentWebApi.EvlaTecWebApiTokenEntity.ExpirationDate =
+                gettedWebApiEntity.Result.EvlaTecWebApiTokenEntity.ExpirationDate;
+            CurrentWebApi.EvlaTecWebApiTokenEntity.Token =
+                gettedWebApiEntity.Result.EvlaTecWebApiTokenEntity.Token;
 
             // Saving the current entity also raises CurrentWebApiChanged with reason Updated.
             AddOrUpdateWebApi(CurrentWebApi);
@@ -249,14 +250,14 @@ namespace EvlaTec.Core.BLL
         }
 
         /// <summary>
-        /// An AppSpedId of 0 means the entity has not been stored yet. The current-web-service
+        /// An EvlaTecId of 0 means the entity has not been stored yet. The current-web-service
         /// check happens before Create, because Create may assign the id.
         /// </summary>
         public void AddOrUpdateWebApi(WebApiEntity entity)
         {
-            bool isCurrentWebApi = entity.AppSpedId == CurrentWebApi?.AppSpedId;
+            bool isCurrentWebApi = entity.EvlaTecId == CurrentWebApi?.EvlaTecId;
 
-            if (entity.AppSpedId == 0)
+            if (entity.EvlaTecId == 0)
             {
                 m_WebApiDatabaseDal.Create(entity);
             }
@@ -267,7 +268,7 @@ namespace EvlaTec.Core.BLL
 
             if (isCurrentWebApi)
             {
-                ChangeCurrentWebApi(entity.AppSpedId, WebApiChangedReason.Updated);
+                ChangeCurrentWebApi(entity.EvlaTecId, WebApiChangedReason.Updated);
             }
 
         }
@@ -282,11 +283,11 @@ namespace EvlaTec.Core.BLL
 
         /// <summary>
         /// Throws on the current web service or the standard configuration. Reads
-        /// CurrentWebApi.AppSpedId without a null check.
+        /// CurrentWebApi.EvlaTecId without a null check.
         /// </summary>
         public void DeleteWebApi(WebApiEntity entity)
         {
-            if (CurrentWebApi.AppSpedId == entity.AppSpedId)
+            if (CurrentWebApi.EvlaTecId == entity.EvlaTecId)
             {
                 throw new WebApiDeleteException(
                     WebApiDeleteResult.DeletingCurrentWebApi, 
@@ -317,7 +318,7 @@ namespace EvlaTec.Core.BLL
             System.Nullable<int> tourNo)
         {
             webApiEntity.CachedTourNo = tourNo;
-            m_WebApiDatabaseDal.UpdateCachedTourNo(webApiEntity.AppSpedId, tourNo);
+            m_WebApiDatabaseDal.UpdateCachedTourNo(webApiEntity.EvlaTecId, tourNo);
         }
 
 		/// <summary>

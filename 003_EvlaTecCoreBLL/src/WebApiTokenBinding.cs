@@ -5,7 +5,7 @@ using EvlaTec.Core.Interfaces.Helpers;
 using EvlaTec.Core.Interfaces.PlatformSpecific;
 using EvlaTec.Core.Models;
 using EvlaTec.Core.Models.Entities.WebApi;
-using EvlaTecCore.Interfaces.Entities;
+using AppSpedCore.Interfaces.Entities;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
@@ -122,19 +122,19 @@ namespace EvlaTec.Core.BLL
         /// </summary>
         private void UpdateWebApiFromResponse(WebApiEntity newEntity, WebApiEntity oldEntity)
         {
-            if (newEntity.EvlaTecWebApiSettingsEntity != null)
+            if (newEntity.AppSpedWebApiSettingsEntity != null)
             {
                 // A missing stored child gives ID 0, which presumably lets AddOrUpdateWebApi
                 // insert it as new.
-                newEntity.EvlaTecWebApiSettingsEntity.EvlaTecId = oldEntity.EvlaTecWebApiSettingsEntity?.EvlaTecId ?? 0;
-                newEntity.EvlaTecWebApiSettingsEntity.EvlaTecWebApiEntityId = oldEntity.EvlaTecId;
-                oldEntity.EvlaTecWebApiSettingsEntity = newEntity.EvlaTecWebApiSettingsEntity;
+                newEntity.AppSpedWebApiSettingsEntity.EvlaTecId = oldEntity.AppSpedWebApiSettingsEntity?.EvlaTecId ?? 0;
+                newEntity.AppSpedWebApiSettingsEntity.AppSpedWebApiEntityId = oldEntity.EvlaTecId;
+                oldEntity.AppSpedWebApiSettingsEntity = newEntity.AppSpedWebApiSettingsEntity;
             }
 
             if (newEntity.EvlaTecWebApiTokenEntity != null)
             {
                 newEntity.EvlaTecWebApiTokenEntity.EvlaTecId = oldEntity.EvlaTecWebApiTokenEntity?.EvlaTecId ?? 0;
-                newEntity.EvlaTecWebApiTokenEntity.EvlaTecWebApiEntityId = oldEntity.EvlaTecId;
+                newEntity.EvlaTecWebApiTokenEntity.AppSpedWebApiEntityId = oldEntity.EvlaTecId;
                 oldEntity.EvlaTecWebApiTokenEntity = newEntity.EvlaTecWebApiTokenEntity;
             }
 

@@ -21,9 +21,9 @@ namespace EvlaTec.Core.Services
         private Position m_LastPosition;
 
         /// <summary>
-        /// Activity type comes from the mock detection service.
+        /// Activity type comes from the registered detection service, or from the mock where none is registered.
         /// </summary>
-        private readonly IUserActivityDetectionService m_UserActivityDetectionService = new UserActivityDetectionServiceMock();
+        private readonly IUserActivityDetectionService m_UserActivityDetectionService = DependencyService.Get<IUserActivityDetectionService>() ?? new UserActivityDetectionServiceMock();
         private readonly IEventLogger m_EventLogger = DependencyService.Get<IEventLogger>();
 
         public bool IsListening => CrossGeolocator.Current.IsListening;

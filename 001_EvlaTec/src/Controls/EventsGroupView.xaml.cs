@@ -1,10 +1,14 @@
+using System;
 using System.Windows.Input;
+using EvlaTec.Extensions;
+using EvlaTec.ViewModels.Base;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace EvlaTec.Controls
 {
-    public partial class EventsGroupView : ContentView
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class EventsGroupView : ViewCell
     {
         #region Propriedades de Propriedades
         /// <summary>
@@ -25,5 +29,21 @@ namespace EvlaTec.Controls
             set => SetValue(ClickCommandProperty, value);
         }
         #endregion
+
+        async void TapGestureRecognizer_Tapped(object sender, EventArgs e)
+        {
+            await View.RunShrinkAnimation();
+
+            // Passes null because this handler has no command parameter; it runs only after the
+            // shrink animation finishes, so the animation plays before the next action starts.
+            LaunchNextAction(null);
+        }
+
+        void LaunchNextAction(object parameter)
+        {
+            // A binding context that is not a ViewModelBase, or is null, makes the tap do nothing.
+            var viewmodel = BindingContext as ViewModelBase;
+            viewmodel?.NextActionCommand.Execute(parameter);
+        }
     }
 }

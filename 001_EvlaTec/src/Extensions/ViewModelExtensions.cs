@@ -22,11 +22,11 @@ namespace EvlaTec.Extensions
         {
             return new WebApiEntity()
             {
-                AppSpedId = apiViewModel.AppSpedId,
+                EvlaTecId = apiViewModel.EvlaTecId,
                 URL = apiViewModel.URL,
                 ConfigurationType = apiViewModel.ConfigurationType,
                 AppSpedWebApiSettingsEntity = apiViewModel.AppSpedWebApiSettingsEntity,
-                AppSpedWebApiTokenEntity = apiViewModel.AppSpedWebApiTokenEntity
+                EvlaTecWebApiTokenEntity = apiViewModel.EvlaTecWebApiTokenEntity
             };
         }
 

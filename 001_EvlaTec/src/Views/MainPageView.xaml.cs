@@ -9,7 +9,7 @@ namespace EvlaTec.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MainPageView : Base.PageViewBase
     {
-        private EvlaTecTheme m_Theme;
+        private AppSpedTheme m_Theme;
 
         public MainPageView()
         {

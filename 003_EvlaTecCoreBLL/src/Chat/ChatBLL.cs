@@ -130,7 +130,7 @@ namespace EvlaTec.Core.BLL.Chat
             bool result = false;
             try
             {
-                result = m_ChatMessageDatabaseDal.CheckIfPartnerHasMessages(overview.AppSpedId);
+                result = m_ChatMessageDatabaseDal.CheckIfPartnerHasMessages(overview.EvlaTecId);
             }
             catch (Exception ex)
             {
@@ -144,8 +144,8 @@ namespace EvlaTec.Core.BLL.Chat
             bool result = false;
             try
             {
-                // Messages are fetched by the partner's SenderId, but stored under its AppSpedId.
-                OperationResult<IReadOnlyList<ChatMessageEntity>> messageOperaionResult = await m_ChatMessageWebDAL.ReadAsync(m_WebApiBll.CurrentWebApi.AppSpedId, overview.SenderId);
+                // Messages are fetched by the partner's SenderId, but stored under its EvlaTecId.
+                OperationResult<IReadOnlyList<ChatMessageEntity>> messageOperaionResult = await m_ChatMessageWebDAL.ReadAsync(m_WebApiBll.CurrentWebApi.EvlaTecId, overview.SenderId, false);
                 if (messageOperaionResult.Success)
                 {
                     using (new PerformanceMonitor("Inserts messages for partner: " + overview.SenderId, nameof(GetContentByOverviewFromApiAsync)))
@@ -158,7 +158,7 @@ namespace EvlaTec.Core.BLL.Chat
                             message.IsMessageTextSynchronizedWithWebApi = true;
                             message.AppSpedWebApiEntityId = overview.AppSpedWebApiEntityId;
                             message.AppSpedChatPartnerEntity = overview;
-                            message.AppSpedChatPartnerEntityId = overview.AppSpedId;
+                            message.AppSpedChatPartnerEntityId = overview.EvlaTecId;
                         }
                         // Inserts only; if the messages are already stored, they may be
                         // duplicated.
@@ -188,13 +188,13 @@ namespace EvlaTec.Core.BLL.Chat
             try
             {
                 // Try to load from Web
-                result = await m_ChatPartnerWebDal.ReadAsync(m_WebApiBll.CurrentWebApi.AppSpedId);
+                result = await m_ChatPartnerWebDal.ReadAsync(m_WebApiBll.CurrentWebApi.EvlaTecId);
                 // The local cache is changed only after a successful read, so a failed call keeps
                 // the previous offline data.
                 if (result.Success)
                 {
                     // Replace partners
-                    m_ChatPartnerDatabaseDal.ReplaceChatPartnersByWebApi(result.Result, m_WebApiBll.CurrentWebApi.AppSpedId);
+                    m_ChatPartnerDatabaseDal.ReplaceChatPartnersByWebApi(result.Result, m_WebApiBll.CurrentWebApi.EvlaTecId);
                     // Clear all synchronized messages: Only there if partner is hold, there will be some messages
                     m_ChatMessageDatabaseDal.ClearSynchronizedMessages();
                 }
@@ -216,7 +216,7 @@ namespace EvlaTec.Core.BLL.Chat
             try
             {
                 // Get chat partners
-                IReadOnlyList<ChatPartnerEntity> chatOverview = m_ChatPartnerDatabaseDal.ReadAllByWebApi(m_WebApiBll.CurrentWebApi.AppSpedId);
+                IReadOnlyList<ChatPartnerEntity> chatOverview = m_ChatPartnerDatabaseDal.ReadAllByWebApi(m_WebApiBll.CurrentWebApi.EvlaTecId);
                 // Create result
                 result = OperationResult<IReadOnlyList<ChatPartnerEntity>>.Create(EvlaTec.Core.Common.Enumes.OperationResultSource.Database, chatOverview);
             }

@@ -18,7 +18,7 @@ namespace EvlaTec.Core.BLL.Chat
     /// Provides chat and its messages related methods.
     /// </summary>
     [Guid("976DC850-5271-4321-9E89-DF2BE69CC8A6")]
-    public class ChatMessagesBLL : SynchronizableContentBLL<ChatMessageEntity>
+    public class ChatMessagesBLL : SynchronizableContentBLL<ChatMessageEntity>, IChatMessagesBLL
     {
         private ChatPartnerDatabaseDAL m_ChatPartnerDatabaseDal;
         private WebApiBLL m_WebApiBll;
@@ -29,7 +29,7 @@ namespace EvlaTec.Core.BLL.Chat
         private ChatMessageDatabaseDAL ChatMessageDatabaseDal => DatabaseDal as ChatMessageDatabaseDAL;
 
         /// <summary>
-        /// Raised when a message of the AppSped user was delivered. The event parameter is the AppSpedId of message.
+        /// Raised when a message of the AppSped user was delivered. The event parameter is the EvlaTecId of message.
         /// </summary>
         public event EventHandler<int> AppSpedUserChatMessageDelivered;
 
@@ -137,7 +137,7 @@ namespace EvlaTec.Core.BLL.Chat
                     return null;
                 }
 
-                if (ChatMessageDatabaseDal.CheckIfPartnerHasMessage(partner.AppSpedId, chatNotification.WebSpedChatMessageId))
+                if (ChatMessageDatabaseDal.CheckIfPartnerHasMessage(partner.EvlaTecId, chatNotification.WebSpedChatMessageId))
                 {
                     return null;
                 }
@@ -150,7 +150,7 @@ namespace EvlaTec.Core.BLL.Chat
                     WebSpedChatMessageId = chatNotification.WebSpedChatMessageId,
                     MessageText = chatNotification.MessageText,
                     SenderId = chatNotification.SenderId,
-                    AppSpedChatPartnerEntityId = partner.AppSpedId,
+                    AppSpedChatPartnerEntityId = partner.EvlaTecId,
                     AppSpedWebApiEntityId =  partner.AppSpedWebApiEntityId
                 };
 
@@ -219,11 +219,11 @@ namespace EvlaTec.Core.BLL.Chat
 
                     if (chatMessage.IsRead)
                     {
-                        ChatMessageDatabaseDal.UpdateIsReadStatusByAppSpedId(chatMessage.AppSpedId, chatMessage.IsRead);
+                        ChatMessageDatabaseDal.UpdateIsReadStatusByAppSpedId(chatMessage.EvlaTecId, chatMessage.IsRead);
                     }
                     else
                     {
-                        EventLogger.Warning($"Synchronization IsRead Property of Entity Type: {typeof(ChatMessageEntity)} with ID={chatMessage?.AppSpedId}. The reason is: {result.ResultRaport}", nameof(ProcessReadStatusSynchronizationAsync));
+                        EventLogger.Warning($"Synchronization IsRead Property of Entity Type: {typeof(ChatMessageEntity)} with ID={chatMessage?.EvlaTecId}. The reason is: {result.ResultRaport}", nameof(ProcessReadStatusSynchronizationAsync));
                     }
                 }
             }
@@ -254,7 +254,7 @@ namespace EvlaTec.Core.BLL.Chat
                     }
                     else
                     {
-                        EventLogger.Warning($"Synchronization Entity Type: {typeof(ChatMessageEntity)} with ID={chatMessage?.AppSpedId}. The reason is: {operationResult.ResultRaport}", nameof(ProcessMessageSynchronizationAsync));
+                        EventLogger.Warning($"Synchronization Entity Type: {typeof(ChatMessageEntity)} with ID={chatMessage?.EvlaTecId}. The reason is: {operationResult.ResultRaport}", nameof(ProcessMessageSynchronizationAsync));
                     }
                 }
             }
@@ -271,7 +271,7 @@ namespace EvlaTec.Core.BLL.Chat
             Task.Run(()
                 =>
                 {
-                    AppSpedUserChatMessageDelivered?.Invoke(this, entity.AppSpedId);
+                    AppSpedUserChatMessageDelivered?.Invoke(this, entity.EvlaTecId);
                 });
         }
     }

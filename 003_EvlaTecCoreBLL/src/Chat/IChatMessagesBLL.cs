@@ -21,9 +21,9 @@ namespace EvlaTec.Core.BLL.Chat
         /// </summary>
         ChatMessageEntity AddWebSpedMessageToPartner(ChatMessageFcmPushNotification chatNotification);
 
-        bool MarkAppSpedMessageAsReaden(ChatMessageFcmPushNotification chatNotification);
+        bool MarkAppSpedMessageAsRead(ChatMessageFcmPushNotification chatNotification);
 
-        Task MarkWebSpedMessagesAsReadenAsync(IEnumerable<ChatMessageEntity> messageEntities);
+        Task MarkWebSpedMessagesAsReadAsync(IEnumerable<ChatMessageEntity> messageEntities);
 
         void SendMessage(ChatMessageEntity chatMessageEntity);
     }

@@ -135,7 +135,7 @@ namespace EvlaTec.Core.BLL.Core
                         // CachedIds is an ObservableCollection that is changed from a background
                         // thread when StartCaching is used; subscribers get change notices on that
                         // thread.
-                        CachedIds.Add(overview.AppSpedId);
+                        CachedIds.Add(overview.EvlaTecId);
                     }
                 }
             }

@@ -54,13 +54,13 @@ namespace EvlaTec.Core.BLL.Shipment
 		/// <summary>
 		/// Reads CurrentWebApi without a null check, so this throws when no web API is selected.
 		/// </summary>
-		public bool IsAnyRouteDataInCache => m_ShipmentOverviewDatabaseDal.IsAnyByWebApi(m_WebApiBll.CurrentWebApi.AppSpedId);
+		public bool IsAnyRouteDataInCache => m_ShipmentOverviewDatabaseDal.IsAnyByWebApi(m_WebApiBll.CurrentWebApi.EvlaTecId);
 
 		/// <summary>
 		/// Uses the web service when reachable and the local cache otherwise. Any exception is
 		/// logged and returned as a failed result with a null Result, never thrown.
 		/// </summary>
-		public async Task<OperationResult<IReadOnlyList<ShipmentOverviewEntity>>> GetShipmentOverviewsByRouteIdAsync(int tourNo, int tourId)
+		public async Task<OperationResult<IReadOnlyList<ShipmentOverviewEntity>>> GetShipmentOverviewsByRouteIdAsync(int tourNo, int tourId = 0)
 		{
 			var result = new OperationResult<IReadOnlyList<ShipmentOverviewEntity>>();
 
@@ -254,7 +254,7 @@ namespace EvlaTec.Core.BLL.Shipment
 		private async Task<OperationResult<IReadOnlyList<ShipmentOverviewEntity>>> GetShipmentOverviewsFromWebAsync(int tourNo, int tourId)
 		{
 			var previousCachedTour = m_WebApiBll.CurrentWebApi?.CachedTourNo;
-			var operationResult = await m_ShipmentOverviewWebDal.ReadAsync(tourNo, tourId, m_WebApiBll.CurrentWebApi.AppSpedId);
+			var operationResult = await m_ShipmentOverviewWebDal.ReadAsync(tourNo, tourId, m_WebApiBll.CurrentWebApi.EvlaTecId);
 			if (operationResult.Success)
 			{
 				if (previousCachedTour != null)
@@ -271,7 +271,7 @@ namespace EvlaTec.Core.BLL.Shipment
 					}
 				}
 
-				m_ShipmentOverviewDatabaseDal.Create(operationResult.Result, tourNo, m_WebApiBll.CurrentWebApi.AppSpedId);
+				m_ShipmentOverviewDatabaseDal.Create(operationResult.Result, tourNo, m_WebApiBll.CurrentWebApi.EvlaTecId);
 			}
 
 			return operationResult;

@@ -99,7 +99,7 @@ namespace EvlaTec.Core.BLL.Shipment
 
 			try
 			{
-				states = ShipmentDocumentStateDAL.ReadAllByWebApi(WebApiBLL.CurrentWebApi.AppSpedId);
+				states = ShipmentDocumentStateDAL.ReadAllByWebApi(WebApiBLL.CurrentWebApi.EvlaTecId);
 			}
 			catch (Exception ex)
 			{

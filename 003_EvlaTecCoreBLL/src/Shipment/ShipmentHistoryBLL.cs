@@ -51,7 +51,7 @@ namespace EvlaTec.Core.BLL.Shipment
             {
                 if (IsWebServiceReachable)
                 {
-                    result = await ShipmentHistoryWebDAL.ReadAsync(WebApiBLL.CurrentWebApi.AppSpedId);
+                    result = await ShipmentHistoryWebDAL.ReadAsync(WebApiBLL.CurrentWebApi.EvlaTecId);
 
                     if (result.Success && result.Result?.Shipments != null)
                     {
@@ -62,7 +62,7 @@ namespace EvlaTec.Core.BLL.Shipment
 
                         // The old history of this web API is removed only after a successful read
                         // with shipments, so a failed or empty response never clears the cache.
-                        ShipmentHistoryDatabaseDAL.DeleteAllByWebApi(WebApiBLL.CurrentWebApi.AppSpedId, true);
+                        ShipmentHistoryDatabaseDAL.DeleteAllByWebApi(WebApiBLL.CurrentWebApi.EvlaTecId, true);
                         ShipmentHistoryDatabaseDAL.Create(result.Result);
                     }
                 }
@@ -70,7 +70,7 @@ namespace EvlaTec.Core.BLL.Shipment
                 {
                     // When offline, only the first cached history is returned. An empty cache
                     // gives a successful result with a null Result.
-                    var history = ShipmentHistoryDatabaseDAL.ReadAllByWebApi(WebApiBLL.CurrentWebApi.AppSpedId, true);
+                    var history = ShipmentHistoryDatabaseDAL.ReadAllByWebApi(WebApiBLL.CurrentWebApi.EvlaTecId, true);
                     if (history != null)
                     {
                         result = OperationResult<ShipmentHistoryEntity>.Create(OperationResultSource.Database, history.FirstOrDefault());

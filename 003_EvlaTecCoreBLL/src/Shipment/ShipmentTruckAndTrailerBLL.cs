@@ -20,7 +20,7 @@ namespace EvlaTec.Core.BLL.Shipment
         /// <summary>
         /// Read on each use, so it always follows the web API that is current at that moment.
         /// </summary>
-        private int WebApiEntityId => m_WebApiBll.CurrentWebApi.AppSpedId;
+        private int WebApiEntityId => m_WebApiBll.CurrentWebApi.EvlaTecId;
 
 
         public ShipmentTruckAndTrailerBLL() : base(new WebApiBoundedDatabaseDAL<ShipmentTruckAndTrailerEntity>(), new ShipmentTruckAndTrailerWebDAL())

@@ -111,7 +111,7 @@ namespace EvlaTec.Core.BLL.Station
 			{
 				// Reads CurrentWebApi without a null check, so a current web service is required.
 				// Returns an empty list when the container has no tour number.
-				int webApiId = this.WebApiBLL.CurrentWebApi.AppSpedId;
+				int webApiId = this.WebApiBLL.CurrentWebApi.EvlaTecId;
 				int tourNo = (int)stationsContainer.TourNo;
 
 				result = CreateStations(stationsContainer, webApiId);
@@ -198,9 +198,9 @@ namespace EvlaTec.Core.BLL.Station
 			var operationResult = new OperationResult<IReadOnlyList<StationEntity>>();
 			OperationResult<StationsContainerEntity> gettedStationsContainer = null;
 
-			int webApiId = this.WebApiBLL.CurrentWebApi.AppSpedId;
+			int webApiId = this.WebApiBLL.CurrentWebApi.EvlaTecId;
 			gettedStationsContainer = await this.StationsContainerWebDAL.ReadAsync(
-				this.WebApiBLL.CurrentWebApi.AppSpedId,
+				this.WebApiBLL.CurrentWebApi.EvlaTecId,
 				tourNo);
 
 			if (gettedStationsContainer.Success)

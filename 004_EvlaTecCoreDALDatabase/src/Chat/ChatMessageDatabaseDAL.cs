@@ -57,7 +57,7 @@ namespace EvlaTec.Core.DAL.Database.Chat
         {
             // Matches the local AppSped id, which is distinct from the WebSped id used by the
             // methods above; no result is returned, so an unknown id goes unnoticed.
-            QueryExecutor.Execute(ap => ap.Execute("UPDATE ChatMessageEntity SET IsRead = ? WHERE AppSpedId = ?", isRead, chatMessageId));
+            QueryExecutor.Execute(ap => ap.Execute("UPDATE ChatMessageEntity SET IsRead = ? WHERE EvlaTecId = ?", isRead, chatMessageId));
         }
     }
 }

@@ -63,7 +63,7 @@ namespace EvlaTec.Core.DAL.Database.Chat
         #endregion
 
         /// <summary>
-        /// Children take the parent's AppSpedId, so this must run after the partner is stored and
+        /// Children take the parent's EvlaTecId, so this must run after the partner is stored and
         /// has its id. A null Messages list creates nothing.
         /// </summary>
         protected override void CreateChildrens(ChatPartnerEntity entity)
@@ -73,7 +73,7 @@ namespace EvlaTec.Core.DAL.Database.Chat
                 {
                     // Copies both foreign keys from the parent so a message always belongs to the
                     // same partner and web api entity as its partner.
-                    s.AppSpedChatPartnerEntityId = entity.AppSpedId;
+                    s.AppSpedChatPartnerEntityId = entity.EvlaTecId;
                     s.AppSpedWebApiEntityId = entity.AppSpedWebApiEntityId;
 
                     m_ChatMessageDatabaseDal.Create(s);
@@ -87,7 +87,7 @@ namespace EvlaTec.Core.DAL.Database.Chat
         /// </summary>
         protected override void DeleteChildrens(ChatPartnerEntity entity)
         {
-            DeleteChildrens(m_ChatMessageDatabaseDal, entity.AppSpedId, nameof(ChatMessageEntity.AppSpedChatPartnerEntityId));
+            DeleteChildrens(m_ChatMessageDatabaseDal, entity.EvlaTecId, nameof(ChatMessageEntity.AppSpedChatPartnerEntityId));
         }
 
         /// <summary>
@@ -96,7 +96,7 @@ namespace EvlaTec.Core.DAL.Database.Chat
         /// </summary>
         protected override void ReadChildrens(ChatPartnerEntity entity)
         {
-            var messageEntities = GetChildrens<ChatMessageEntity>(m_ChatMessageDatabaseDal, entity.AppSpedId,
+            var messageEntities = GetChildrens<ChatMessageEntity>(m_ChatMessageDatabaseDal, entity.EvlaTecId,
                 nameof(ChatMessageEntity.AppSpedChatPartnerEntityId));
 
             // Sets the back reference so each loaded message points to this same partner instance.
@@ -113,7 +113,7 @@ namespace EvlaTec.Core.DAL.Database.Chat
             if (entity.Messages != null)
                 entity.Messages.ForEach(s =>
                 {
-                    s.AppSpedChatPartnerEntityId = entity.AppSpedId;
+                    s.AppSpedChatPartnerEntityId = entity.EvlaTecId;
                     s.AppSpedWebApiEntityId = entity.AppSpedWebApiEntityId;
 
                     m_ChatMessageDatabaseDal.Update(s);

@@ -1,7 +1,7 @@
 using EvlaTec.Core.DAL.Database.Core.Provider;
 using EvlaTec.Core.DAL.Database.Interfaces;
 using EvlaTec.Core.Models.Attributes;
-using EvlaTecCore.Interfaces.Entities;
+using AppSpedCore.Interfaces.Entities;
 using SQLite;
 using System;
 using System.Collections.Generic;
@@ -33,6 +33,37 @@ namespace EvlaTec.Core.DAL.Database.Core
         public virtual void CreateAll(IEnumerable<TEntity> entities)
         {
             QueryExecutor.Execute((p) => p.InsertAll(entities), nameof(CreateAll));
+        }
+
+        public virtual TEntity Read(int id)
+        {
+            return QueryExecutor.Execute((p) => p.Find<TEntity>(id), nameof(Read));
+        }
+
+        public virtual TEntity Read(string value, string propertyName)
+        {
+            var entities = ReadAll(value, propertyName);
+
+            return entities == null ? default(TEntity) : entities.FirstOrDefault();
+        }
+
+        public virtual IReadOnlyList<TEntity> ReadAll()
+        {
+            return QueryExecutor.Execute((p) => p.Table<TEntity>().ToList(), nameof(ReadAll));
+        }
+
+        /// <summary>
+        /// Rows whose given column equals the value; quoted and bound the same way as Delete.
+        /// </summary>
+        public virtual IReadOnlyList<TEntity> ReadAll(string value, string propertyName)
+        {
+            string safePropertyName = propertyName?.Replace("\"", "\"\"");
+            return QueryExecutor.Execute((p) => p.Query<TEntity>(string.Format("SELECT * FROM \"{0}\" WHERE \"{1}\" = ?", typeof(TEntity).Name, safePropertyName), new object[] { value }), nameof(ReadAll));
+        }
+
+        public virtual IReadOnlyList<TEntity> ReadAll(string query, params object[] args)
+        {
+            return QueryExecutor.Execute((p) => p.Query<TEntity>(query, args), nameof(ReadAll));
         }
 
         public virtual void Update(TEntity entity)

@@ -1,3 +1,4 @@
+using EvlaTec.Core.Interfaces.Helpers;
 using EvlaTec.Core.DAL.Database.Core.Provider;
 using EvlaTec.Core.Models.Entities;
 using EvlaTec.Core.Models.Entities.Chat;

@@ -2,8 +2,9 @@ using EvlaTec.Core.Common;
 using EvlaTec.Core.DAL.Database.Core.Provider;
 using EvlaTec.Core.DAL.Database.Interfaces;
 using EvlaTec.Core.Models.Entities.Core;
-using EvlaTecCore.Interfaces.Entities;
+using AppSpedCore.Interfaces.Entities;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace EvlaTec.Core.DAL.Database.Core
 {
@@ -166,6 +167,21 @@ namespace EvlaTec.Core.DAL.Database.Core
             where TChild : BaseEntity, new()
         {
             dal.QueryExecutor.Execute(s => s.Execute($"DELETE FROM {typeof(TChild).Name} WHERE {parentIdentifierProperty} = ?", parentId));
+        }
+
+        /// <summary>
+        /// Child rows pointing at a parent; an empty list, never null, when there are none.
+        /// </summary>
+        protected List<TChild> GetChildrens<TChild>(DatabaseDAL<TChild> dal, int parentId, string parentIdentifierProperty)
+            where TChild : BaseEntity, new()
+        {
+            return dal.ReadAll(parentId.ToString(), parentIdentifierProperty)?.ToList() ?? new List<TChild>();
+        }
+
+        protected TChild GetChildren<TChild>(DatabaseDAL<TChild> dal, int parentId, string parentIdentifierProperty)
+            where TChild : BaseEntity, new()
+        {
+            return dal.Read(parentId.ToString(), parentIdentifierProperty);
         }
     }
 }

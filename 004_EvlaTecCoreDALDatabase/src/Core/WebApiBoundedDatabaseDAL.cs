@@ -1,7 +1,9 @@
+using EvlaTec.Core.DAL.Database.Core.Extensions;
 using EvlaTec.Core.DAL.Database.Interfaces;
 using EvlaTec.Core.Models.Entities.Chat;
 using EvlaTec.Core.Models.Entities.Core;
-using EvlaTecCore.Interfaces.Entities;
+using AppSpedCore.Interfaces.Entities;
+using System.Collections.Generic;
 
 namespace EvlaTec.Core.DAL.Database.Core
 {
@@ -12,7 +14,7 @@ namespace EvlaTec.Core.DAL.Database.Core
     {
         public void DeleteAllByWebApi(int webApiEntityId)
         {
-            QueryExecutor.Execute(s => s.Execute($"DELETE FROM {typeof(TEntity).Name} WHERE {"EvlaTecWebApiEntityId"} = ?", webApiEntityId));
+            QueryExecutor.Execute(s => s.Execute($"DELETE FROM {typeof(TEntity).Name} WHERE {"AppSpedWebApiEntityId"} = ?", webApiEntityId));
         }
 
         /// <summary>
@@ -21,7 +23,22 @@ namespace EvlaTec.Core.DAL.Database.Core
         /// </summary>
         public void DeleteAllByWebApi(int webApiEntityId, string propertyName, string value)
         {
-            QueryExecutor.Execute(s => s.Execute($"DELETE FROM {typeof(TEntity).Name} WHERE {"EvlaTecWebApiEntityId"} = ? AND {propertyName} = ?", webApiEntityId, value));
+            QueryExecutor.Execute(s => s.Execute($"DELETE FROM {typeof(TEntity).Name} WHERE {"AppSpedWebApiEntityId"} = ? AND {propertyName} = ?", webApiEntityId, value));
+        }
+
+        public IReadOnlyList<TEntity> ReadAllByWebApi(int webApiEntityId)
+        {
+            return WebApiBoundedDatabaseDALExtensions.ReadAllByWebApi(this, webApiEntityId);
+        }
+
+        public IReadOnlyList<TEntity> ReadAllByWebApi(int webApiEntityId, string propertyName, string value)
+        {
+            return WebApiBoundedDatabaseDALExtensions.ReadAllByWebApi(this, webApiEntityId, propertyName, value);
+        }
+
+        public bool IsAnyByWebApi(int webApiEntityId)
+        {
+            return WebApiBoundedDatabaseDALExtensions.IsAnyByWebApi(this, webApiEntityId);
         }
     }
 }

@@ -69,10 +69,10 @@ namespace EvlaTec.Core.DAL.Database.Shipment
 
             // The workflow goes through its own DAL so that its status settings are created along
             // with it.
-            if (entity.EvlaTecWorkflowEntity != null)
+            if (entity.AppSpedWorkflowEntity != null)
             {
-                _shipmentWorkFlowDal.Create(entity.EvlaTecWorkflowEntity);
-                entity.EvlaTecWorkflowEntityId = entity.EvlaTecWorkflowEntity.EvlaTecId;
+                _shipmentWorkFlowDal.Create(entity.AppSpedWorkflowEntity);
+                entity.EvlaTecWorkflowEntityId = entity.AppSpedWorkflowEntity.EvlaTecId;
             }
 
             // List children take the parent's own id as their foreign key, so the parent must
@@ -162,7 +162,7 @@ namespace EvlaTec.Core.DAL.Database.Shipment
 
             if (entity.EvlaTecWorkflowEntityId != 0)
             {
-                entity.EvlaTecWorkflowEntity = _shipmentWorkFlowDal.Read(entity.EvlaTecWorkflowEntityId);
+                entity.AppSpedWorkflowEntity = _shipmentWorkFlowDal.Read(entity.EvlaTecWorkflowEntityId);
             }
 
             entity.Details = GetChildrens(_shipmentTrackAndTracePositionDal, entity.EvlaTecId, nameof(ShipmentTrackAndTracePositionEntity.EvlaTecShipmentContentEntityId));
@@ -188,9 +188,9 @@ namespace EvlaTec.Core.DAL.Database.Shipment
                 _shipmentCoordinateDatabaseDal.Update(entity.DeliveryAddressCoordinate);
             }
 
-            if (entity.EvlaTecWorkflowEntity != null)
+            if (entity.AppSpedWorkflowEntity != null)
             {
-                _shipmentWorkFlowDal.Update(entity.EvlaTecWorkflowEntity);
+                _shipmentWorkFlowDal.Update(entity.AppSpedWorkflowEntity);
             }
 
             if (entity.Details != null)

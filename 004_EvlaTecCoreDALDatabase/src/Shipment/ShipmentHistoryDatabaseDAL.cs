@@ -29,7 +29,7 @@ namespace EvlaTec.Core.DAL.Database.Shipment
             {
                 entity.Shipments.ForEach(s =>
                 {
-                    s.EvlaTecShipmentHistoryId = entity.EvlaTecId;
+                    s.AppSpedShipmentHistoryId = entity.EvlaTecId;
                     _shipmentOverviewDatabaseDAL.Create(s);
                 });
             }
@@ -42,13 +42,13 @@ namespace EvlaTec.Core.DAL.Database.Shipment
         {
             if (entity.Shipments != null)
             {
-                DeleteChildrens(_shipmentOverviewDatabaseDAL, entity.EvlaTecId, nameof(ShipmentOverviewEntity.EvlaTecShipmentHistoryId));
+                DeleteChildrens(_shipmentOverviewDatabaseDAL, entity.EvlaTecId, nameof(ShipmentOverviewEntity.AppSpedShipmentHistoryId));
             }
         }
 
         protected override void ReadChildrens(ShipmentHistoryEntity entity)
         {
-            entity.Shipments = GetChildrens(_shipmentOverviewDatabaseDAL, entity.EvlaTecId, nameof(ShipmentOverviewEntity.EvlaTecShipmentHistoryId));
+            entity.Shipments = GetChildrens(_shipmentOverviewDatabaseDAL, entity.EvlaTecId, nameof(ShipmentOverviewEntity.AppSpedShipmentHistoryId));
         }
 
         /// <summary>

@@ -54,7 +54,7 @@ namespace EvlaTec.Core.DAL.Database.Shipment
         /// </summary>
         public void Create(IReadOnlyList<ShipmentOverviewEntity> entities, int tourNo, int webApiEntityId)
         {
-            entities.ForEach(s => s.EvlaTecWebApiEntityId = webApiEntityId);
+            entities.ForEach(s => s.AppSpedWebApiEntityId = webApiEntityId);
             
             QueryExecutor.Execute(o
                 => o.InsertAll(entities, true), nameof(Create));

@@ -16,7 +16,7 @@ namespace EvlaTec.Core.DAL.Database.Shipment
         public void SetIsLicensePlateVerified(int tourNo, int webApiEntityId, bool value)
         {
             QueryExecutor.Execute(o
-                => o.Execute("UPDATE ShipmentVerifyLicensePlateEntity SET IsVerified = ? WHERE TourNo = ? AND EvlaTecWebApiEntityId = ?", value, tourNo, webApiEntityId), nameof(SetIsLicensePlateVerified));
+                => o.Execute("UPDATE ShipmentVerifyLicensePlateEntity SET IsVerified = ? WHERE TourNo = ? AND AppSpedWebApiEntityId = ?", value, tourNo, webApiEntityId), nameof(SetIsLicensePlateVerified));
         }
     }
 }

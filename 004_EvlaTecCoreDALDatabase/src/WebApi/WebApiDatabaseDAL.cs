@@ -91,15 +91,15 @@ namespace EvlaTec.Core.DAL.Database.WebApi
         /// </summary>
         protected override void CreateChildrens(WebApiEntity entity)
         {
-            if(entity.EvlaTecWebApiSettingsEntity != null)
+            if(entity.AppSpedWebApiSettingsEntity != null)
             {
-                entity.EvlaTecWebApiSettingsEntity.EvlaTecWebApiEntityId = entity.EvlaTecId;
-                m_WebApiSettingsDatabaseDal.Create(entity.EvlaTecWebApiSettingsEntity);
+                entity.AppSpedWebApiSettingsEntity.AppSpedWebApiEntityId = entity.EvlaTecId;
+                m_WebApiSettingsDatabaseDal.Create(entity.AppSpedWebApiSettingsEntity);
             }
 
             if (entity.EvlaTecWebApiTokenEntity != null)
             {
-                entity.EvlaTecWebApiTokenEntity.EvlaTecWebApiEntityId = entity.EvlaTecId;
+                entity.EvlaTecWebApiTokenEntity.AppSpedWebApiEntityId = entity.EvlaTecId;
                 m_WebApiTokenDatabaseDal.Create(entity.EvlaTecWebApiTokenEntity);
             }
         }
@@ -110,9 +110,9 @@ namespace EvlaTec.Core.DAL.Database.WebApi
         /// </summary>
         protected override void DeleteChildrens(WebApiEntity entity)
         {
-            if(entity.EvlaTecWebApiSettingsEntity != null)
+            if(entity.AppSpedWebApiSettingsEntity != null)
             {
-                m_WebApiSettingsDatabaseDal.Delete(entity.EvlaTecWebApiSettingsEntity);
+                m_WebApiSettingsDatabaseDal.Delete(entity.AppSpedWebApiSettingsEntity);
             }
 
             if (entity.EvlaTecWebApiTokenEntity != null)
@@ -125,9 +125,9 @@ namespace EvlaTec.Core.DAL.Database.WebApi
         {
             // Settings are read through their own DAL, so the templates nested under them are
             // loaded too.
-            entity.EvlaTecWebApiSettingsEntity = m_WebApiSettingsDatabaseDal.Read(entity.EvlaTecId.ToString(), nameof(WebApiBoundedBaseEntity.EvlaTecWebApiEntityId));
+            entity.AppSpedWebApiSettingsEntity = m_WebApiSettingsDatabaseDal.Read(entity.EvlaTecId.ToString(), nameof(WebApiBoundedBaseEntity.AppSpedWebApiEntityId));
 
-            entity.EvlaTecWebApiTokenEntity = GetChildren(m_WebApiTokenDatabaseDal, entity.EvlaTecId, nameof(WebApiBoundedBaseEntity.EvlaTecWebApiEntityId));
+            entity.EvlaTecWebApiTokenEntity = GetChildren(m_WebApiTokenDatabaseDal, entity.EvlaTecId, nameof(WebApiBoundedBaseEntity.AppSpedWebApiEntityId));
         }
 
         /// <summary>
@@ -136,15 +136,15 @@ namespace EvlaTec.Core.DAL.Database.WebApi
         /// </summary>
         protected override void UpdateChildrens(WebApiEntity entity)
         {
-            if (entity.EvlaTecWebApiSettingsEntity != null)
+            if (entity.AppSpedWebApiSettingsEntity != null)
             {
-                entity.EvlaTecWebApiSettingsEntity.EvlaTecWebApiEntityId = entity.EvlaTecId;
-                m_WebApiSettingsDatabaseDal.Update(entity.EvlaTecWebApiSettingsEntity);
+                entity.AppSpedWebApiSettingsEntity.AppSpedWebApiEntityId = entity.EvlaTecId;
+                m_WebApiSettingsDatabaseDal.Update(entity.AppSpedWebApiSettingsEntity);
             }
 
             if (entity.EvlaTecWebApiTokenEntity != null)
             {
-                entity.EvlaTecWebApiTokenEntity.EvlaTecWebApiEntityId = entity.EvlaTecId;
+                entity.EvlaTecWebApiTokenEntity.AppSpedWebApiEntityId = entity.EvlaTecId;
                 m_WebApiTokenDatabaseDal.Update(entity.EvlaTecWebApiTokenEntity);
             }
         }

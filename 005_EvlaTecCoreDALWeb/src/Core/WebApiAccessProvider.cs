@@ -74,7 +74,7 @@ namespace EvlaTec.Core.DAL.Web.Core
                         request.Headers.Add("Accept-Language", CultureInfoManager.GetAppCultureInfo().TwoLetterISOLanguageName);
                         // The value is Base64 of "UserId:token". For example, user 7 with token
                         // abc gives Base64 of "7:abc".
-                        request.Headers.Add("Authorization", $"{WebApiHeaderType.Token} {GetAuthenticationIdForRequests(webApiToken.Result.AppSpedWebApiTokenEntity.Token)}");
+                        request.Headers.Add("Authorization", $"{WebApiHeaderType.Token} {GetAuthenticationIdForRequests(webApiToken.Result.EvlaTecWebApiTokenEntity.Token)}");
 
                         //Setează URL-ul de bază
                         request.RequestUri = new Uri(webApiToken.Result.URL, request.RequestUri);

@@ -138,7 +138,7 @@ namespace EvlaTec.Core.DAL.Web.WebApi
                             // The token, expiry and user name come from response headers; if one
                             // is missing, GetValues throws and the catch below leaves Success
                             // false.
-                            operationResult.Result.AppSpedWebApiTokenEntity = GetToken(responseMessage);
+                            operationResult.Result.EvlaTecWebApiTokenEntity = GetToken(responseMessage);
                             operationResult.Result.UserName = GetUserName(responseMessage);
                             operationResult.Result.AppSpedWebApiSettingsEntity = await GetSettingsAsync(responseMessage);
                             operationResult.Success = true;
@@ -197,7 +197,7 @@ namespace EvlaTec.Core.DAL.Web.WebApi
                                             new List<NamedTemplateEntity>();
             foreach (var partialTemplate in settingsEntity.PartialTemplates)
             {
-                settingsEntity.NamedTemplates.Add(NamedTemplateEntity.GetPatialTemplateEntity(settingsEntity.AppSpedId, partialTemplate.Key, partialTemplate.Value));
+                settingsEntity.NamedTemplates.Add(NamedTemplateEntity.GetPatialTemplateEntity(settingsEntity.EvlaTecId, partialTemplate.Key, partialTemplate.Value));
             }
         }
 

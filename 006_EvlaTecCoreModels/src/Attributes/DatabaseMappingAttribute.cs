@@ -10,6 +10,6 @@ namespace EvlaTec.Core.Models.Attributes
     {
         public string DatabaseName { get; }
 
-        public DatabaseMappingAttribute(string dbName) => DatabaseName = dbName;
+        public DatabaseMappingAttribute(string tableName) => DatabaseName = tableName;
     }
 }

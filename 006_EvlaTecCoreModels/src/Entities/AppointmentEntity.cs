@@ -7,12 +7,12 @@ using Newtonsoft.Json;
 namespace EvlaTec.Core.Models.Entities
 {
     /// <summary>
-    /// Time window of one appointment at a station, linked through AppSpedStationId.
+    /// Time window of one appointment at a station, linked through EvlaTecStationId.
     /// </summary>
     [DatabaseMapping(tableName: "AppSpedShipments")]
     public class AppointmentEntity : BaseEntity
     {
-        public int AppSpedStationId { get; set; }
+        public int EvlaTecStationId { get; set; }
         public int AppointmentType { get; set; }
         public int LoadingType { get; set; }
         /// <summary>

@@ -38,6 +38,7 @@ namespace EvlaTec.Core.Services.Core
         private void InitializeDependencyServiceContainer()
         {
             DependencyService.Register<ConnectivityService>();
+            DependencyService.Register<AsyncOperationsService>();
             DependencyService.Register<EventLoggerService>();
             DependencyService.Register<GeolocationListenerServiceHandler>();
             DependencyService.Register<GeolocationListenerService>();

@@ -12,11 +12,11 @@ namespace EvlaTec.ViewModels.Controls
 
         public WebApiViewModel(WebApiEntity api)
         {
-            AppSpedId = api.AppSpedId;
+            EvlaTecId = api.EvlaTecId;
             URL = api.URL;
             ConfigurationType = api.ConfigurationType;
             AppSpedWebApiSettingsEntity = api.AppSpedWebApiSettingsEntity;
-            AppSpedWebApiTokenEntity = api.AppSpedWebApiTokenEntity;
+            EvlaTecWebApiTokenEntity = api.EvlaTecWebApiTokenEntity;
         }
 
         public virtual bool IsEdited { get; set; }

@@ -185,9 +185,9 @@ namespace EvlaTec.ViewModels.Pages
 
         private void AppSpedUserChatMessageDeliveredEvent(object sender, int e)
         {
-            // The event value is the AppSpedId of the delivered message; messages not on screen
+            // The event value is the EvlaTecId of the delivered message; messages not on screen
             // are ignored.
-            var msg = Messages.FirstOrDefault(p => p.ChatMessageEntity.AppSpedId == e);
+            var msg = Messages.FirstOrDefault(p => p.ChatMessageEntity.EvlaTecId == e);
 
             if (msg != null)
             {

@@ -92,7 +92,7 @@ namespace EvlaTec.ViewModels.Pages
             {
                 foreach (int id in e.NewItems)
                 {
-                    var cvm = Conversations.FirstOrDefault(p => p.ConversationEntity.AppSpedId == id);
+                    var cvm = Conversations.FirstOrDefault(p => p.ConversationEntity.EvlaTecId == id);
 
                     if (cvm != null)
                     {

@@ -150,7 +150,7 @@ namespace EvlaTec.ViewModels.Pages
             var displayMode = StationDisplayMode.Tour;
             if (ServiceAccessor.WebApiBLL.CurrentWebApi is object)
             {
-                displayMode = ServiceAccessor.WebApiBLL.CurrentWebApi.EvlaTecWebApiSettingsEntity.ApiStopMode;
+                displayMode = ServiceAccessor.WebApiBLL.CurrentWebApi.AppSpedWebApiSettingsEntity.ApiStopMode;
             }
 
             return displayMode;

@@ -202,7 +202,7 @@ namespace EvlaTec.ViewModels.Pages
             // current entry raises no Edit change.
             if (IsWebApiValidForChange(CurrentWebApi))
             {
-                ServiceAccessor.WebApiBLL.ChangeCurrentWebApi(CurrentWebApi.AppSpedId, WebApiChangedReason.Edit);
+                ServiceAccessor.WebApiBLL.ChangeCurrentWebApi(CurrentWebApi.EvlaTecId, WebApiChangedReason.Edit);
             }
 
             // Zero or negative values keep the existing interval. For example, 15 becomes a
@@ -231,7 +231,7 @@ namespace EvlaTec.ViewModels.Pages
 
             // CurrentWebApi is null when the active entry is not in the stored list, and a later
             // TestConnection would then fail on _webApiEntity.URL.
-            CurrentWebApi = AvailableWebApis.FirstOrDefault(p => p.AppSpedId == webApi.AppSpedId);
+            CurrentWebApi = AvailableWebApis.FirstOrDefault(p => p.EvlaTecId == webApi.EvlaTecId);
 
             // RefreshLanguageSelectorStateCommand has a public setter and is not set in
             // Initialize, so whoever hosts this view model must assign it before LoadSettings
@@ -372,13 +372,13 @@ namespace EvlaTec.ViewModels.Pages
                     {
                     // The selection is captured by ID before clearing, because clearing can reset
                     // the bound selection.
-                    int selectedApiId = CurrentWebApi.AppSpedId;
+                    int selectedApiId = CurrentWebApi.EvlaTecId;
                     AvailableWebApis.Clear();
 
                         foreach (WebApiViewModel apiViewModel in updatedEntities)
                             AvailableWebApis.Add(apiViewModel);
 
-                        var match = AvailableWebApis.FirstOrDefault(p => p.AppSpedId == selectedApiId);
+                        var match = AvailableWebApis.FirstOrDefault(p => p.EvlaTecId == selectedApiId);
                         // If the previously selected entry is gone, the last entry is chosen
                         // instead, which is likely the most recently added one. An empty list
                         // gives null.
@@ -402,7 +402,7 @@ namespace EvlaTec.ViewModels.Pages
             bool isValid = false;
             if (api != null)
             {
-                if (api.AppSpedId != ServiceAccessor.WebApiBLL.CurrentWebApi.AppSpedId)
+                if (api.EvlaTecId != ServiceAccessor.WebApiBLL.CurrentWebApi.EvlaTecId)
                 {
                     isValid = true;
                 }

@@ -151,7 +151,7 @@ namespace EvlaTec.ViewModels.Pages
         {
             // Returns 0 until LoadData has stored an entity; GetContent receives that 0 if ids
             // arrive earlier.
-            get { return this.ShipmentHistoryEntity != null ? this.ShipmentHistoryEntity.AppSpedId : 0; }
+            get { return this.ShipmentHistoryEntity != null ? this.ShipmentHistoryEntity.EvlaTecId : 0; }
         }
 
         #endregion
@@ -311,7 +311,7 @@ namespace EvlaTec.ViewModels.Pages
                 // other element type.
                 foreach (int id in e.NewItems)
                 {
-                    ShipmentViewModel viewModel = this.ShipmentHistory.FirstOrDefault(p => p.ShipmentEntity.AppSpedId == id);
+                    ShipmentViewModel viewModel = this.ShipmentHistory.FirstOrDefault(p => p.ShipmentEntity.EvlaTecId == id);
                     if (viewModel != null)
                     {
                         ShipmentContentEntity entity = this.GetContent(id, ShipmentHistoryId);

@@ -76,7 +76,7 @@ namespace EvlaTec.ViewModels.Popups
                 {
                     // Default entries and the connection currently in use can never be deleted;
                     // with nothing selected the delete stays enabled.
-                    if (_selectedWebApi.ConfigurationType == WebApiConfigurationType.Default || _selectedWebApi.AppSpedId == ServiceAccessor.WebApiBLL.CurrentWebApi.AppSpedId)
+                    if (_selectedWebApi.ConfigurationType == WebApiConfigurationType.Default || _selectedWebApi.EvlaTecId == ServiceAccessor.WebApiBLL.CurrentWebApi.EvlaTecId)
                     {
                         result = false;
                     }
@@ -96,9 +96,9 @@ namespace EvlaTec.ViewModels.Popups
             // not meet null.
             SelectedWebApi = new WebApiViewModel();
 
-            // An AppSpedId of zero marks an entry that was never stored, so removing it from the
+            // An EvlaTecId of zero marks an entry that was never stored, so removing it from the
             // list is enough.
-            if (webApiToDelete.AppSpedId != 0)
+            if (webApiToDelete.EvlaTecId != 0)
             {
                 // StartNew with an async lambda returns a nested task; this await only waits until
                 // the inner task starts, not until the delete and any alert finish.

@@ -25,7 +25,7 @@ namespace EvlaTec.Views.Base
 
 		public event EventHandler<NavigationAction> BackButtonPressed;
 
-        public EvlaTecTheme Theme { get; set; }
+        public AppSpedTheme Theme { get; set; }
 
 		protected override bool OnBackButtonPressed()
 		{

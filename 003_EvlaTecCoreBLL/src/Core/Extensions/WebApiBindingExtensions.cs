@@ -16,7 +16,7 @@ namespace EvlaTec.Core.BLL.Core.Extensions
             if (!webApiEntityId.HasValue)
             {
                 var webApiBll = DependencyService.Get<WebApiBLL>();
-                webApiEntityId = webApiBll.CurrentWebApi.AppSpedId;
+                webApiEntityId = webApiBll.CurrentWebApi.EvlaTecId;
             }
 
             entity.AppSpedWebApiEntityId = webApiEntityId.Value;

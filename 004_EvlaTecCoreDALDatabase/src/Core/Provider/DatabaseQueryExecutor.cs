@@ -22,7 +22,7 @@ namespace EvlaTec.Core.DAL.Database.Core.Provider
 
             // Failures in the events database are not logged, presumably since logging itself
             // writes events there.
-            m_ShouldLogExceptions = dbName != "EvlaTecEvents";
+            m_ShouldLogExceptions = dbName != "AppSpedEvents";
 
             // Connections are cached process-wide, so every executor for the same name shares one
             // connection; two racing constructors may each open one, with only the first kept.

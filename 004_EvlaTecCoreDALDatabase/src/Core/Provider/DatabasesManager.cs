@@ -22,7 +22,7 @@ namespace EvlaTec.Core.DAL.Database.Core.Provider
 
         public DatabasesManager()
         {
-            m_QueryExecutor = new DatabaseQueryExecutor("EvlaTecShipments");
+            m_QueryExecutor = new DatabaseQueryExecutor("AppSpedShipments");
         }
 
         public void CreateTable<TEntity>()
@@ -72,11 +72,11 @@ namespace EvlaTec.Core.DAL.Database.Core.Provider
         }
 
         /// <summary>
-        /// Keeps the EvlaTecConfig database so service settings and tokens survive the wipe.
+        /// Keeps the AppSpedConfig database so service settings and tokens survive the wipe.
         /// </summary>
         public void ClearDatabasesWithoutWebApisConfig()
         {
-            var databases = DatabasesSchemas.Keys.Where(s => s != "EvlaTecConfig");
+            var databases = DatabasesSchemas.Keys.Where(s => s != "AppSpedConfig");
 
             ClearContentFromDatabases(databases);
         }

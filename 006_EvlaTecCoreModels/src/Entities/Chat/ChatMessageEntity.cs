@@ -58,7 +58,7 @@ namespace EvlaTec.Core.Models.Entities.Chat
                        {
                            CreatedOn = DateTime.Now,
                            AppSpedChatPartnerEntity = chatPartner,
-                           AppSpedChatPartnerEntityId = chatPartner.AppSpedId,
+                           AppSpedChatPartnerEntityId = chatPartner.EvlaTecId,
                            MessageText = message,
                            SenderId = userId,
                            IsMessageTextSynchronizedWithWebApi = false,

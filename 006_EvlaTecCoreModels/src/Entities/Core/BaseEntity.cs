@@ -6,10 +6,10 @@ namespace EvlaTec.Core.Models.Entities.Core
     public class BaseEntity : IBaseEntity
     {
         [PrimaryKey, AutoIncrement]
-        public virtual int AppSpedId { get; set; }
+        public virtual int EvlaTecId { get; set; }
 
         /// <summary>
-        /// Entities of the same runtime type are equal when their AppSpedId values match; a
+        /// Entities of the same runtime type are equal when their EvlaTecId values match; a
         /// subclass never equals its base type.
         /// </summary>
         public override bool Equals(object obj)
@@ -18,7 +18,7 @@ namespace EvlaTec.Core.Models.Entities.Core
             if(obj != null && obj.GetType() == GetType() && !result)
             {
                 var entity = (BaseEntity)obj;
-                result = entity.AppSpedId.Equals(AppSpedId);
+                result = entity.EvlaTecId.Equals(EvlaTecId);
             }
 
             return result;
@@ -28,7 +28,7 @@ namespace EvlaTec.Core.Models.Entities.Core
         {
             // Unsaved entities (id 0) fall back to reference hashing so distinct new rows do not
             // collide.
-            return AppSpedId == 0 ? base.GetHashCode() : AppSpedId.GetHashCode();
+            return EvlaTecId == 0 ? base.GetHashCode() : EvlaTecId.GetHashCode();
         }
     }
 }

@@ -7,12 +7,12 @@ using SQLite;
 namespace EvlaTec.Core.Models.Entities.Events
 {
     /// <summary>
-    /// Single app log entry; belongs to an EventsGroupEntity through AppSpedEventsGroupEntityId.
+    /// Single app log entry; belongs to an EventsGroupEntity through EvlaTecEventsGroupEntityId.
     /// </summary>
     [DatabaseMapping(EntitiesConstants.AppSpedEventsDatabase)]
     public class EventEntity : BaseEntity
     {
-        public int AppSpedEventsGroupEntityId { get; set; }
+        public int EvlaTecEventsGroupEntityId { get; set; }
         public EventType EventType { get; set; }
         public string EventLocation { get; set; }
         public string EventMessage { get; set; }

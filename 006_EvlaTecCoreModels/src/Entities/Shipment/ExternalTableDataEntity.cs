@@ -9,7 +9,7 @@ namespace EvlaTec.Core.Models.Entities.Shipment
     [DatabaseMapping(tableName: "AppSpedShipments")]
     public class ExternalTableDataEntity : WebApiBoundedBaseEntity
     {
-        public int AppSpedShipmentContentEntityId { get; set; }
+        public int EvlaTecShipmentContentEntityId { get; set; }
         public bool IsRequired { get; set; }
         public string Name { get; set; }
         public string Value { get; set; }

@@ -136,7 +136,7 @@ namespace EvlaTec.Core.Models.Entities.Shipment
         /// <summary>
         /// Stored link to the workflow loaded into AppSpedWorkflowEntity.
         /// </summary>
-        public int AppSpedWorkflowEntityId { get; set; }
+        public int EvlaTecWorkflowEntityId { get; set; }
 
         public string ShippingOrderText { get; set; }
 

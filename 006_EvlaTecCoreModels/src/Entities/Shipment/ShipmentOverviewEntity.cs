@@ -1,6 +1,7 @@
 using System;
 using EvlaTec.Core.Common.JsonConverters;
 using EvlaTec.Core.Models.Attributes;
+using EvlaTec.Core.Models.Entities.Core;
 using EvlaTec.Core.Models.Entities.Tour;
 using Newtonsoft.Json;
 
@@ -13,7 +14,7 @@ namespace EvlaTec.Core.Models.Entities.Shipment
     [DatabaseMapping(EntitiesConstants.AppSpedShipmentsDatabase)]
     public class ShipmentOverviewEntity : TourEntity
     {
-        public int AppSpedStationId { get; set; }
+        public int EvlaTecStationId { get; set; }
         public int AppSpedShipmentHistoryId { get; set; }
 
         /// <summary>

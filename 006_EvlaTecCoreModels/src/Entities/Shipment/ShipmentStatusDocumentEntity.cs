@@ -4,12 +4,12 @@ using EvlaTec.Core.Models.Entities.Core;
 namespace EvlaTec.Core.Models.Entities.Shipment
 {
     /// <summary>
-    /// Photo or signature attached to a shipment status, linked by AppSpedShipmentStatusEntityId.
+    /// Photo or signature attached to a shipment status, linked by EvlaTecShipmentStatusEntityId.
     /// </summary>
     [DatabaseMapping(EntitiesConstants.AppSpedShipmentsDatabase)]
     public class ShipmentStatusDocumentEntity : BaseEntity
     {
-        public int AppSpedShipmentStatusEntityId { get; set; }
+        public int EvlaTecShipmentStatusEntityId { get; set; }
         /// <summary>
         /// Image content held as a string in the row, so large photos enlarge the database
         /// directly.

@@ -8,12 +8,12 @@ using SQLite;
 namespace EvlaTec.Core.Models.Entities.Shipment
 {
     /// <summary>
-    /// One cargo line of a shipment, linked by AppSpedShipmentContentEntityId.
+    /// One cargo line of a shipment, linked by EvlaTecShipmentContentEntityId.
     /// </summary>
     [DatabaseMapping(EntitiesConstants.AppSpedShipmentsDatabase)]
     public class ShipmentTrackAndTracePositionEntity : BaseEntity
     {
-        public int AppSpedShipmentContentEntityId { get; set; }
+        public int EvlaTecShipmentContentEntityId { get; set; }
 
         /// <summary>
         /// Service line id; NotNull has no effect on an int beyond the column constraint.

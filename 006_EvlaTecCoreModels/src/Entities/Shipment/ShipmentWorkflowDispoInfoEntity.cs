@@ -21,8 +21,8 @@ namespace EvlaTec.Core.Models.Entities.Shipment
         /// <summary>
         /// Null when the info belongs to a status setting instead.
         /// </summary>
-        public int? AppSpedShipmentContentEntityId { get; set; }
-        public int? AppSpedShipmentWorkflowStatusSettingsEntityId { get; set; }
+        public int? EvlaTecShipmentContentEntityId { get; set; }
+        public int? EvlaTecShipmentWorkflowStatusSettingsEntityId { get; set; }
         public string Caption { get; set; }
         public string Text { get; set; }
     }

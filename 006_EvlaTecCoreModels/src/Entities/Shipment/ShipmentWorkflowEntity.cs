@@ -28,7 +28,7 @@ namespace EvlaTec.Core.Models.Entities.Shipment
         public int? TextId { get; set; }
 
         /// <summary>
-        /// Not persisted; rows link back through AppSpedShipmentWorkflowEntityId.
+        /// Not persisted; rows link back through EvlaTecShipmentWorkflowEntityId.
         /// </summary>
         [Ignore]
         public List<ShipmentWorkflowStatusSettingsEntity> StatusSettings { get; set; }

@@ -11,7 +11,7 @@ namespace EvlaTec.Core.Models.Entities.Shipment
     [DatabaseMapping(EntitiesConstants.AppSpedShipmentsDatabase)]
     public class ShipmentWorkflowPhotoSettingsEntity : BaseEntity
     {
-        public int AppSpedShipmentWorkflowStatusSettingsEntityId { get; set; }
+        public int EvlaTecShipmentWorkflowStatusSettingsEntityId { get; set; }
 
         /// <summary>
         /// Null when the service sets no photo count.

@@ -13,11 +13,11 @@ namespace EvlaTec.Core.Models.Entities.Shipment
     [DatabaseMapping(EntitiesConstants.AppSpedShipmentsDatabase)]
     public class ShipmentWorkflowStatusEntity : BaseEntity
     {
-        public int AppSpedShipmentWorkflowStatusSettingsEntityId { get; set; }
+        public int EvlaTecShipmentWorkflowStatusSettingsEntityId { get; set; }
         /// <summary>
         /// Parent status id for a nested additional text; used to rebuild AdditionalStatusTexts.
         /// </summary>
-        public int AppSpedShipmentWorkflowStatusEntityId { get; set; }
+        public int EvlaTecShipmentWorkflowStatusEntityId { get; set; }
 
         [NotNull]
         [JsonConverter(typeof(DefaultTypeJsonConverter))]

@@ -14,7 +14,7 @@ namespace EvlaTec.Core.Models.Entities.Shipment
     [DatabaseMapping(EntitiesConstants.AppSpedShipmentsDatabase)]
     public class ShipmentWorkflowStatusSettingsEntity : BaseEntity
     {
-        public int AppSpedShipmentWorkflowEntityId { get; set; }
+        public int EvlaTecShipmentWorkflowEntityId { get; set; }
         
         [JsonConverter(typeof(DefaultTypeJsonConverter))]
         public int ShipmentWorkflowTextSettingsId { get; set; }

@@ -23,7 +23,7 @@ namespace EvlaTec.Core.Models.Entities.WebApi
         }
 
         /// <summary>
-        /// Leaves AppSpedWebApiSettingsEntityId at 0, so the caller must link it to its settings.
+        /// Leaves EvlaTecWebApiSettingsEntityId at 0, so the caller must link it to its settings.
         /// </summary>
         public ExternalTableTemplateEntity(string xaml, int statusId, int workflowId)
         {
@@ -38,6 +38,6 @@ namespace EvlaTec.Core.Models.Entities.WebApi
         public int StatusId { get; set; }
         public int WorkflowId { get; set; }
 
-        public int AppSpedWebApiSettingsEntityId { get; set; }
+        public int EvlaTecWebApiSettingsEntityId { get; set; }
     }
 }

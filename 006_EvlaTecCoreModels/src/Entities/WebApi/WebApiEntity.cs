@@ -38,7 +38,7 @@ namespace EvlaTec.Core.Models.Entities.WebApi
         public WebApiSettingsEntity AppSpedWebApiSettingsEntity { get; set; }
 
         [Ignore]
-        public WebApiTokenEntity AppSpedWebApiTokenEntity { get; set; }
+        public WebApiTokenEntity EvlaTecWebApiTokenEntity { get; set; }
 
         public WebApiConfigurationType ConfigurationType { get; set; }
         public int? CachedTourId { get; set; }

@@ -1,0 +1,8 @@
+namespace EvlaTec.Core.Common.Enumes
+{
+    public enum AddressType
+    {
+        Loading,
+        Delivery
+    }
+}

@@ -1,0 +1,8 @@
+namespace EvlaTec.Core.Common.Enumes
+{
+    public enum DeviceOS
+    {
+        Android = 0,
+        iOS = 1
+    }
+}

@@ -1,0 +1,7 @@
+namespace EvlaTec.Core.Common.Enumes
+{
+    public enum ExternalTablesTemplateTriggerType
+    {
+        EXTERNAL = 0
+    }
+}

@@ -1,0 +1,10 @@
+namespace EvlaTec.Core.Common.Enumes
+{
+    public enum MessagePositionType
+    {
+        Single,
+        First,
+        Middle,
+        Last
+    }
+}

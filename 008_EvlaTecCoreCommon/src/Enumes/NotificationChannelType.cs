@@ -1,0 +1,9 @@
+namespace EvlaTec.Core.Common.Enumes
+{
+    public enum NotificationChannelType
+    {
+        Message,
+        Route,
+        Service
+    }
+}

@@ -1,0 +1,9 @@
+namespace EvlaTec.Core.Common.Enumes
+{
+    public enum NotificationMessageType
+    {
+        Single,
+        Few,
+        Multiple
+    }
+}

@@ -1,0 +1,18 @@
+namespace EvlaTec.Core.Common.Enumes
+{
+    public enum OperationResultRaport
+    {
+        Normal,
+        Succeed,
+        UnspecificError,
+        Unknown,
+        Unauthorized,
+        BadRequest,
+        InternalServerError,
+        RequestTimeout,
+        WebApiResponseOK,
+        WebApiResponseWrongUserLogin,
+        TokenIsStillValid,
+        WebApiTokenCannotBeGenerated
+    }
+}

@@ -1,0 +1,13 @@
+namespace EvlaTec.Core.Common.Enumes
+{
+    public enum WebApiChangedReason
+    {
+        Added,
+        Updated,
+        Edit,
+        ChangedUserId,
+        UserIDChanged = ChangedUserId,
+        Exception,
+        NoInternetConnection
+    }
+}

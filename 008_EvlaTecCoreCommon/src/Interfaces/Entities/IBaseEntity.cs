@@ -1,0 +1,7 @@
+namespace AppSpedCore.Interfaces.Entities
+{
+    public interface IBaseEntity
+    {
+        int EvlaTecId { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace AppSpedCore.Interfaces.Entities
+{
+    public interface IWebApiBoundedBaseEntity : IBaseEntity
+    {
+        int AppSpedWebApiEntityId { get; set; }
+    }
+}
