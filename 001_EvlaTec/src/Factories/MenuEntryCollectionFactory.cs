@@ -29,8 +29,8 @@ namespace EvlaTec.Factories
             {
                 NavigationAction.Main,
                 NavigationAction.Overview,
-                NavigationAction.ChatMessagesInMenu,
-                NavigationAction.RouteMessagesInMenu,
+                NavigationAction.Chat,
+                NavigationAction.Pending,
                 NavigationAction.History,
                 NavigationAction.EventsGroups,
                 NavigationAction.Settings

@@ -44,10 +44,10 @@ namespace EvlaTec.Factories
                 case NavigationAction.Overview:
                     iconKey = "MenuOverviewIcon";
                     break;
-                case NavigationAction.ChatMessagesInMenu:
+                case NavigationAction.Chat:
                     iconKey = "MenuChatIcon";
                     break;
-                case NavigationAction.RouteMessagesInMenu:
+                case NavigationAction.Pending:
                     iconKey = "MenuPendingIcon";
                     break;
                 case NavigationAction.History:

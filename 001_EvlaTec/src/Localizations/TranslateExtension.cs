@@ -17,7 +17,7 @@ namespace EvlaTec.Localizations
         /// may resolve it more than once across threads.
         /// </summary>
         private static ServiceAccessor _serviceAccessor = null;
-        private const string ResourceId = "EvlaTec.Localizations.EvlaTecResources";
+        private const string ResourceId = "EvlaTec.Localizations.AppSpedResources";
         /// <summary>
         /// Set once when the type is first used, so the culture is fixed for the process and a
         /// later default-culture change is not seen.

@@ -12,6 +12,24 @@ namespace EvlaTec.Core.DAL.Database.Chat
     public class ChatMessageDatabaseDAL : DatabaseDAL<ChatMessageEntity>
     {
         /// <summary>
+        /// Messages whose text was not yet sent or whose read status is not yet known to the web api.
+        /// </summary>
+        public IReadOnlyList<ChatMessageEntity> ReadNotSynchronizedMessages()
+        {
+            return ReadAll("SELECT * FROM ChatMessageEntity WHERE IsMessageTextSynchronizedWithWebApi = ? OR IsRead = ?", false, false);
+        }
+
+        public bool CheckIfPartnerHasMessages(int chatPartnerId)
+        {
+            return QueryExecutor.Execute(s => s.ExecuteScalar<int>("SELECT COUNT(*) FROM ChatMessageEntity WHERE AppSpedChatPartnerEntityId = ?", chatPartnerId) > 0);
+        }
+
+        public bool CheckIfPartnerHasMessage(int chatPartnerId, int webSpedChatMessageId)
+        {
+            return QueryExecutor.Execute(s => s.ExecuteScalar<int>("SELECT COUNT(*) FROM ChatMessageEntity WHERE AppSpedChatPartnerEntityId = ? AND WebSpedChatMessageId = ?", chatPartnerId, webSpedChatMessageId) > 0);
+        }
+
+        /// <summary>
         /// Limpa todas as mensagens de chat que foram sincronizados com o banco da web api
         /// </summary>
         public void ClearSynchronizedMessages()

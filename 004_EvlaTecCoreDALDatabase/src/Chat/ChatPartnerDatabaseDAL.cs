@@ -60,6 +60,14 @@ namespace EvlaTec.Core.DAL.Database.Chat
             return Dal.Read(chatPartnerId);
         }
 
+        /// <summary>
+        /// The stored partner with this sender id, without its messages; null when unknown.
+        /// </summary>
+        public ChatPartnerEntity GetPartnerBySenderId(string senderId)
+        {
+            return Dal.Read(senderId, nameof(ChatPartnerEntity.SenderId));
+        }
+
         #endregion
 
         /// <summary>

@@ -47,12 +47,12 @@ namespace EvlaTec.Core.DAL.Database.Events
         {
             // Deletes by foreign key in the database, so events missing from the in-memory list
             // are removed too.
-            DeleteChildrens<EventEntity>(m_EventDal, entity.EvlaTecId, nameof(entity.EvlaTecEventsGroupEntityId));
+            DeleteChildrens<EventEntity>(m_EventDal, entity.EvlaTecId, nameof(EventEntity.EvlaTecEventsGroupEntityId));
         }
 
         protected override void ReadChildrens(EventsGroupEntity entity)
         {
-            entity.Events = GetChildrens(m_EventDal, entity.EvlaTecId, nameof(entity.EvlaTecEventsGroupEntityId));
+            entity.Events = GetChildrens(m_EventDal, entity.EvlaTecId, nameof(EventEntity.EvlaTecEventsGroupEntityId));
         }
 
         protected override void UpdateChildrens(EventsGroupEntity entity)

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using EvlaTec.Core.Common.Enumes;
 using EvlaTec.Core.DAL.Database.Core;
 using EvlaTec.Core.DAL.Database.Core.Provider;
@@ -36,8 +37,29 @@ namespace EvlaTec.Core.DAL.Database.Shipment
         /// </summary>
         public void DeleteByOrderId(int? orderId)
         {
-            QueryExecutor.Execute(o
+            Dal.QueryExecutor.Execute(o
                 => o.Execute("DELETE FROM ShipmentContentEntity WHERE OrderId = ?", orderId) > 0, nameof(DeleteByOrderId));
+        }
+
+        /// <summary>
+        /// The content of an order stored under the given tour type, with its child rows; null when
+        /// there is none.
+        /// </summary>
+        public ShipmentContentEntity ReadByOrderId(int? orderId, TourType tourType)
+        {
+            var entities = Dal.ReadAll("SELECT * FROM ShipmentContentEntity WHERE OrderId = ? AND TourType = ? LIMIT 1", orderId, (int)tourType);
+            var entity = entities?.FirstOrDefault();
+
+            if (entity != null)
+                ReadChildrens(entity);
+
+            return entity;
+        }
+
+        public bool CheckIfExistsByOrderId(int? orderId, TourType tourType)
+        {
+            return Dal.QueryExecutor.Execute(o
+                => o.ExecuteScalar<int>("SELECT COUNT(*) FROM ShipmentContentEntity WHERE OrderId = ? AND TourType = ?", orderId, (int)tourType) > 0, nameof(CheckIfExistsByOrderId));
         }
 
         /// <summary>

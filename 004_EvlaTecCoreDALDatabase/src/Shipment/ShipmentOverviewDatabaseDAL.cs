@@ -39,6 +39,23 @@ namespace EvlaTec.Core.DAL.Database.Shipment
             return overviewGroup;
         }
 
+        /// <summary>
+        /// Overviews of one tour number stored under the given tour type.
+        /// </summary>
+        public IReadOnlyList<ShipmentOverviewEntity> ReadByTourNo(int tourNo, TourType tourType)
+        {
+            return ReadAll("SELECT * FROM ShipmentOverviewEntity WHERE TourNo = ? AND TourType = ?", tourNo, (int)tourType);
+        }
+
+        /// <summary>
+        /// The order id (OrderInternalNo) of a stored overview; 0 when the overview or its order id
+        /// is missing.
+        /// </summary>
+        public int ReadOrderIdByOverviewId(int overviewId)
+        {
+            return Read(overviewId)?.OrderInternalNo ?? 0;
+        }
+
         public void DeleteAll(int webApiEntityId, TourType tourType)
         {
             // Overviews are removed for the given tour type, but contents are always removed for

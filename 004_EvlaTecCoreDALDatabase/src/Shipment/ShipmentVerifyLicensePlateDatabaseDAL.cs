@@ -9,6 +9,18 @@ namespace EvlaTec.Core.DAL.Database.Shipment
     /// </summary>
     public class ShipmentVerifyLicensePlateDatabaseDAL : WebApiBoundedDatabaseDAL<ShipmentVerifyLicensePlateEntity>
     {
+        public bool IsAnyWithTourNo(int tourNo, int webApiEntityId)
+        {
+            return QueryExecutor.Execute(o
+                => o.ExecuteScalar<int>("SELECT COUNT(*) FROM ShipmentVerifyLicensePlateEntity WHERE TourNo = ? AND AppSpedWebApiEntityId = ?", tourNo, webApiEntityId) > 0, nameof(IsAnyWithTourNo));
+        }
+
+        public bool GetIsLicensePlateVerified(int tourNo, int webApiEntityId)
+        {
+            return QueryExecutor.Execute(o
+                => o.ExecuteScalar<bool>("SELECT IsVerified FROM ShipmentVerifyLicensePlateEntity WHERE TourNo = ? AND AppSpedWebApiEntityId = ?", tourNo, webApiEntityId), nameof(GetIsLicensePlateVerified));
+        }
+
         /// <summary>
         /// Sets the flag on every row matching the tour and account; nothing happens when no row
         /// matches.

@@ -106,7 +106,7 @@ namespace EvlaTec.Core.DAL.Database.Shipment
                 entity.EvlaTecId);
             entity.PhotoSettings = (List<ShipmentWorkflowPhotoSettingsEntity>)photoSettings;
 
-            entity.DispoInfoSettings = GetChildrens<ShipmentWorkflowDispoInfoEntity>(m_ShipmentWorkflowDispoEntityDal, entity.EvlaTecId, nameof(entity.EvlaTecShipmentWorkflowStatusSettingsEntityId));
+            entity.DispoInfoSettings = GetChildrens<ShipmentWorkflowDispoInfoEntity>(m_ShipmentWorkflowDispoEntityDal, entity.EvlaTecId, nameof(ShipmentWorkflowDispoInfoEntity.EvlaTecShipmentWorkflowStatusSettingsEntityId));
 
             // With no linked text settings the id is zero, so this reads with id 0.
             entity.TextSettings = m_ShipmentWorkflowTextSettingsDal.Read(entity.ShipmentWorkflowTextSettingsId);

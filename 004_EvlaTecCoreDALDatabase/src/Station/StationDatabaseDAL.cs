@@ -47,7 +47,7 @@ namespace EvlaTec.Core.DAL.Database.Station
 
             // The enum is matched by its integer value written as text, because the column is
             // compared as a string.
-            var allStations = ReadAllByWebApi(webApiEntityId, nameof(StationEntity.TourType), ((int)tourType).ToString(), false);
+            var allStations = ReadAllByWebApi(webApiEntityId, nameof(StationEntity.TourType), ((int)tourType).ToString(), true);
 
             if (allStations != null)
             {
@@ -78,6 +78,14 @@ namespace EvlaTec.Core.DAL.Database.Station
             }
 
             return result;
+        }
+
+        /// <summary>
+        /// Stops of one tour number stored under the given tour type, with their child rows.
+        /// </summary>
+        public IReadOnlyList<StationEntity> ReadByTourNo(int? tourNo, TourType tourType)
+        {
+            return ReadAll("SELECT * FROM StationEntity WHERE TourNo = ? AND TourType = ?", tourNo, (int)tourType);
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using EvlaTec.Core.Common.Enumes;
 using EvlaTec.Core.DAL.Database.Chat;
 using EvlaTec.Core.DAL.Database.Core;
 using EvlaTec.Core.DAL.Database.Events;
@@ -6,6 +7,8 @@ using EvlaTec.Core.DAL.Database.Shipment;
 using EvlaTec.Core.Models.Entities.Core;
 using EvlaTec.Core.Models.Entities.Shipment;
 using EvlaTec.Core.Models.Entities.WebApi;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace EvlaTec.Core.DAL.Database.WebApi
 {
@@ -74,6 +77,16 @@ namespace EvlaTec.Core.DAL.Database.WebApi
             // Runs last, so the connection row still exists while the dependent data above is
             // being removed.
             base.Delete(entity);
+        }
+
+        public bool IsStandardWebApiExists()
+        {
+            return Dal.QueryExecutor.Execute((s) => s.ExecuteScalar<int>("SELECT COUNT(*) FROM WebApiEntity WHERE ConfigurationType = ?", (int)WebApiConfigurationType.Standard) > 0, nameof(IsStandardWebApiExists));
+        }
+
+        public IReadOnlyList<int> ReadAllWebApiIds()
+        {
+            return Dal.ReadAll()?.Select(s => s.EvlaTecId).ToList();
         }
 
         /// <summary>

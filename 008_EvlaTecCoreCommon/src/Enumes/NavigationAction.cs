@@ -32,7 +32,6 @@ namespace EvlaTec.Core.Common.Enumes
         Settings,
         Language,
         Web,
-        LegalNoticeFromMenu,
         LogOut,
         Logout = LogOut,
         MenuPage,
@@ -40,11 +39,7 @@ namespace EvlaTec.Core.Common.Enumes
         ChatPage = Chat,
         ChatDetails,
         ChatMessages = ChatDetails,
-        ChatMessagesInMenu,
-        RouteMessagesInMenu,
         DeviceNotifications,
-        PushGalleryPhotosPage,
-        PushNotificationMessagesPage,
         EventsGroups,
         ChatEvents = EventsGroups,
         Events,
@@ -58,6 +53,11 @@ namespace EvlaTec.Core.Common.Enumes
         ExternalKeys,
         ExternalTables,
         ExternalTablesPage = ExternalTables,
-        LicensePlateEditor
+        LicensePlateEditor,
+        LegalNoticeFromMenu = Web,
+        ChatMessagesInMenu = Chat,
+        PushNotificationMessagesPage = Chat,
+        RouteMessagesInMenu = Overview,
+        PushGalleryPhotosPage = Overview
     }
 }

@@ -4,7 +4,7 @@ using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace EvlaTec.Helpers.Xaml
+namespace EvlaTec.Helpers
 {
     /// <summary>
     /// Resolves an image by file name. If Source matches a key in the application resources, that
