@@ -106,7 +106,10 @@ namespace Android.OS
             lock (m_Pending)
             {
                 m_Pending.Add(pending);
-                pending.Timer = new Timer(_ => m_Looper.Post(() => Run(pending)), null, Math.Max(0, delayMillis), Timeout.Infinite);
+                if (delayMillis > 0)
+                    pending.Timer = new Timer(_ => m_Looper.Post(() => Run(pending)), null, delayMillis, Timeout.Infinite);
+                else
+                    m_Looper.Post(() => Run(pending));
             }
             return true;
         }
@@ -117,7 +120,7 @@ namespace Android.OS
             {
                 if (!m_Pending.Remove(pending))
                     return;
-                pending.Timer.Dispose();
+                pending.Timer?.Dispose();
             }
             pending.Action();
         }
@@ -128,7 +131,7 @@ namespace Android.OS
             {
                 foreach (var pending in m_Pending.FindAll(p => p.Action.Equals(action)))
                 {
-                    pending.Timer.Dispose();
+                    pending.Timer?.Dispose();
                     m_Pending.Remove(pending);
                 }
             }

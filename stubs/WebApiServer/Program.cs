@@ -77,6 +77,8 @@ async Task<IResult> AuthBody(HttpContext c, Func<string, JsonNode, IResult> hand
     catch (System.Text.Json.JsonException) { return Results.BadRequest(); }
     return Auth(c, user => handler(user, body));
 }
+// A plain HttpContext => Task lambda would bind as a RequestDelegate and drop the result, hence the typed Func.
+void MapBody(string path, Func<string, JsonNode, IResult> handler) => app.MapPost(path, (Func<HttpContext, Task<IResult>>)(c => AuthBody(c, handler)));
 
 app.MapGet("/api/Authentication/Validate", (HttpContext c) =>
 {
@@ -113,9 +115,9 @@ app.MapPost("/api/Authentication/UpdateMessagingKey", (HttpContext c) => Auth(c,
 app.MapGet("/api/Chat/GetChatOverview", (HttpContext c) => Auth(c, u => Json(store.ChatOverview(u))));
 app.MapGet("/api/Chat/GetChatMessages", (HttpContext c) => Auth(c, u =>
     Json(store.ChatMessages(u, Q(c, "SenderId"), "true".Equals(Q(c, "OnlyUnread"), StringComparison.OrdinalIgnoreCase)))));
-app.MapPost("/api/Chat/SendMessage", (HttpContext c) => AuthBody(c, (u, b) =>
-    b is JsonObject o ? Results.Content(store.SendMessage(u, o).ToString(), "application/json; charset=utf-8") : Results.BadRequest()));
-app.MapPost("/api/Chat/SendMarkRead", (HttpContext c) => AuthBody(c, (u, b) => Done(store.MarkRead(u, b?["ChatMessageIds"] as JsonArray))));
+MapBody("/api/Chat/SendMessage", (u, b) =>
+    b is JsonObject o ? Results.Content(store.SendMessage(u, o).ToString(), "application/json; charset=utf-8") : Results.BadRequest());
+MapBody("/api/Chat/SendMarkRead", (u, b) => Done(store.MarkRead(u, b?["ChatMessageIds"] as JsonArray)));
 
 app.MapGet("/api/TrackAndTrace/GetStatusOverview", (HttpContext c) => Auth(c, u =>
     Q(c, "Latitude") != null ? Json(store.NearbyOverview(u, QDouble(c, "Latitude"), QDouble(c, "Longitude")))
@@ -126,20 +128,20 @@ app.MapGet("/api/TrackAndTrace/GetPendingStopsOverview", (HttpContext c) => Auth
 app.MapGet("/api/TrackAndTrace/GetShipmentHistory", (HttpContext c) => Auth(c, u => Json(store.History(u))));
 app.MapGet("/api/TrackAndTrace/GetShipmentDetail", (HttpContext c) => Auth(c, u => Json(store.Detail(u, QInt(c, "ShipmentId")))));
 app.MapGet("/api/TrackAndTrace/GetShipmentWorkflowById", (HttpContext c) => Auth(c, u => Json(store.WorkflowOf(u, QInt(c, "ShipmentId")))));
-app.MapPost("/api/TrackAndTrace/SaveOrderStatus", (HttpContext c) => AuthBody(c, (u, b) => Done(store.SaveOrderStatus(u, b as JsonObject))));
-app.MapPost("/api/TrackAndTrace/SaveTruckAndTrailer", (HttpContext c) => AuthBody(c, (u, b) => Done(store.SaveTruckAndTrailer(u, b as JsonObject))));
-app.MapPost("/api/DMS/UploadStatusDocuments", (HttpContext c) => AuthBody(c, (u, b) => Done(store.UploadStatusDocuments(u, b as JsonObject))));
-app.MapPost("/api/InputMessage/SaveInputMessage", (HttpContext c) => AuthBody(c, (u, b) => Done(store.SaveInputMessage(u, b as JsonObject))));
-app.MapPost("/api/Diagnostic/AddEventLogItems", (HttpContext c) => AuthBody(c, (u, b) =>
+MapBody("/api/TrackAndTrace/SaveOrderStatus", (u, b) => Done(store.SaveOrderStatus(u, b as JsonObject)));
+MapBody("/api/TrackAndTrace/SaveTruckAndTrailer", (u, b) => Done(store.SaveTruckAndTrailer(u, b as JsonObject)));
+MapBody("/api/DMS/UploadStatusDocuments", (u, b) => Done(store.UploadStatusDocuments(u, b as JsonObject)));
+MapBody("/api/InputMessage/SaveInputMessage", (u, b) => Done(store.SaveInputMessage(u, b as JsonObject)));
+MapBody("/api/Diagnostic/AddEventLogItems", (u, b) =>
 {
     store.AddEventLogItems(u, b as JsonArray);
     return Done(b == null || b is JsonArray);
-}));
+});
 
 // Inspection for tests and notes, and a dispatcher writing to a driver: {"User":phone,"PartnerId":id,"MessageText":text}.
 app.MapGet("/stub/state", () => { lock (store) return Json(store.State()); });
 app.MapGet("/stub/log", () => Results.Text(store.LogText()));
-app.MapPost("/stub/chat", async (HttpContext c) =>
+app.MapPost("/stub/chat", (Func<HttpContext, Task<IResult>>)(async c =>
 {
     JsonNode b = JsonNode.Parse(await new StreamReader(c.Request.Body).ReadToEndAsync());
     lock (store)
@@ -148,7 +150,7 @@ app.MapPost("/stub/chat", async (HttpContext c) =>
         string partner = Store.S(b["PartnerId"]);
         return user == null || !store.IsPartner(partner) ? Results.BadRequest() : Json(JsonValue.Create(store.AddMessage(user, partner, partner, Store.S(b["MessageText"]))));
     }
-});
+}));
 
 Console.WriteLine($"WebApiServer listening on {builder.Configuration["urls"]}");
 app.Run();

@@ -1,7 +1,6 @@
 using EvlaTec.Core.Common.Enumes;
 using EvlaTec.DataClasses;
 using EvlaTec.Helpers;
-using EvlaTec.Helpers.Xaml;
 using EvlaTec.Interfaces.Factories;
 using EvlaTec.ViewModel.ViewModels;
 using Xamarin.Forms;

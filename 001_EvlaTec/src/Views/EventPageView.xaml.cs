@@ -1,7 +1,4 @@
-using EvlaTec.Core.BLL.LineOfService;
-using EvlaTec.Core.Interfaces.LineOfService;
 using EvlaTec.Views.Base;
-using EvlaTec.Views.Modals;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,17 +1,12 @@
 using EvlaTec.Controls;
 using EvlaTec.Interfaces;
-using AppSped.Validators.Authentication;
 using EvlaTec.Views.Base;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Autofac;
-using AppSped.Validators;
-using AppSped.Messages;
-using AppSped.Models.Gateway.ResultModel;
 using EvlaTec.ViewModels;
 using System.Runtime.CompilerServices;
 using System.Net.NetworkInformation;
-using AppSped.Validators.Database;
 
 namespace EvlaTec.Views
 {

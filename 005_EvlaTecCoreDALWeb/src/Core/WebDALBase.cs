@@ -45,8 +45,8 @@ namespace EvlaTec.Core.DAL.Web.Core
             var operationResult = new OperationResult<TWebEntity>();
             var result = await accessProvider.ExecuteGetRequestAsync(apiRequest);
 
-            // The status is copied before parsing, so the caller sees the HTTP outcome even when
-            // deserialization throws.
+            // The status is copied before parsing; a parse failure copies it again, then reported
+            // as Unauthorized.
             result.TransferOperationResultTo(operationResult);
 
             try
@@ -67,6 +67,7 @@ namespace EvlaTec.Core.DAL.Web.Core
             catch (Exception ex)
             {
                 __HandleParsingExceptions(result, ex);
+                result.TransferOperationResultTo(operationResult);
             }
 
             return operationResult;
@@ -101,6 +102,7 @@ namespace EvlaTec.Core.DAL.Web.Core
             catch (Exception ex)
             {
                 __HandleParsingExceptions(result, ex);
+                result.TransferOperationResultTo(operationResult);
             }
 
             return operationResult;

@@ -1,6 +1,4 @@
 using EvlaTec.Helpers;
-using EvlaTec.Services.Databases.Connectivity;
-using EvlaTec.Services.WebApi;
 using Xamarin.Forms;
 
 namespace EvlaTec.Interfaces.Factories

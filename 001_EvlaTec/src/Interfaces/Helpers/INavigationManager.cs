@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using EvlaTec.Services.Background;
 using EvlaTec.Core.Common.Enumes;
 using EvlaTec.Views;
 using EvlaTec.Views.Base;

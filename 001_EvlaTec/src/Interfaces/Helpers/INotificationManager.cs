@@ -1,4 +1,3 @@
-using EvlaTec.Services.Push;
 using System.Collections.Generic;
 using EvlaTec.Core.Models.FCM;
 

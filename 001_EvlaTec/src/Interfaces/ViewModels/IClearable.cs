@@ -1,5 +1,3 @@
-using EvlaTec.Services.Databases.Connectivity;
-using EvlaTec.Services.WebApi;
 
 namespace EvlaTec.Interfaces.ViewModels
 {

@@ -1,4 +1,3 @@
-using EvlaTec.Core.BLL.Notification;
 using EvlaTec.Core.BLL.Shipment;
 using EvlaTec.Core.Common;
 using EvlaTec.Core.Common.Constants;
@@ -9,8 +8,6 @@ using EvlaTec.Core.Interfaces.Models;
 using EvlaTec.Core.Models;
 using EvlaTec.Core.Models.Entities.Shipment;
 using EvlaTec.Core.Models.Entities.Tour;
-using EvlaTec.Interfaces.DataAccess.BusinessLayers;
-using EvlaTec.Interfaces.FileLogger;
 using EvlaTec.Interfaces.Helpers;
 using EvlaTec.Interfaces.ViewModels;
 using EvlaTec.Localizations;
@@ -21,9 +18,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using EvlaTec.Core.BLL.TruckAndTrailer;
 using EvlaTec.Core.Models.Entities;
-using EvlaTec.Interfaces.FileLogger.Constants;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 

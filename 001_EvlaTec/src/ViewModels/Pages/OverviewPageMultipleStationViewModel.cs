@@ -13,7 +13,6 @@ using EvlaTec.Core.Models.Entities.SmsCode;
 using EvlaTec.Core.Common;
 using EvlaTec.Core.Models.Entities.Shipment;
 using System.Linq.Expressions;
-using EvlaTec.Rest.Api.Common.Enumerations;
 using EvlaTec.Core.Models.Entities;
 using EvlaTec.ViewModels.Base;
 

@@ -1,0 +1,103 @@
+// Stands in for the Android halves of Xamarin.Essentials (Platform, BasePlatformPermission), Plugin.CurrentActivity,
+// Plugin.FirebasePushNotification (FirebasePushNotificationManager) and Rg.Plugins.Popup (Popup.Init).
+// 002 must not also see the netstandard Xamarin.Essentials.dll at compile time (both declare Xamarin.Essentials.Permissions).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Android.App;
+using Android.Content;
+using Android.Content.PM;
+using Android.OS;
+
+namespace Xamarin.Essentials
+{
+    public static class Platform
+    {
+        private static bool s_Initialized;
+
+        /// <summary>The activity on top once Init has run (Essentials tracks activities from then on).</summary>
+        public static Activity CurrentActivity => s_Initialized ? ActivityThread.TopActivity : null;
+
+        public static void Init(Android.App.Application application) { s_Initialized = true; }
+        public static void Init(Activity activity, Bundle bundle) { s_Initialized = true; }
+
+        public static void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults) { }
+    }
+
+    public static partial class Permissions
+    {
+        public abstract class BasePermission { }
+
+        public class BasePlatformPermission : BasePermission
+        {
+            public virtual (string androidPermission, bool isRuntime)[] RequiredPermissions => Array.Empty<(string, bool)>();
+        }
+    }
+}
+
+namespace Plugin.CurrentActivity
+{
+    public interface ICurrentActivity
+    {
+        Activity Activity { get; set; }
+        Context AppContext { get; }
+        void Init(Android.App.Application application);
+        void Init(Activity activity, Bundle bundle);
+    }
+
+    public static class CrossCurrentActivity
+    {
+        public static ICurrentActivity Current { get; } = new CurrentActivityImplementation();
+
+        private sealed class CurrentActivityImplementation : ICurrentActivity
+        {
+            private Activity m_Activity;
+            private bool m_Tracking;
+
+            // Once initialised the plugin follows the activity on top; setting it overrides until the next one comes up.
+            public Activity Activity
+            {
+                get => m_Tracking && ActivityThread.TopActivity is Activity top && top != m_Activity && !top.IsFinishing ? top : m_Activity;
+                set => m_Activity = value;
+            }
+
+            public Context AppContext => Android.App.Application.Context;
+            public void Init(Android.App.Application application) { m_Tracking = true; }
+            public void Init(Activity activity, Bundle bundle) { m_Tracking = true; m_Activity = activity; }
+        }
+    }
+}
+
+namespace Plugin.FirebasePushNotification
+{
+    /// <summary>The Android entry points of the push plugin. A tapped push notification's extras are raised as NotificationOpened.</summary>
+    public static class FirebasePushNotificationManager
+    {
+        public const string DefaultNotificationChannelId = "FirebasePushNotificationChannel";
+
+        public static event EventHandler<IDictionary<string, object>> NotificationOpened;
+
+        public static void Initialize(Context context, bool resetToken, bool createDefaultNotificationChannel = true, bool autoRegistration = true)
+        {
+            if (createDefaultNotificationChannel && context.GetSystemService(Context.NotificationService) is NotificationManager manager)
+                manager.CreateNotificationChannel(new NotificationChannel(DefaultNotificationChannelId, "General", NotificationImportance.Default));
+        }
+
+        public static void ProcessIntent(Activity activity, Intent intent, bool enableDelayedResponse = true)
+        {
+            var extras = intent?.Extras;
+            if (extras == null || extras.IsEmpty)
+                return;
+            NotificationOpened?.Invoke(activity, extras.KeySet().ToDictionary(k => k, k => extras.Get(k)));
+        }
+    }
+}
+
+namespace Rg.Plugins.Popup
+{
+    public static class Popup
+    {
+        public static Context Context { get; private set; }
+        public static void Init(Context context) { Context = context; }
+    }
+}

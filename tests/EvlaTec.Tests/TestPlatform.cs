@@ -1,0 +1,76 @@
+// Test-only: stands in for Forms.Init and the platform registrations (SQLite folder, event log,
+// app culture) that the DALs resolve through DependencyService.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using EvlaTec.Core.DAL.Database.Core.Interfaces;
+using EvlaTec.Core.Interfaces.Helpers;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+using Xunit;
+
+namespace EvlaTec.Tests
+{
+    /// <summary>
+    /// Tests sharing the process-wide DependencyService, SQLite files and Settings run one at a time.
+    /// </summary>
+    [CollectionDefinition(Name, DisableParallelization = true)]
+    public class TestPlatform
+    {
+        public const string Name = "Platform";
+
+        public static readonly string DataFolder = Path.Combine(Path.GetTempPath(), "EvlaTecTests-" + Guid.NewGuid().ToString("N"));
+
+        public static readonly ConcurrentQueue<Exception> Errors = new ConcurrentQueue<Exception>();
+
+        static TestPlatform()
+        {
+            Directory.CreateDirectory(DataFolder);
+            // Settings keeps its file under the personal folder, as on the device.
+            Environment.SetEnvironmentVariable("HOME", DataFolder);
+            Device.PlatformServices = DispatchProxy.Create<IPlatformServices, PlatformServices>();
+            DependencyService.Register<ISqliteConnectionResolver, SqliteConnectionResolver>();
+            DependencyService.Register<IEventLogger, EventLogger>();
+            DependencyService.Register<ICultureInfoManager, CultureInfoManager>();
+        }
+
+        public static void Init()
+        {
+        }
+
+        public class PlatformServices : DispatchProxy
+        {
+            protected override object Invoke(MethodInfo targetMethod, object[] args)
+            {
+                if (targetMethod.Name == nameof(IPlatformServices.GetAssemblies))
+                    return AppDomain.CurrentDomain.GetAssemblies();
+
+                return targetMethod.ReturnType.IsValueType && targetMethod.ReturnType != typeof(void) ? Activator.CreateInstance(targetMethod.ReturnType) : null;
+            }
+        }
+
+        public class SqliteConnectionResolver : ISqliteConnectionResolver
+        {
+            public string GetDatabasePath(string databaseName) => Path.Combine(DataFolder, databaseName);
+        }
+
+        public class EventLogger : IEventLogger
+        {
+            public void Error(Exception ex, string callerName = null) => Errors.Enqueue(ex);
+            public void Info(string message, string callerName = null) { }
+            public void Warning(string message, string callerName = null) { }
+            public void Trace(string message, string callerName = null) { }
+        }
+
+        public class CultureInfoManager : ICultureInfoManager
+        {
+            public CultureInfo GetAppCultureInfo() => CultureInfo.GetCultureInfo("de-DE");
+            public CultureInfo GetDeviceCultureInfo() => GetAppCultureInfo();
+            public List<CultureInfo> GetSupportedCultures() => new List<CultureInfo> { GetAppCultureInfo() };
+            public void SetLocale(CultureInfo ci) { }
+        }
+    }
+}
