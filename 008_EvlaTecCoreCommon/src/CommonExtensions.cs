@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
+using Xamarin.Forms;
 
 namespace EvlaTec.Core.Common
 {
@@ -17,6 +19,19 @@ namespace EvlaTec.Core.Common
             foreach (T item in source)
             {
                 action(item);
+            }
+        }
+
+        public static bool IsEmpty<T>(this IEnumerable<T> source) => !source.Any();
+
+        /// <summary>
+        /// Appends the other text's spans to this one.
+        /// </summary>
+        public static void Merge(this FormattedString target, FormattedString other)
+        {
+            foreach (Span span in other.Spans.ToList())
+            {
+                target.Spans.Add(span);
             }
         }
 

@@ -33,6 +33,7 @@ namespace Xamarin.Forms
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, AndroidSystemResourcesProvider>();
             Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
+            Dialogs.Subscribe();
             IsInitialized = true;
         }
     }
@@ -139,6 +140,40 @@ namespace Xamarin.Forms.Platform.Android
         public IResourceDictionary GetSystemResources() => new ResourceDictionary();
     }
 
+    /// <summary>
+    /// Alerts, action sheets and prompts that pages show (DisplayAlert, DisplayActionSheet, DisplayPromptAsync), newest last,
+    /// until the user answers them with Answer.
+    /// </summary>
+    public static class Dialogs
+    {
+        private static readonly List<object> s_Open = new List<object>();
+
+        public static IReadOnlyList<object> Open { get { lock (s_Open) return s_Open.ToArray(); } }
+
+        internal static void Subscribe()
+        {
+            MessagingCenter.Subscribe<Page, AlertArguments>(s_Open, Page.AlertSignalName, (page, args) => Add(args));
+            MessagingCenter.Subscribe<Page, ActionSheetArguments>(s_Open, Page.ActionSheetSignalName, (page, args) => Add(args));
+            MessagingCenter.Subscribe<Page, PromptArguments>(s_Open, Page.PromptSignalName, (page, args) => Add(args));
+        }
+
+        private static void Add(object dialog) { lock (s_Open) s_Open.Add(dialog); }
+
+        /// <summary>Closes the dialog: an alert with its button's text, an action sheet with the chosen button, a prompt with the typed text (null cancels).</summary>
+        public static void Answer(object dialog, string answer)
+        {
+            lock (s_Open)
+                if (!s_Open.Remove(dialog))
+                    return;
+            switch (dialog)
+            {
+                case AlertArguments alert: alert.SetResult(answer == alert.Accept); break;
+                case ActionSheetArguments sheet: sheet.SetResult(answer); break;
+                case PromptArguments prompt: prompt.SetResult(answer); break;
+            }
+        }
+    }
+
     public static class ColorExtensions
     {
         public static global::Android.Graphics.Color ToAndroid(this Color self) =>
@@ -150,11 +185,16 @@ namespace Xamarin.Forms.Platform.Android
     /// <summary>
     /// Hosts a Forms Application. FormsApplication is the loaded app; the activity lifecycle sends it
     /// OnStart (first start), OnSleep (pause) and OnResume (resume after a pause). Back goes to the Forms navigation first.
+    /// Once resumed, the page on screen (top modal or main page, down to the current page of its containers) is
+    /// platform-enabled and gets Appearing, and the one it replaces Disappearing; VisiblePage is that page.
     /// </summary>
     public class FormsAppCompatActivity : AndroidX.AppCompat.App.AppCompatActivity
     {
         private bool m_StartSent;
         private bool m_Asleep;
+        private bool m_Shown;
+
+        public Page VisiblePage { get; private set; }
 
         public static int TabLayoutResource { get; set; }
         public static int ToolbarResource { get; set; }
@@ -167,6 +207,34 @@ namespace Xamarin.Forms.Platform.Android
         {
             FormsApplication = application ?? throw new ArgumentNullException(nameof(application));
             Xamarin.Forms.Application.SetCurrentApplication(application);
+            application.PropertyChanged += (sender, e) => { if (e.PropertyName == nameof(Xamarin.Forms.Application.MainPage)) PostRefresh(); };
+            application.ModalPushed += (sender, e) => PostRefresh();
+            application.ModalPopped += (sender, e) => PostRefresh();
+            application.DescendantAdded += (sender, e) => PostRefresh();
+            application.DescendantRemoved += (sender, e) => PostRefresh();
+        }
+
+        private void PostRefresh() => new Handler(Looper.MainLooper).Post(RefreshVisiblePage);
+
+        private void RefreshVisiblePage()
+        {
+            if (!m_Shown || FormsApplication?.MainPage == null)
+                return;
+            var page = FormsApplication.MainPage.Navigation.ModalStack.LastOrDefault() ?? FormsApplication.MainPage;
+            while (true)
+            {
+                ((IVisualElementController)page).IsPlatformEnabled = true;
+                var inner = page is IPageContainer<Page> container ? container.CurrentPage : (page as FlyoutPage)?.Detail;
+                if (inner == null)
+                    break;
+                page = inner;
+            }
+            if (page == VisiblePage)
+                return;
+            var previous = VisiblePage;
+            VisiblePage = page;
+            previous?.SendDisappearing();
+            page.SendAppearing();
         }
 
         protected override void OnStart()
@@ -197,6 +265,8 @@ namespace Xamarin.Forms.Platform.Android
                 m_Asleep = false;
                 FormsApplication.SendResume();
             }
+            m_Shown = true;
+            RefreshVisiblePage();
         }
 
         public override void OnBackPressed()

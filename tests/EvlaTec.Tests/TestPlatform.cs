@@ -28,8 +28,9 @@ namespace EvlaTec.Tests
 
         static TestPlatform()
         {
-            Directory.CreateDirectory(DataFolder);
-            // Settings keeps its file under the personal folder, as on the device.
+            // Settings keeps its file under the personal folder, which .NET on Linux takes as
+            // $HOME/Documents and reports as "" while that folder is missing.
+            Directory.CreateDirectory(Path.Combine(DataFolder, "Documents"));
             Environment.SetEnvironmentVariable("HOME", DataFolder);
             Device.PlatformServices = DispatchProxy.Create<IPlatformServices, PlatformServices>();
             DependencyService.Register<ISqliteConnectionResolver, SqliteConnectionResolver>();

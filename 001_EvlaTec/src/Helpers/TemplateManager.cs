@@ -1,3 +1,4 @@
+using EvlaTec.Core.Common;
 using EvlaTec.Core.Common.Enumes;
 using EvlaTec.Core.Models.Entities.WebApi;
 using EvlaTec.Interfaces.Helpers;

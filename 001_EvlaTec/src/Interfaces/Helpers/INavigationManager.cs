@@ -75,7 +75,7 @@ namespace EvlaTec.Interfaces.Helpers
         /// nextActionArgument is typed as object, so the receiving side must cast it to the type it
         /// expects.
         /// </summary>
-        Task GoToAction(NavigationAction currentAction, NavigationAction nextAction, object nextActionArgument);
+        Task GoToAction(NavigationAction currentAction, NavigationAction nextAction, object nextActionArgument = null);
 
         Task GoToFirstAction(NavigationAction currentAction);
 

@@ -13,7 +13,7 @@ namespace EvlaTec.Interfaces.Helpers
         /// Versão mínima suportada pelo webservice
         /// </summary>
         /// <param name="isBase"></param>
-        double GetMinimumApplicationSupportedVersion(bool isBase);
+        double GetMinimumApplicationSupportedVersion(bool appVersion);
 
         string GetApplicationVersion();
     }

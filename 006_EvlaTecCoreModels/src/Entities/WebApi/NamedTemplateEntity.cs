@@ -18,7 +18,8 @@ namespace EvlaTec.Core.Models.Entities.WebApi
         public enum NamedTemplateType
         {
             Status = 1,
-            Partial = 2
+            Partial = 2,
+            UiContainer = Partial
         }
 
         public string Name { get; set; }

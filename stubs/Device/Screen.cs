@@ -1,0 +1,380 @@
+// Stands in for the phone's display: what Forms would draw (current page, popups, dialogs) walked and written as text lines.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Text;
+using Rg.Plugins.Popup.Pages;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+
+namespace Phone
+{
+    /// <summary>One thing drawn on the screen: what it shows, its names and what a touch on it does.</summary>
+    internal sealed class Node
+    {
+        public object Target;
+        public string Kind;
+        public string Text;
+        public string Extra;
+        public string[] Names = Array.Empty<string>();
+        public int Depth;
+        public int Layer;
+        public bool Enabled = true;
+        public Action Tap;
+        public Action<string> Type;
+
+        public override string ToString()
+        {
+            var line = new StringBuilder(new string(' ', 2 * Depth)).Append(Kind);
+            if (Text != null) line.Append(" \"").Append(Text).Append('"');
+            if (!string.IsNullOrEmpty(Extra)) line.Append(' ').Append(Extra);
+            foreach (var name in Names) line.Append(" #").Append(name);
+            if (!Enabled) line.Append(" (disabled)");
+            return line.ToString();
+        }
+    }
+
+    internal static class Screen
+    {
+        private static readonly PropertyInfo s_PlatformEnabled = typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        private static readonly MethodInfo s_NameOf = typeof(NameScope).GetMethod("NameOf", BindingFlags.Instance | BindingFlags.NonPublic);
+        private static readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> s_ItemViews = new ConditionalWeakTable<ItemsView, Dictionary<object, View>>();
+
+        /// <summary>The pages Forms shows, bottom first: the main page's current page, then open popups.</summary>
+        public static List<Node> Walk()
+        {
+            var nodes = new List<Node>();
+            var app = Application.Current;
+            if (app?.MainPage == null)
+                return nodes;
+            EnableAll(app.MainPage);
+            var layer = 0;
+            var page = app.MainPage.Navigation.ModalStack.LastOrDefault() ?? app.MainPage;
+            WalkPage(page, nodes, layer);
+            foreach (var popup in PopupNavigation.Instance.PopupStack)
+            {
+                Enable(popup);
+                nodes.Add(new Node { Target = popup, Kind = "Popup", Text = NullIfEmpty(popup.Title), Extra = popup.GetType().Name, Layer = ++layer, Tap = null });
+                WalkElement(popup.Content, nodes, 1, layer, null);
+            }
+            Alerts.Walk(nodes, ++layer);
+            return nodes;
+        }
+
+        public static string Render() => string.Join(Environment.NewLine, Walk());
+
+        /// <summary>What can change while the app works: the screen and busy flags.</summary>
+        public static string Snapshot() => Render() + "|" + string.Join(",", Pages(Application.Current?.MainPage).Select(p => p.IsBusy));
+
+        private static IEnumerable<Page> Pages(Page page)
+        {
+            if (page == null)
+                return Enumerable.Empty<Page>();
+            IEnumerable<Page> children = page switch
+            {
+                NavigationPage navigation => navigation.Navigation.NavigationStack,
+                TabbedPage tabbed => tabbed.Children,
+                FlyoutPage flyout => new[] { flyout.Flyout, flyout.Detail },
+                _ => Enumerable.Empty<Page>(),
+            };
+            if (page == Application.Current?.MainPage)
+                children = children.Concat(page.Navigation.ModalStack);
+            return new[] { page }.Concat(children.SelectMany(Pages));
+        }
+
+        // A page is only shown once the platform has taken it: until then Forms queues its alerts.
+        private static void EnableAll(Page root) { foreach (var page in Pages(root)) Enable(page); }
+        private static void Enable(VisualElement element) { if (element != null && !(bool)s_PlatformEnabled.GetValue(element)) s_PlatformEnabled.SetValue(element, true); }
+
+        private static void WalkPage(Page page, List<Node> nodes, int layer)
+        {
+            switch (page)
+            {
+                case NavigationPage navigation when navigation.CurrentPage != null:
+                    WalkPage(navigation.CurrentPage, nodes, layer);
+                    return;
+                case FlyoutPage flyout:
+                    WalkPage(flyout.IsPresented ? flyout.Flyout : flyout.Detail, nodes, layer);
+                    return;
+                case TabbedPage tabbed:
+                    foreach (var child in tabbed.Children)
+                        nodes.Add(new Node { Target = child, Kind = "Tab", Text = child.Title, Extra = child == tabbed.CurrentPage ? "(selected)" : null, Layer = layer, Tap = () => tabbed.CurrentPage = child });
+                    if (tabbed.CurrentPage != null)
+                        WalkPage(tabbed.CurrentPage, nodes, layer);
+                    return;
+            }
+            nodes.Add(new Node { Target = page, Kind = "Page", Text = page.Title ?? "", Extra = page.GetType().Name, Layer = layer });
+            for (Element e = page; e != null; e = e.Parent)
+                if (e is Page p)
+                    foreach (var item in p.ToolbarItems)
+                        nodes.Add(new Node { Target = item, Kind = "Toolbar", Text = item.Text, Extra = ImageName(item.IconImageSource), Names = NamesOf(item), Depth = 1, Layer = layer, Enabled = item.IsEnabled, Tap = () => ((IMenuItemController)item).Activate() });
+            var titleView = NavigationPage.GetTitleView(page);
+            if (titleView != null)
+                WalkElement(titleView, nodes, 1, layer, null);
+            if (page is ContentPage content)
+                WalkElement(content.Content, nodes, 1, layer, null);
+        }
+
+        /// <summary>Adds the element and what it contains; <paramref name="inherited"/> is the touch of the nearest tappable container.</summary>
+        private static void WalkElement(Element element, List<Node> nodes, int depth, int layer, Action inherited)
+        {
+            if (element == null || element is VisualElement ve && !ve.IsVisible)
+                return;
+            var node = new Node { Target = element, Names = NamesOf(element), Depth = depth, Layer = layer, Enabled = !(element is VisualElement v) || v.IsEnabled };
+            var tap = element is View view ? view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() : null;
+            if (tap != null)
+            {
+                var tapped = (View)element;
+                inherited = () => tap.SendTapped(tapped);
+            }
+            node.Tap = inherited;
+            switch (element)
+            {
+                case Label label:
+                    node.Kind = "Label";
+                    node.Text = label.FormattedText != null ? string.Concat(label.FormattedText.Spans.Select(s => s.Text)) : label.Text;
+                    if (string.IsNullOrEmpty(node.Text) && node.Names.Length == 0)
+                        return;
+                    break;
+                case Button button:
+                    node.Kind = "Button";
+                    node.Text = button.Text;
+                    node.Extra = ImageName(button.ImageSource);
+                    node.Tap = button.SendClicked;
+                    break;
+                case ImageButton imageButton:
+                    node.Kind = "ImageButton";
+                    node.Extra = ImageName(imageButton.Source);
+                    node.Tap = imageButton.SendClicked;
+                    break;
+                case Entry entry:
+                    node.Kind = "Entry";
+                    node.Text = entry.Text ?? "";
+                    node.Extra = Placeholder(entry.Placeholder) + (entry.IsPassword ? " (password)" : "");
+                    node.Type = text => entry.Text = text;
+                    break;
+                case Editor editor:
+                    node.Kind = "Editor";
+                    node.Text = editor.Text ?? "";
+                    node.Extra = Placeholder(editor.Placeholder);
+                    node.Type = text => editor.Text = text;
+                    break;
+                case SearchBar search:
+                    node.Kind = "SearchBar";
+                    node.Text = search.Text ?? "";
+                    node.Extra = Placeholder(search.Placeholder);
+                    node.Type = text => search.Text = text;
+                    node.Tap = search.OnSearchButtonPressed;
+                    break;
+                case Picker picker:
+                    node.Kind = "Picker";
+                    node.Text = picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "";
+                    node.Extra = (string.IsNullOrEmpty(picker.Title) ? "" : "title=\"" + picker.Title + "\" ") + "items: " + string.Join(" | ", picker.Items);
+                    break;
+                case DatePicker date:
+                    node.Kind = "DatePicker";
+                    node.Text = date.Date.ToString(date.Format);
+                    break;
+                case TimePicker time:
+                    node.Kind = "TimePicker";
+                    node.Text = DateTime.Today.Add(time.Time).ToString(time.Format);
+                    break;
+                case Switch toggle:
+                    node.Kind = "Switch";
+                    node.Text = toggle.IsToggled ? "on" : "off";
+                    node.Tap = () => toggle.IsToggled = !toggle.IsToggled;
+                    break;
+                case CheckBox check:
+                    node.Kind = "CheckBox";
+                    node.Text = check.IsChecked ? "on" : "off";
+                    node.Tap = () => check.IsChecked = !check.IsChecked;
+                    break;
+                case RadioButton radio:
+                    node.Kind = "RadioButton";
+                    node.Text = radio.Content?.ToString();
+                    node.Extra = radio.IsChecked ? "(checked)" : null;
+                    node.Tap = () => radio.IsChecked = true;
+                    break;
+                case Slider slider:
+                    node.Kind = "Slider";
+                    node.Text = slider.Value.ToString();
+                    node.Type = text => slider.Value = double.Parse(text);
+                    break;
+                case Stepper stepper:
+                    node.Kind = "Stepper";
+                    node.Text = stepper.Value.ToString();
+                    node.Type = text => stepper.Value = double.Parse(text);
+                    break;
+                case Image image:
+                    node.Kind = "Image";
+                    node.Extra = ImageName(image.Source);
+                    if (string.IsNullOrEmpty(node.Extra) && node.Names.Length == 0 && node.Tap == null)
+                        return;
+                    break;
+                case ActivityIndicator busy:
+                    if (!busy.IsRunning)
+                        return;
+                    node.Kind = "ActivityIndicator";
+                    node.Text = "busy";
+                    break;
+                case ProgressBar progress:
+                    node.Kind = "ProgressBar";
+                    node.Text = progress.Progress.ToString("0.##");
+                    break;
+                case WebView web:
+                    node.Kind = "WebView";
+                    node.Text = (web.Source as UrlWebViewSource)?.Url ?? (web.Source as HtmlWebViewSource)?.Html;
+                    break;
+                case ListView list:
+                    WalkList(list, node, nodes, depth, layer);
+                    return;
+                case ItemsView items:
+                    WalkItems(items, node, nodes, depth, layer);
+                    return;
+                default:
+                    // Containers draw only what they hold; a tappable one is listed so that it can be touched.
+                    if (tap != null && (node.Names.Length > 0 || !(element is Layout)))
+                    {
+                        node.Kind = element.GetType().Name;
+                        nodes.Add(node);
+                    }
+                    foreach (var child in ((IElementController)element).LogicalChildren.ToArray())
+                        WalkElement(child, nodes, depth, layer, inherited);
+                    return;
+            }
+            nodes.Add(node);
+        }
+
+        private static void WalkList(ListView list, Node node, List<Node> nodes, int depth, int layer)
+        {
+            node.Kind = "ListView";
+            node.Extra = list.IsRefreshing ? "(refreshing)" : null;
+            node.Tap = null;
+            nodes.Add(node);
+            WalkElement(list.HeaderElement, nodes, depth + 1, layer, null);
+            var rows = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
+            if (list.IsGroupingEnabled)
+            {
+                for (var g = 0; g < rows.Count; g++)
+                {
+                    var group = rows.GetGroup(g);
+                    if (group.HeaderContent != null)
+                        WalkCell(group.HeaderContent, "group " + (g + 1), nodes, depth + 1, layer, null);
+                    for (var i = 0; i < group.Count; i++)
+                    {
+                        int gi = g, ii = i;
+                        var cell = group[i];
+                        WalkCell(cell, "row " + (g + 1) + "." + (i + 1), nodes, depth + 1, layer, () => list.NotifyRowTapped(gi, ii, cell));
+                    }
+                }
+            }
+            else
+            {
+                for (var i = 0; i < rows.Count; i++)
+                {
+                    int index = i;
+                    var cell = rows[i];
+                    WalkCell(cell, "row " + (i + 1), nodes, depth + 1, layer, () => list.NotifyRowTapped(index, cell));
+                }
+            }
+            WalkElement(list.FooterElement, nodes, depth + 1, layer, null);
+        }
+
+        private static void WalkCell(Cell cell, string row, List<Node> nodes, int depth, int layer, Action tap)
+        {
+            var node = new Node { Target = cell, Kind = row, Names = NamesOf(cell), Depth = depth, Layer = layer, Enabled = cell.IsEnabled, Tap = cell.IsEnabled ? tap : null };
+            switch (cell)
+            {
+                case TextCell text:
+                    node.Text = text.Text;
+                    node.Extra = string.IsNullOrEmpty(text.Detail) ? null : "\"" + text.Detail + "\"";
+                    if (cell is ImageCell image) node.Extra += " " + ImageName(image.ImageSource);
+                    break;
+                case SwitchCell toggle:
+                    node.Text = toggle.Text;
+                    node.Extra = toggle.On ? "on" : "off";
+                    node.Tap = () => toggle.On = !toggle.On;
+                    break;
+                case EntryCell entry:
+                    node.Text = entry.Label;
+                    node.Extra = "\"" + entry.Text + "\"";
+                    node.Type = text => entry.Text = text;
+                    break;
+            }
+            nodes.Add(node);
+            if (cell is ViewCell viewCell)
+                WalkElement(viewCell.View, nodes, depth + 1, layer, node.Tap);
+        }
+
+        // CollectionView/CarouselView: one view per item from the item template, kept while the item stays, as the platform recycles them.
+        private static void WalkItems(ItemsView items, Node node, List<Node> nodes, int depth, int layer)
+        {
+            node.Kind = items.GetType().Name;
+            nodes.Add(node);
+            var known = s_ItemViews.GetOrCreateValue(items);
+            var current = new Dictionary<object, View>();
+            var index = 0;
+            foreach (var item in items.ItemsSource ?? Array.Empty<object>())
+            {
+                if (item == null || current.ContainsKey(item))
+                    continue;
+                if (!known.TryGetValue(item, out var view))
+                {
+                    var template = items.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, items) : items.ItemTemplate;
+                    var content = template?.CreateContent();
+                    view = content as View ?? (content as ViewCell)?.View ?? new Label { Text = item.ToString() };
+                    view.BindingContext = item;
+                    items.AddLogicalChild(view);
+                }
+                current[item] = view;
+                var row = item;
+                Action tap = items is SelectableItemsView selectable && selectable.SelectionMode != SelectionMode.None ? () => Select(selectable, row) : (Action)null;
+                nodes.Add(new Node { Target = item, Kind = "row " + ++index, Depth = depth + 1, Layer = layer, Tap = tap });
+                WalkElement(view, nodes, depth + 2, layer, tap);
+            }
+            foreach (var gone in known.Where(k => !current.ContainsKey(k.Key)).ToList())
+                items.RemoveLogicalChild(gone.Value);
+            known.Clear();
+            foreach (var kv in current)
+                known[kv.Key] = kv.Value;
+            if (index == 0 && items.EmptyView != null)
+                WalkElement(items.EmptyView as View ?? new Label { Text = items.EmptyView.ToString() }, nodes, depth + 1, layer, null);
+        }
+
+        private static void Select(SelectableItemsView items, object item)
+        {
+            if (items.SelectionMode == SelectionMode.Single)
+                items.SelectedItem = item;
+            else if (items.SelectedItems.Contains(item))
+                items.SelectedItems.Remove(item);
+            else
+                items.SelectedItems.Add(item);
+        }
+
+        /// <summary>x:Name, AutomationId, StyleId and ClassId, each once.</summary>
+        public static string[] NamesOf(Element element)
+        {
+            string xName = null;
+            for (var e = element; e != null && xName == null; e = e.Parent)
+                if (NameScope.GetNameScope(e) is NameScope scope)
+                    xName = (string)s_NameOf.Invoke(scope, new object[] { element });
+            return new[] { xName, element.AutomationId, element.StyleId, element.ClassId }.Where(n => !string.IsNullOrEmpty(n)).Distinct().ToArray();
+        }
+
+        public static string ImageName(ImageSource source) => source switch
+        {
+            FileImageSource file => "image=" + file.File,
+            UriImageSource uri => "image=" + uri.Uri,
+            FontImageSource font => "glyph=" + font.Glyph,
+            null => null,
+            _ => "image=" + source.GetType().Name,
+        };
+
+        private static string Placeholder(string placeholder) => string.IsNullOrEmpty(placeholder) ? "" : "placeholder=\"" + placeholder + "\"";
+        private static string NullIfEmpty(string s) => string.IsNullOrEmpty(s) ? null : s;
+    }
+}
