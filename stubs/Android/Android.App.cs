@@ -417,9 +417,14 @@ namespace Android.App
             return app;
         });
 
-        /// <summary>The user taps the launcher icon: starts (or brings forward) the activity and waits until it is resumed.</summary>
+        /// <summary>The user taps the launcher icon: starts the activity, or brings the app's running task forward, and waits until it is resumed.</summary>
         public static Activity Launch(Type activityType)
         {
+            if (Activities.Count > 0)
+            {
+                MoveToForeground();
+                return TopActivity;
+            }
             StartActivity(new Intent(Application, activityType).SetAction(Intent.ActionMain).SetFlags(ActivityFlags.NewTask));
             Flush();
             return TopActivity;
@@ -548,6 +553,8 @@ namespace Android.App
             Looper.MainLooper.Post(() =>
             {
                 var service = record.Service;
+                if (service == null)
+                    return;
                 service.OnDestroy();
                 if (service.ForegroundId is int id)
                     NotificationManager.Instance.Cancel(id);

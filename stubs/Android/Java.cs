@@ -39,14 +39,27 @@ namespace Java.Util
 {
     public class Locale : Java.Lang.Object
     {
-        private readonly CultureInfo m_Culture;
-        private Locale(CultureInfo culture) { m_Culture = culture; }
+        private static Locale s_Default;
+        private readonly string m_Language;
+        private readonly string m_Country;
 
-        // The phone's locale is the process UI culture (the device program sets it).
-        public static Locale Default => new Locale(CultureInfo.CurrentUICulture);
+        public Locale(string language, string country) { m_Language = language; m_Country = country; }
 
-        // Java's toString: language_REGION, e.g. "de_CH".
-        public override string ToString() => m_Culture.Name.Replace('-', '_');
+        // The phone's locale: set by the device, else the process UI culture (en_US when that is the invariant one).
+        public static Locale Default
+        {
+            get => s_Default ?? FromCulture(CultureInfo.CurrentUICulture.Name == "" ? new CultureInfo("en-US") : CultureInfo.CurrentUICulture);
+            set => s_Default = value;
+        }
+
+        private static Locale FromCulture(CultureInfo culture)
+        {
+            var parts = culture.Name.Split('-');
+            return new Locale(parts[0], parts.Length > 1 ? parts[parts.Length - 1] : "");
+        }
+
+        // Java's toString: language_COUNTRY, e.g. "de_CH".
+        public override string ToString() => m_Country == "" ? m_Language : m_Language + "_" + m_Country;
     }
 }
 

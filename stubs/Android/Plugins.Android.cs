@@ -1,5 +1,5 @@
 // Stands in for the Android halves of Xamarin.Essentials (Platform, BasePlatformPermission), Plugin.CurrentActivity,
-// Plugin.FirebasePushNotification (FirebasePushNotificationManager) and Rg.Plugins.Popup (Popup.Init).
+// Plugin.FirebasePushNotification (FirebasePushNotificationManager), Rg.Plugins.Popup (Popup.Init, SendBackPressed) and ZXing.Net.Mobile (Platform.Init, PermissionsHandler).
 // 002 must not also see the netstandard Xamarin.Essentials.dll at compile time (both declare Xamarin.Essentials.Permissions).
 using System;
 using System.Collections.Generic;
@@ -99,5 +99,37 @@ namespace Rg.Plugins.Popup
     {
         public static Context Context { get; private set; }
         public static void Init(Context context) { Context = context; }
+
+        /// <summary>Back goes to the top popup (closed unless it handles it); with no popup open the handler runs.</summary>
+        public static bool SendBackPressed(Action backPressedHandler = null)
+        {
+            var popup = Services.PopupNavigation.Instance.PopupStack.LastOrDefault();
+            if (popup == null)
+            {
+                backPressedHandler?.Invoke();
+                return false;
+            }
+            if (!popup.SendBackButtonPressed())
+                Services.PopupNavigation.Instance.PopAsync();
+            return true;
+        }
+    }
+}
+
+namespace ZXing.Net.Mobile.Forms.Android
+{
+    public static class Platform
+    {
+        // Registers the scanner view's renderer on a device; the scanner page here needs none.
+        public static void Init() { }
+    }
+}
+
+namespace ZXing.Net.Mobile.Android
+{
+    public static class PermissionsHandler
+    {
+        // Camera permission answers for a pending scan; scans here ask for none.
+        public static void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults) { }
     }
 }

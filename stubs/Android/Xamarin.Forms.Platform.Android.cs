@@ -1,7 +1,6 @@
 // Stands in for Xamarin.Forms.Platform.Android (Forms.Init, FormsAppCompatActivity, ExportRenderer, renderer bases,
 // ColorExtensions): Forms runs without a screen; main-thread work goes to Android.OS.Looper.MainLooper.
 using System;
-using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
@@ -33,7 +32,6 @@ namespace Xamarin.Forms
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, AndroidSystemResourcesProvider>();
             Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
-            Dialogs.Subscribe();
             IsInitialized = true;
         }
     }
@@ -138,40 +136,6 @@ namespace Xamarin.Forms.Platform.Android
     internal sealed class AndroidSystemResourcesProvider : ISystemResourcesProvider
     {
         public IResourceDictionary GetSystemResources() => new ResourceDictionary();
-    }
-
-    /// <summary>
-    /// Alerts, action sheets and prompts that pages show (DisplayAlert, DisplayActionSheet, DisplayPromptAsync), newest last,
-    /// until the user answers them with Answer.
-    /// </summary>
-    public static class Dialogs
-    {
-        private static readonly List<object> s_Open = new List<object>();
-
-        public static IReadOnlyList<object> Open { get { lock (s_Open) return s_Open.ToArray(); } }
-
-        internal static void Subscribe()
-        {
-            MessagingCenter.Subscribe<Page, AlertArguments>(s_Open, Page.AlertSignalName, (page, args) => Add(args));
-            MessagingCenter.Subscribe<Page, ActionSheetArguments>(s_Open, Page.ActionSheetSignalName, (page, args) => Add(args));
-            MessagingCenter.Subscribe<Page, PromptArguments>(s_Open, Page.PromptSignalName, (page, args) => Add(args));
-        }
-
-        private static void Add(object dialog) { lock (s_Open) s_Open.Add(dialog); }
-
-        /// <summary>Closes the dialog: an alert with its button's text, an action sheet with the chosen button, a prompt with the typed text (null cancels).</summary>
-        public static void Answer(object dialog, string answer)
-        {
-            lock (s_Open)
-                if (!s_Open.Remove(dialog))
-                    return;
-            switch (dialog)
-            {
-                case AlertArguments alert: alert.SetResult(answer == alert.Accept); break;
-                case ActionSheetArguments sheet: sheet.SetResult(answer); break;
-                case PromptArguments prompt: prompt.SetResult(answer); break;
-            }
-        }
     }
 
     public static class ColorExtensions

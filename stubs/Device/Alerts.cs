@@ -17,10 +17,13 @@ namespace Phone
 
         public static void Init()
         {
-            MessagingCenter.Subscribe<Page, AlertArguments>(s_Subscriber, "Xamarin.SendAlert", (page, args) => s_Open.Add(args));
-            MessagingCenter.Subscribe<Page, ActionSheetArguments>(s_Subscriber, "Xamarin.ShowActionSheet", (page, args) => s_Open.Add(args));
-            MessagingCenter.Subscribe<Page, PromptArguments>(s_Subscriber, "Xamarin.SendPrompt", (page, args) => { s_PromptText[args] = args.InitialValue ?? ""; s_Open.Add(args); });
+            // The dialog is built on the main thread, whichever thread asked for it.
+            MessagingCenter.Subscribe<Page, AlertArguments>(s_Subscriber, "Xamarin.SendAlert", (page, args) => OnUi(() => s_Open.Add(args)));
+            MessagingCenter.Subscribe<Page, ActionSheetArguments>(s_Subscriber, "Xamarin.ShowActionSheet", (page, args) => OnUi(() => s_Open.Add(args)));
+            MessagingCenter.Subscribe<Page, PromptArguments>(s_Subscriber, "Xamarin.SendPrompt", (page, args) => OnUi(() => { s_PromptText[args] = args.InitialValue ?? ""; s_Open.Add(args); }));
         }
+
+        private static void OnUi(Action action) => new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(action);
 
         public static bool IsOpen => s_Open.Count > 0;
 
@@ -69,9 +72,9 @@ namespace Phone
         private static void Close(object dialog, Action answer)
         {
             s_Open.Remove(dialog);
+            answer();
             if (dialog is PromptArguments prompt)
                 s_PromptText.Remove(prompt);
-            answer();
         }
 
         /// <summary>Toasts shown since the last call, one text line each.</summary>

@@ -155,7 +155,7 @@ namespace Phone
             return result;
         }
 
-        /// <summary>Lets the app's pending work (awaits, posts, timers) run until the screen stays the same for 400 ms, at most 5 s.</summary>
+        /// <summary>Lets the app's pending work (awaits, posts, timers) run until the screen stays the same for 500 ms, at most 5 s.</summary>
         private static void Settle()
         {
             var clock = Stopwatch.StartNew();
@@ -166,7 +166,7 @@ namespace Phone
                 Thread.Sleep(100);
                 var now = OnUi(Screen.Snapshot) + NotificationManager.Posted.Count + Android.Widget.Toast.Shown.Count;
                 if (now != last) { last = now; stableSince = clock.ElapsedMilliseconds; }
-                else if (clock.ElapsedMilliseconds - stableSince >= 400) return;
+                else if (clock.ElapsedMilliseconds - stableSince >= 500) return;
             }
         }
     }

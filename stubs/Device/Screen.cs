@@ -65,7 +65,7 @@ namespace Phone
             return nodes;
         }
 
-        public static string Render() => string.Join(Environment.NewLine, Walk());
+        public static string Render() => Application.Current?.MainPage == null ? "(nothing on the screen)" : string.Join(Environment.NewLine, Walk());
 
         /// <summary>What can change while the app works: the screen and busy flags.</summary>
         public static string Snapshot() => Render() + "|" + string.Join(",", Pages(Application.Current?.MainPage).Select(p => p.IsBusy));
@@ -101,8 +101,9 @@ namespace Phone
                     WalkPage(flyout.IsPresented ? flyout.Flyout : flyout.Detail, nodes, layer);
                     return;
                 case TabbedPage tabbed:
+                    nodes.Add(new Node { Target = tabbed, Kind = "Page", Text = tabbed.Title ?? "", Extra = tabbed.GetType().Name, Layer = layer });
                     foreach (var child in tabbed.Children)
-                        nodes.Add(new Node { Target = child, Kind = "Tab", Text = child.Title, Extra = child == tabbed.CurrentPage ? "(selected)" : null, Layer = layer, Tap = () => tabbed.CurrentPage = child });
+                        nodes.Add(new Node { Target = child, Kind = "Tab", Text = child.Title, Extra = child == tabbed.CurrentPage ? "(selected)" : null, Depth = 1, Layer = layer, Tap = () => tabbed.CurrentPage = child });
                     if (tabbed.CurrentPage != null)
                         WalkPage(tabbed.CurrentPage, nodes, layer);
                     return;
@@ -126,7 +127,7 @@ namespace Phone
                 return;
             var node = new Node { Target = element, Names = NamesOf(element), Depth = depth, Layer = layer, Enabled = !(element is VisualElement v) || v.IsEnabled };
             var tap = element is View view ? view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() : null;
-            if (tap != null)
+            if (tap != null && ((View)element).IsEnabled)
             {
                 var tapped = (View)element;
                 inherited = () => tap.SendTapped(tapped);
@@ -168,7 +169,6 @@ namespace Phone
                     node.Text = search.Text ?? "";
                     node.Extra = Placeholder(search.Placeholder);
                     node.Type = text => search.Text = text;
-                    node.Tap = search.OnSearchButtonPressed;
                     break;
                 case Picker picker:
                     node.Kind = "Picker";

@@ -42,8 +42,9 @@ namespace Phone
                 return error;
             if (!node.Enabled)
                 return node.Kind + " is disabled: nothing happens";
+            var field = Describe(node);
             node.Type(text);
-            return "typed \"" + text + "\" into " + Describe(node);
+            return "typed \"" + text + "\" into " + field;
         }
 
         /// <summary>pick &lt;picker&gt; &lt;item&gt;: chooses the item (or a date/time) as the picker's dialog does.</summary>
@@ -99,7 +100,7 @@ namespace Phone
             var layer = nodes.Count == 0 ? 0 : nodes.Max(n => n.Layer);
             var popup = PopupNavigation.Instance.PopupStack.LastOrDefault();
             var lowest = !Alerts.IsOpen && popup != null && popup.BackgroundInputTransparent ? layer - 1 : layer;
-            return nodes.Where(n => n.Layer >= lowest).Reverse().ToList();
+            return nodes.Where(n => n.Layer >= lowest).OrderByDescending(n => n.Layer).ToList();
         }
 
         private static (Node, string, string) Split(List<Node> nodes, string args)

@@ -7,7 +7,10 @@ using System.Globalization;
 using System.IO;
 using System.Reflection;
 using EvlaTec.Core.DAL.Database.Core.Interfaces;
+using EvlaTec.Core.BLL.Core;
 using EvlaTec.Core.Interfaces.Helpers;
+using EvlaTec.Core.Interfaces.PlatformSpecific;
+using EvlaTec.Core.Services.Core;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xunit;
@@ -36,6 +39,11 @@ namespace EvlaTec.Tests
             DependencyService.Register<ISqliteConnectionResolver, SqliteConnectionResolver>();
             DependencyService.Register<IEventLogger, EventLogger>();
             DependencyService.Register<ICultureInfoManager, CultureInfoManager>();
+            // Then what the app's start registers (ApplicationRuntimeManager.InitializeAssemblies), before any
+            // test asks for it: DependencyService keeps a null for a type asked for before it is registered.
+            DependencyService.RegisterSingleton<IUnhandledExceptionCollectorService>(new ExceptionCollector());
+            new BllAssemblyInitializer().Initialize();
+            new ServiceAssemblyInitializer().Initialize();
         }
 
         public static void Init()
@@ -64,6 +72,12 @@ namespace EvlaTec.Tests
             public void Info(string message, string callerName = null) { }
             public void Warning(string message, string callerName = null) { }
             public void Trace(string message, string callerName = null) { }
+        }
+
+        public class ExceptionCollector : IUnhandledExceptionCollectorService
+        {
+            public event EventHandler<Exception> UnhandledException;
+            public void Dispose() { }
         }
 
         public class CultureInfoManager : ICultureInfoManager

@@ -2,6 +2,7 @@ namespace EvlaTec.Core.Common.Enumes
 {
     public enum NotificationMessageType
     {
+        None,
         Single,
         Few,
         Multiple
