@@ -7,7 +7,6 @@ using Rg.Plugins.Popup;
 using Xamarin.Forms;
 using FFImageLoading.Forms.Platform;
 using EvlaTec.Core.InversionOfControl;
-using EvlaTec.Droid.Url;
 using EvlaTec.Droid.Urils;
 using Android.Gms.Common;
 using Plugin.FirebasePushNotification;

@@ -4,6 +4,8 @@ using EvlaTec.Core.DAL.Web.Geolocation;
 using EvlaTec.Core.Models;
 using EvlaTec.Core.Models.Entities.Geolocation;
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 
 namespace EvlaTec.Core.BLL
@@ -25,6 +27,14 @@ namespace EvlaTec.Core.BLL
         public LocationCoordinatesEntity GetLatestCoordinates()
         {
             return CoordinatesDatabaseDAL.GetLatestGeoposition();
+        }
+
+        /// <summary>
+        /// The latest position row was already sent; it is kept only to stamp statuses.
+        /// </summary>
+        protected override IReadOnlyList<LocationCoordinatesEntity> GetDataToSynchronize()
+        {
+            return base.GetDataToSynchronize()?.Where(s => !s.IsLatestGeoposition).ToList();
         }
 
         /// <summary>

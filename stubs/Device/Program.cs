@@ -17,6 +17,8 @@ namespace Phone
 {
     internal static class Program
     {
+        private static bool s_Running = true;
+
         private static int Main(string[] args)
         {
             var at = Array.IndexOf(args, "--data");
@@ -75,8 +77,14 @@ namespace Phone
                     case "type": result = OnUi(() => Touch.Type(rest)); break;
                     case "pick": result = OnUi(() => Touch.Pick(rest)); break;
                     case "back": result = OnUi(Touch.Back); break;
+                    case "draw": result = OnUi(() => Touch.Draw(rest)); break;
                     case "sleep": ActivityThread.MoveToBackground(); result = "app in background"; break;
-                    case "resume": ActivityThread.MoveToForeground(); result = "app in foreground"; break;
+                    case "resume":
+                        // From the launcher: the running activity comes back, or a new one starts when the app was closed.
+                        if (ActivityThread.Activities.Count == 0) ActivityThread.Launch(typeof(global::MainActivity));
+                        else ActivityThread.MoveToForeground();
+                        result = "app in foreground";
+                        break;
                     case "gps":
                         var parts = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
                         double lat = double.Parse(parts[0], CultureInfo.InvariantCulture), lon = double.Parse(parts[1], CultureInfo.InvariantCulture);
@@ -112,7 +120,7 @@ namespace Phone
                         result = "waited " + rest + " s";
                         break;
                     default:
-                        result = "unknown command " + verb + " (screen, tap, type, pick, back, sleep, resume, gps, photo, push, notifications, open-notification, wait, quit)";
+                        result = "unknown command " + verb + " (screen, tap, type, pick, draw, back, sleep, resume, gps, photo, push, notifications, open-notification, wait, quit)";
                         break;
                 }
             }
@@ -131,8 +139,8 @@ namespace Phone
             Settle();
             foreach (var toast in Alerts.NewToasts())
                 Console.WriteLine("toast: " + toast);
-            if (ActivityThread.Activities.Count == 0)
-                Console.WriteLine("app closed");
+            if (s_Running != (s_Running = ActivityThread.Activities.Count > 0))
+                Console.WriteLine(s_Running ? "app started" : "app closed");
         }
 
         /// <summary>Runs on the app's main thread and waits for it; an app that keeps that thread busy is not responding.</summary>

@@ -26,6 +26,7 @@ namespace Phone
         public bool Enabled = true;
         public Action Tap;
         public Action<string> Type;
+        public Action Draw;
 
         public override string ToString()
         {
@@ -49,23 +50,28 @@ namespace Phone
         {
             var nodes = new List<Node>();
             var app = Application.Current;
-            if (app?.MainPage == null)
+            if (!Shown)
                 return nodes;
             EnableAll(app.MainPage);
             var layer = 0;
             var page = app.MainPage.Navigation.ModalStack.LastOrDefault() ?? app.MainPage;
             WalkPage(page, nodes, layer);
+            Fit(page);
             foreach (var popup in PopupNavigation.Instance.PopupStack)
             {
                 Enable(popup);
-                nodes.Add(new Node { Target = popup, Kind = "Popup", Text = NullIfEmpty(popup.Title), Extra = popup.GetType().Name, Layer = ++layer, Tap = null });
+                nodes.Add(new Node { Target = popup, Kind = "Popup", Text = NullIfEmpty(popup.Title), Extra = popup.GetType().Name, Layer = ++layer });
                 WalkElement(popup.Content, nodes, 1, layer, null);
+                Fit(popup);
             }
             Alerts.Walk(nodes, ++layer);
             return nodes;
         }
 
-        public static string Render() => Application.Current?.MainPage == null ? "(nothing on the screen)" : string.Join(Environment.NewLine, Walk());
+        /// <summary>The app is on the screen: an activity of it is in front and has loaded the Forms app.</summary>
+        public static bool Shown => Android.App.ActivityThread.Activities.Count > 0 && Android.App.ActivityThread.InForeground && Application.Current?.MainPage != null;
+
+        public static string Render() => Shown ? string.Join(Environment.NewLine, Walk()) : "(home screen: the app is not shown)";
 
         /// <summary>What can change while the app works: the screen and busy flags.</summary>
         public static string Snapshot() => Render() + "|" + string.Join(",", Pages(Application.Current?.MainPage).Select(p => p.IsBusy));
@@ -88,6 +94,15 @@ namespace Phone
 
         // A page is only shown once the platform has taken it: until then Forms queues its alerts.
         private static void EnableAll(Page root) { foreach (var page in Pages(root)) Enable(page); }
+
+        // The shown page fills the screen; Forms lays it out once the platform has taken all it shows.
+        private static void Fit(Page page)
+        {
+            var screen = Device.Info?.ScaledScreenSize ?? Size.Zero;
+            if (screen != Size.Zero && page.Bounds.Size != screen)
+                page.Layout(new Rectangle(Point.Zero, screen));
+        }
+
         private static void Enable(VisualElement element) { if (element != null && !(bool)s_PlatformEnabled.GetValue(element)) s_PlatformEnabled.SetValue(element, true); }
 
         private static void WalkPage(Page page, List<Node> nodes, int layer)
@@ -125,6 +140,7 @@ namespace Phone
         {
             if (element == null || element is VisualElement ve && !ve.IsVisible)
                 return;
+            Enable(element as VisualElement);
             var node = new Node { Target = element, Names = NamesOf(element), Depth = depth, Layer = layer, Enabled = !(element is VisualElement v) || v.IsEnabled };
             var tap = element is View view ? view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() : null;
             if (tap != null && ((View)element).IsEnabled)
@@ -154,8 +170,8 @@ namespace Phone
                     break;
                 case Entry entry:
                     node.Kind = "Entry";
-                    node.Text = entry.Text ?? "";
-                    node.Extra = Placeholder(entry.Placeholder) + (entry.IsPassword ? " (password)" : "");
+                    node.Text = entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text ?? "";
+                    node.Extra = Placeholder(entry.Placeholder);
                     node.Type = text => entry.Text = text;
                     break;
                 case Editor editor:
@@ -173,7 +189,7 @@ namespace Phone
                 case Picker picker:
                     node.Kind = "Picker";
                     node.Text = picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "";
-                    node.Extra = (string.IsNullOrEmpty(picker.Title) ? "" : "title=\"" + picker.Title + "\" ") + "items: " + string.Join(" | ", picker.Items);
+                    node.Extra = string.IsNullOrEmpty(picker.Title) ? null : "title=\"" + picker.Title + "\"";
                     break;
                 case DatePicker date:
                     node.Kind = "DatePicker";
@@ -236,8 +252,11 @@ namespace Phone
                     WalkItems(items, node, nodes, depth, layer);
                     return;
                 default:
-                    // Containers draw only what they hold; a tappable one is listed so that it can be touched.
-                    if (tap != null && (node.Names.Length > 0 || !(element is Layout)))
+                    // Containers draw only what they hold; a tappable one is listed so that it can be touched, and so is one that follows the finger.
+                    var touch = element.Effects.FirstOrDefault(e => e.GetType().GetMethod("OnTouchAction") != null);
+                    if (touch != null)
+                        nodes.Add(new Node { Target = element, Kind = "TouchArea", Names = node.Names, Depth = depth, Layer = layer, Draw = () => Touch.Stroke((VisualElement)element, touch) });
+                    else if (tap != null && (node.Names.Length > 0 || !(element is Layout)))
                     {
                         node.Kind = element.GetType().Name;
                         nodes.Add(node);

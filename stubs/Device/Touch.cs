@@ -26,7 +26,9 @@ namespace Phone
             if (node == null)
                 return error;
             if (!node.Enabled)
-                return node.Kind + " \"" + node.Text + "\" is disabled: nothing happens";
+                return Describe(node) + " is disabled: nothing happens";
+            if (node.Target is Picker picker)
+                return Describe(node) + " opens its list (use pick): " + string.Join(" | ", picker.Items);
             if (node.Tap == null)
                 return node.Kind + " \"" + (node.Text ?? node.Extra) + "\" does not react to a tap";
             node.Tap();
@@ -76,6 +78,32 @@ namespace Phone
             return null;
         }
 
+        /// <summary>draw [name]: a finger stroke across a touch area (a signature pad), sent as the platform's touch effect reports it.</summary>
+        public static string Draw(string query)
+        {
+            var nodes = Touchable(Screen.Walk()).Where(n => n.Draw != null).ToList();
+            var node = query.Length == 0 ? nodes.FirstOrDefault() : Find(nodes, query, n => true, null, out _);
+            if (node == null)
+                return "no touch area" + (query.Length == 0 ? "" : " matches \"" + query + "\"") + " on the screen";
+            node.Draw();
+            return "drew on " + Describe(node);
+        }
+
+        // Pressed, a zigzag of moves across the middle of the area, released: locations in the element's own units.
+        internal static void Stroke(VisualElement element, Effect effect)
+        {
+            var send = effect.GetType().GetMethod("OnTouchAction");
+            var argsType = send.GetParameters()[1].ParameterType;
+            var ctor = argsType.GetConstructors().First(c => c.GetParameters().Length == 4);
+            var kind = ctor.GetParameters()[1].ParameterType;
+            double w = element.Width > 0 ? element.Width : 200, h = element.Height > 0 ? element.Height : 200;
+            void Send(string type, double x, double y) => send.Invoke(effect, new[] { element, ctor.Invoke(new object[] { 1L, Enum.Parse(kind, type), new Point(w * x, h * y), type != "Released" }) });
+            Send("Pressed", 0.1, 0.5);
+            for (var i = 1; i <= 8; i++)
+                Send("Moved", 0.1 + 0.1 * i, i % 2 == 0 ? 0.4 : 0.6);
+            Send("Released", 0.9, 0.5);
+        }
+
         /// <summary>The back key: a dialog is cancelled, then the top popup closes (unless it handles back), then the activity gets it.</summary>
         public static string Back()
         {
@@ -106,15 +134,13 @@ namespace Phone
         private static (Node, string, string) Split(List<Node> nodes, string args)
         {
             var words = args.Split(' ');
-            string error = "nothing to type into on the screen";
             foreach (var contains in new[] { false, true })
                 foreach (var k in Enumerable.Range(1, words.Length - 1).Reverse().Append(words.Length))
                 {
                     var name = string.Join(" ", words.Take(k)).Trim('"');
-                    var node = Find(nodes, name, n => true, contains, out var e);
+                    var node = Find(nodes, name, n => true, contains, out _);
                     if (node != null)
                         return (node, string.Join(" ", words.Skip(k)), null);
-                    error = e ?? error;
                 }
             return (null, null, "no field matches \"" + args + "\"");
         }
@@ -151,7 +177,7 @@ namespace Phone
             var placeholder = n.Extra == null ? null : Regex.Match(n.Extra, "placeholder=\"([^\"]*)\"");
             if (placeholder != null && placeholder.Success) yield return placeholder.Groups[1].Value;
             if (contains && n.Extra != null) yield return n.Extra;
-            yield return n.Kind;
+            if (!contains) yield return n.Kind;
         }
 
         private static string Describe(Node n) => n.Kind + (!string.IsNullOrEmpty(n.Text) ? " \"" + n.Text + "\"" : "") + (n.Names.Length > 0 ? " #" + n.Names[0] : "");

@@ -78,6 +78,8 @@ namespace EvlaTec.Tests
 
         public Task DisposeAsync()
         {
+            if (!CrossConnectivity.Current.IsConnected)
+                CrossConnectivity.Current.SetConnected(true);
             m_Listener.Close();
             return Task.CompletedTask;
         }
@@ -146,7 +148,7 @@ namespace EvlaTec.Tests
         public async Task QueuedDataIsUploadedInOrderWhenInternetReturnsAndOnlyAcceptedRowsAreDeleted()
         {
             m_FailingPath = "/api/TrackAndTrace/SaveTruckAndTrailer";
-            DependencyService.Get<CacheSynchronizationService>();
+            var sync = DependencyService.Get<CacheSynchronizationService>();
             var partner = new ChatPartnerEntity { SenderId = "dispo" };
             partner.BindToWebApi();
             new ChatPartnerDatabaseDAL().Create(partner);
@@ -167,6 +169,11 @@ namespace EvlaTec.Tests
             Assert.Empty(new FirebaseDatabaseDAL().ReadAll());
             Assert.Equal(42, Assert.Single(new ChatMessageDatabaseDAL().ReadAll()).WebSpedChatMessageId);
             Assert.Single(new WebApiBoundedDatabaseDAL<ShipmentTruckAndTrailerEntity>().ReadAll());
+
+            // The next run sends only what is left: the refused plates, not the position kept as the latest one.
+            await sync.SynchronizeAsync();
+            Assert.Equal("/api/TrackAndTrace/SaveTruckAndTrailer", Posts().Last());
+            Assert.Single(Posts(), "/api/InputMessage/SaveInputMessage");
         }
 
         [Fact]

@@ -27,7 +27,7 @@ namespace EvlaTec.Converters
         }
 
         ///<summary>
-        /// ConvertBack not implemented
+        /// Full opacity gives true back, so a two-way binding keeps the enabled state it showed
         /// </summary>
         /// <param name="value">value to convert</param>
         /// <param name="targetType">targetType</param>
@@ -36,7 +36,7 @@ namespace EvlaTec.Converters
         /// <returns>return converted value</returns>
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            throw new NotImplementedException();
+            return (double)value >= 1.0;
         }
     }
 }

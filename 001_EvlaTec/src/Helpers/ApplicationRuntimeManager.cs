@@ -215,7 +215,7 @@ namespace EvlaTec.Helpers
         /// </summary>
         public void StartCaching()
         {
-            var main = (OverviewPageViewModelBase)NavigationManager.GetPageViewModel(NavigationAction.Main);
+            var main = (OverviewPageViewModelBase)NavigationManager.GetPageViewModel(NavigationAction.Overview);
             var chat = (ChatPageViewModel)NavigationManager.GetPageViewModel(NavigationAction.Chat);
             var tourHistory = (TourHistoryViewModel)NavigationManager.GetPageViewModel(NavigationAction.TourHistory);
             var pending = (PendingPageViewModel)NavigationManager.GetPageViewModel(NavigationAction.Pending);

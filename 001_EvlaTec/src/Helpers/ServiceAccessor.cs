@@ -1,3 +1,4 @@
+using System.Linq;
 using Xamarin.Forms;
 
 using EvlaTec.Core.BLL;
@@ -96,6 +97,14 @@ namespace EvlaTec.Helpers
             DialogManager.Initialize(this);
             SystemManager.Initialize(this);
             NotificationManager.Initialize(this);
+
+            // Every page's toolbar follows the server connection, which shows or hides the
+            // offline footer.
+            if (WebApiConnectivity != null)
+            {
+                WebApiConnectivity.WebServiceConnectivityChanged += (sender, isOnline) => Device.BeginInvokeOnMainThread(() =>
+                    NavigationManager.GetAllViewModels().Where(p => p?.ToolbarViewModel != null).ToList().ForEach(p => p.ToolbarViewModel.IsOnline = isOnline));
+            }
 
             IsInitialized = true;
         }

@@ -9,6 +9,7 @@ using EvlaTec.Helpers;
 using EvlaTec.Interfaces.Helpers;
 using EvlaTec.Localizations;
 using System.Linq;
+using NotificationManager = Android.App.NotificationManager;
 
 namespace EvlaTec.Droid.Helpers
 {

@@ -126,7 +126,7 @@ namespace EvlaTec.ViewModel.ViewModels
             else if (NavigationFlow.CurrentAction != NavigationFlow.NextAction)
             {
                 await ServiceAccessor.NavigationManager.GoToAction(NavigationFlow.CurrentAction,
-                    NavigationFlow.NextAction, null);
+                    NavigationFlow.NextAction);
             }
         }
 

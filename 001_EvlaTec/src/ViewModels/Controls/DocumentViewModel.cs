@@ -153,6 +153,14 @@ namespace EvlaTec.ViewModels.Controls
         }
 
         /// <summary>
+        /// False once the photos reach the required count, which disables adding more.
+        /// </summary>
+        public bool IsNumberOfPhotosNotExceeded
+        {
+            get { return RequiredPhotoCount == null || Photos.Count < RequiredPhotoCount; }
+        }
+
+        /// <summary>
         /// Gets or sets a value that specifies if a document has a specific state
         /// </summary>
         /// <value>
@@ -205,6 +213,7 @@ namespace EvlaTec.ViewModels.Controls
         {
             this._parent = parent;
             this._photos = new ObservableCollection<PhotoViewModel>();
+            this._photos.CollectionChanged += (sender, e) => this.OnPropertyChanged(nameof(this.IsNumberOfPhotosNotExceeded));
             this.NavigationManager = parent.ServiceAccessor.NavigationManager;
             // The setter raises Name and RequiredPhotoCount, which must be valid before the state
             // lookup below uses DocTypeId.

@@ -308,7 +308,7 @@ namespace EvlaTec.ViewModels.Pages
         }
 
         /// <summary>
-        /// One status per selected shipment (the shipment itself when none were selected), marked
+        /// One status per selected shipment and for the shipment the page was opened for, marked
         /// on the row before it is sent. The page then goes back with true, so the list reloads.
         /// </summary>
         private async Task UploadStatusAsync()
@@ -319,7 +319,7 @@ namespace EvlaTec.ViewModels.Pages
             try
             {
                 var shipments = SelectedShipments.Where(p => p != null).ToList();
-                if (shipments.Count == 0)
+                if (!shipments.Contains(SelectedShipment))
                 {
                     shipments.Add(SelectedShipment);
                 }
