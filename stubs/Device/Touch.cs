@@ -104,20 +104,12 @@ namespace Phone
             Send("Released", 0.9, 0.5);
         }
 
-        /// <summary>The back key: a dialog is cancelled, then the top popup closes (unless it handles back), then the activity gets it.</summary>
+        /// <summary>The back key: an open dialog is cancelled; otherwise the activity gets it (the app hands it to its popups and pages).</summary>
         public static string Back()
         {
             var dialog = Alerts.Back();
             if (dialog != null)
                 return dialog;
-            var popup = PopupNavigation.Instance.PopupStack.LastOrDefault();
-            if (popup != null)
-            {
-                if (popup.SendBackButtonPressed())
-                    return "back handled by popup " + popup.GetType().Name;
-                PopupNavigation.Instance.PopAsync();
-                return "popup " + popup.GetType().Name + " closed";
-            }
             ActivityThread.TopActivity?.OnBackPressed();
             return "back";
         }

@@ -51,11 +51,13 @@ namespace EvlaTec.Helpers
 
         /// <summary>
         /// With isDeletedFromStackOnly the page stays registered and subscribed and is only taken
-        /// off its stack. If the action is unregistered, GetPage returns null and the call throws.
+        /// off its stack. An unregistered action is ignored.
         /// </summary>
         public void DeleteAction(NavigationAction action, bool isDeletedFromStackOnly)
         {
             PageViewBase currentPage = GetPage(action);
+            if (currentPage == null)
+                return;
 
             if (!isDeletedFromStackOnly)
             {
