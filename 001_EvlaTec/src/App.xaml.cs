@@ -9,9 +9,9 @@ namespace EvlaTec
     public partial class App : Application
     {
         /// <summary>
-        /// Without a chosen screen, the app opens on NavigationAction.Message.
+        /// Without a chosen screen, the app opens on the main page.
         /// </summary>
-        public App() : this(NavigationAction.Message)
+        public App() : this(NavigationAction.Main)
         {
         }
 

@@ -62,15 +62,15 @@ public class MainActivity : FormsAppCompatActivity
         base.OnNewIntent(intent);
         Intent = intent;
 
-        // Posted so it runs after the app is resumed and its current action is restored.
+        // The app is asleep here (paused before a new intent): the page opens first and the app
+        // then resumes on it.
         var actionToOpen = GetActionToOpen(intent);
         if (actionToOpen != NavigationAction.Main)
         {
-            Device.BeginInvokeOnMainThread(async () =>
-            {
-                var navigationManager = DependencyService.Get<INavigationManager>();
-                await navigationManager.GoToAction(navigationManager.CurrentAction, actionToOpen, null);
-            });
+            var navigationManager = DependencyService.Get<INavigationManager>();
+            navigationManager.SetCurrentActionToForeground();
+            navigationManager.GoToAction(navigationManager.CurrentAction, actionToOpen, null);
+            navigationManager.SetCurrentActionToBackground();
         }
 
         FirebasePushNotificationManager.ProcessIntent(this, intent, true);

@@ -33,6 +33,17 @@ namespace Android.Views
         public Color BackgroundColor { get; private set; }
         public ViewGroup Parent { get; internal set; }
 
+        /// <summary>A finger on the view: DispatchTouchEvent hands the event to the Touch handlers.</summary>
+        public event EventHandler<TouchEventArgs> Touch;
+        public bool DispatchTouchEvent(MotionEvent e) { var args = new TouchEventArgs(Touch != null, e); Touch?.Invoke(this, args); return args.Handled; }
+
+        public class TouchEventArgs : EventArgs
+        {
+            public TouchEventArgs(bool handled, MotionEvent e) { Handled = handled; Event = e; }
+            public bool Handled { get; set; }
+            public MotionEvent Event { get; }
+        }
+
         public void SetBackgroundColor(Color color) { BackgroundColor = color; }
         public void Layout(int l, int t, int r, int b) { Width = r - l; Height = b - t; }
         public T FindViewById<T>(int id) where T : View => FindView(id) as T;
@@ -40,6 +51,21 @@ namespace Android.Views
         public void Draw(Canvas canvas) { OnDraw(canvas); DispatchDraw(canvas); }
         protected virtual void OnDraw(Canvas canvas) { }
         protected virtual void DispatchDraw(Canvas canvas) { }
+    }
+
+    public enum MotionEventActions { Down = 0, Up = 1, Move = 2, Cancel = 3, PointerDown = 5, PointerUp = 6 }
+
+    /// <summary>One touch event: the pointers' ids and positions in pixels, relative to the view.</summary>
+    public class MotionEvent : Java.Lang.Object
+    {
+        private readonly (int Id, float X, float Y)[] m_Pointers;
+        public MotionEvent(MotionEventActions action, int actionIndex, params (int Id, float X, float Y)[] pointers) { ActionMasked = action; ActionIndex = actionIndex; m_Pointers = pointers; }
+        public MotionEventActions ActionMasked { get; }
+        public int ActionIndex { get; }
+        public int PointerCount => m_Pointers.Length;
+        public int GetPointerId(int pointerIndex) => m_Pointers[pointerIndex].Id;
+        public float GetX(int pointerIndex) => m_Pointers[pointerIndex].X;
+        public float GetY(int pointerIndex) => m_Pointers[pointerIndex].Y;
     }
 
     public class ViewGroup : View

@@ -1,5 +1,5 @@
 // Stands in for Xamarin.Forms.Platform.Android (Forms.Init, FormsAppCompatActivity, ExportRenderer, renderer bases,
-// ColorExtensions): Forms runs without a screen; main-thread work goes to Android.OS.Looper.MainLooper.
+// ColorExtensions, ContextExtensions, PlatformEffect): Forms runs without a screen; main-thread work goes to Android.OS.Looper.MainLooper.
 using System;
 using System.ComponentModel;
 using System.IO;
@@ -176,6 +176,7 @@ namespace Xamarin.Forms.Platform.Android
             application.ModalPopped += (sender, e) => PostRefresh();
             application.DescendantAdded += (sender, e) => PostRefresh();
             application.DescendantRemoved += (sender, e) => PostRefresh();
+            application.PageAppearing += (sender, page) => EffectHost.AttachTo(page);
         }
 
         private void PostRefresh() => new Handler(Looper.MainLooper).Post(RefreshVisiblePage);
@@ -247,6 +248,32 @@ namespace Xamarin.Forms.Platform.Android
                 return;
             base.OnBackPressed();
         }
+    }
+
+    public static class ContextExtensions
+    {
+        // The phone's density (AndroidDeviceInfo.ScalingFactor): 3 pixels a dp.
+        public static double FromPixels(this Context self, double pixels) => pixels / Device.Info.ScalingFactor;
+        public static double ToPixels(this Context self, double dp) => dp * Device.Info.ScalingFactor;
+    }
+
+    public abstract class PlatformEffect : PlatformEffect<global::Android.Views.ViewGroup, global::Android.Views.View> { }
+
+    /// <summary>
+    /// The native view of a shown element, as a renderer would be: it attaches the element's effects (a platform effect's
+    /// Container is this view). Every visual element of a page that appears gets one.
+    /// </summary>
+    public sealed class EffectHost : global::Android.Views.ViewGroup, IEffectControlProvider
+    {
+        private EffectHost(Context context) : base(context) { }
+
+        public static void AttachTo(Page page)
+        {
+            foreach (var element in new Element[] { page }.Concat(page.Descendants()).OfType<VisualElement>().Where(e => e.EffectControlProvider == null))
+                element.EffectControlProvider = new EffectHost(global::Android.App.Application.Context);
+        }
+
+        public void RegisterEffect(Effect effect) => (effect as PlatformEffect)?.SetContainer(this);
     }
 
     public class ElementChangedEventArgs<TElement> : EventArgs where TElement : Element

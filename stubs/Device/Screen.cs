@@ -306,6 +306,7 @@ namespace Phone
         private static void WalkCell(Cell cell, string row, List<Node> nodes, int depth, int layer, Action tap)
         {
             var node = new Node { Target = cell, Kind = row, Names = NamesOf(cell), Depth = depth, Layer = layer, Enabled = cell.IsEnabled, Tap = cell.IsEnabled ? tap : null };
+            var selected = tap != null && cell.Parent is ListView list && list.SelectedItem != null && Equals(list.SelectedItem, cell.BindingContext) ? "(selected)" : null;
             switch (cell)
             {
                 case TextCell text:
@@ -324,6 +325,7 @@ namespace Phone
                     node.Type = text => entry.Text = text;
                     break;
             }
+            node.Extra = string.Join(" ", new[] { node.Extra, selected }.Where(x => x != null));
             nodes.Add(node);
             if (cell is ViewCell viewCell)
                 WalkElement(viewCell.View, nodes, depth + 1, layer, node.Tap);
@@ -352,7 +354,8 @@ namespace Phone
                 current[item] = view;
                 var row = item;
                 Action tap = items is SelectableItemsView selectable && selectable.SelectionMode != SelectionMode.None ? () => Select(selectable, row) : (Action)null;
-                nodes.Add(new Node { Target = item, Kind = "row " + ++index, Depth = depth + 1, Layer = layer, Tap = tap });
+                var selected = items is SelectableItemsView chosen && (Equals(chosen.SelectedItem, item) || chosen.SelectedItems?.Contains(item) == true);
+                nodes.Add(new Node { Target = item, Kind = "row " + ++index, Extra = selected ? "(selected)" : null, Depth = depth + 1, Layer = layer, Tap = tap });
                 WalkElement(view, nodes, depth + 2, layer, tap);
             }
             foreach (var gone in known.Where(k => !current.ContainsKey(k.Key)).ToList())

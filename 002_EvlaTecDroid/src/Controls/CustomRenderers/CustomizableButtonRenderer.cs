@@ -6,6 +6,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xamarin.Forms.Platform.Android.AppCompat;
 
+[assembly: ExportRenderer(typeof(CustomizableButton), typeof(EvlaTec.Droid.Controls.CustomRenderers.CustomizableButtonRenderer))]
 namespace EvlaTec.Droid.Controls.CustomRenderers
 {
     /// <summary>

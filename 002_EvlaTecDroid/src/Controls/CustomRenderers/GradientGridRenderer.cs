@@ -5,6 +5,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Color = Xamarin.Forms.Color;
 
+[assembly: ExportRenderer(typeof(GradientGrid), typeof(EvlaTec.Droid.Controls.CustomRenderers.GradientGridRenderer))]
 namespace EvlaTec.Droid.Controls.CustomRenderers
 {
     class GradientGridRenderer : VisualElementRenderer<GradientGrid>

@@ -7,6 +7,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using AView = Android.Views.View;
 
+[assembly: ExportRenderer(typeof(StatusPicker), typeof(EvlaTec.Droid.Controls.CustomRenderers.StatusPickerRenderer))]
 namespace EvlaTec.Droid.Controls.CustomRenderers
 {
     public class StatusPickerRenderer : PickerRenderer
