@@ -42,12 +42,13 @@ namespace EvlaTec.Core.DAL.Database.Shipment
         }
 
         /// <summary>
-        /// The content of an order stored under the given tour type, with its child rows; null when
-        /// there is none.
+        /// The content of an order stored under the given tour type (any type for All), with its
+        /// child rows; null when there is none.
         /// </summary>
         public ShipmentContentEntity ReadByOrderId(int? orderId, TourType tourType)
         {
-            var entities = Dal.ReadAll("SELECT * FROM ShipmentContentEntity WHERE OrderId = ? AND TourType = ? LIMIT 1", orderId, (int)tourType);
+            // TourType.All reads the order's content whatever its tour type.
+            var entities = Dal.ReadAll("SELECT * FROM ShipmentContentEntity WHERE OrderId = ? AND (? OR TourType = ?) LIMIT 1", orderId, tourType == TourType.All, (int)tourType);
             var entity = entities?.FirstOrDefault();
 
             if (entity != null)
