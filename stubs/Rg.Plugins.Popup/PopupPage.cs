@@ -70,10 +70,16 @@ namespace Rg.Plugins.Popup.Services
             return Task.CompletedTask;
         }
 
+        readonly HashSet<PopupPage> _closing = new HashSet<PopupPage>();
+
+        // A popup whose closing asks to close it again is closed once.
         internal void Remove(PopupPage page)
         {
+            if (!_closing.Add(page))
+                return;
             page.SendDisappearingAnimationBegin();
             _stack.Remove(page);
+            _closing.Remove(page);
             page.SendDisappearing();
             page.Parent = null;
         }

@@ -165,6 +165,7 @@ namespace EvlaTec.Tests
             public void SetCulture(CultureInfo ci) { }
             public CultureInfo GetCulture() => GetDefaultCulture();
             public CultureInfo GetDefaultCulture() => new CultureInfo("en-US");
+            public CultureInfo GetSavedCulture() => GetDefaultCulture();
             public void Initialize(ServiceAccessor accessor) { }
         }
 

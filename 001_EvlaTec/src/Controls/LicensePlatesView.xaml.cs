@@ -133,7 +133,7 @@ namespace EvlaTec.Controls
 			{
 				IsControlEnabled = false;
 				await view.RunShrinkAnimation();
-				await DependencyService.Get<INavigationManager>().GoToPopupAction(Core.Common.Enumes.PopupNavigationAction.PushPopupAsync, GetLicensePlateEditorParameter(), Core.Common.Enumes.NavigationAction.LicensePlateEditor);
+				await DependencyService.Get<INavigationManager>().GoToPopupAction(Core.Common.Enumes.PopupNavigationAction.PushPopupAsync, GetLicensePlateEditorParameter(), Core.Common.Enumes.NavigationAction.None);
 				IsControlEnabled = true;
 			}
 		}

@@ -19,9 +19,6 @@ namespace EvlaTec.Controls
         public NavigationToolbar()
         {
             InitializeComponent();
-            // The buttons' own XAML names its root, so their names are set here.
-            btnBack.StyleId = "btnBack";
-            btnMenu.StyleId = "btnMenu";
 
             // Until a page gives a title, the theme's toolbar title shows.
             lblTitle.SetDynamicResource(Label.TextProperty, "ToolbarTitle");

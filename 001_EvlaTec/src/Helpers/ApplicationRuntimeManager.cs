@@ -125,9 +125,9 @@ namespace EvlaTec.Helpers
                 return;
             }
 
-            var culture = CultureInfoManager.GetDeviceCultureInfo();
+            var culture = LocalizationManager.GetSavedCulture();
             AppSpedResources.Culture = culture;
-            CultureInfoManager.SetLocale(culture);
+            LocalizationManager.SetCulture(culture);
         }
 
         /// <summary>

@@ -130,6 +130,7 @@ namespace EvlaTec.Helpers
 
         private void SetTemplate<T>(NavigationAction action) where T : PageViewBase, new()
         {
+            System.Console.WriteLine("DBG SetTemplate " + typeof(T).Name + " " + _cachedTemplates.ContainsKey(typeof(T)));
             if (_cachedTemplates.ContainsKey(typeof(T)))
             {
                 try
@@ -144,6 +145,7 @@ namespace EvlaTec.Helpers
                 {
                     // On a parse failure a new page of the same type is built, bound to the page's
                     // view model, and the error is logged.
+                    System.Console.WriteLine("DBG SetTemplate fail " + exception);
                     new T { BindingContext = this._navigationManager.GetPageViewModel(action) };
                     this._eventLogger.Error(new Exception($"XAML parsing failed; Ex: {exception.Message}"), nameof(SetTemplate));
                 }
@@ -180,7 +182,7 @@ namespace EvlaTec.Helpers
 
                 string decodedXaml = encoding.GetString(binaryXaml, 0, binaryXaml.Length);
 
-                if (decodedXaml.StartsWith(bom))
+                if (decodedXaml.StartsWith(bom, StringComparison.Ordinal))
                 {
                     decodedXaml = decodedXaml.Remove(0, bom.Length);
                 }

@@ -16,7 +16,7 @@ namespace EvlaTec.Core.Common.Enumes
         LicensePlateEditor,
         LicensePlatesEditor = LicensePlateEditor,
         PushPopupAsync = LicensePlateEditor,
-        CloseLicensePlateEditor,
+        CloseLicensePlateEditor = LicensePlateEditor,
         PhotoViewer,
         PhotoView = PhotoViewer,
         ImagePopup = PhotoViewer,

@@ -53,9 +53,11 @@ namespace EvlaTec.Controls.Behaviors
 
         private void OnEvent(object sender, EventArgs eventArgs)
         {
-            if (Command != null && Command.CanExecute(CommandParameter))
+            // Without a parameter (not bound yet) the event args go instead, which a typed command refuses.
+            object parameter = CommandParameter ?? eventArgs;
+            if (Command != null && Command.CanExecute(parameter))
             {
-                Command.Execute(CommandParameter);
+                Command.Execute(parameter);
             }
         }
     }

@@ -25,5 +25,6 @@ namespace EvlaTec.Interfaces.Helpers
         void SetCulture(CultureInfo ci);
         CultureInfo GetCulture();
         CultureInfo GetDefaultCulture();
+        CultureInfo GetSavedCulture();
     }
 }

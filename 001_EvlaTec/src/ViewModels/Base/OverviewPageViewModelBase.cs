@@ -207,6 +207,7 @@ namespace EvlaTec.ViewModels.Base
 
             switch (previousAction)
             {
+                case NavigationAction.Popup:
                 case NavigationAction.LicensePlateEditor:
 
                     if (argument is LicensePlaterEditorParameter parameter)
@@ -307,6 +308,11 @@ namespace EvlaTec.ViewModels.Base
         /// Verification then runs on the previously stored setting.
         /// </summary>
         public void OnTourLoadingCompleted(ShipmentViewModel shipmentViewModel)
+        {
+            System.Console.WriteLine("DBG OnTourLoadingCompleted " + GetHashCode() + " sh=" + (shipmentViewModel==null) + " content=" + (shipmentViewModel?.ShipmentContentEntity==null)+ " thread=" + System.Environment.CurrentManagedThreadId);
+            try { OnTourLoadingCompleted2(shipmentViewModel); } catch (System.Exception e) { System.Console.WriteLine("DBG " + e); }
+        }
+        public void OnTourLoadingCompleted2(ShipmentViewModel shipmentViewModel)
         {
             if(shipmentViewModel!=null)
             {

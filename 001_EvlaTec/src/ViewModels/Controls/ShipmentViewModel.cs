@@ -72,6 +72,7 @@ namespace EvlaTec.ViewModels.Controls
             set
             {
                 _isShipmentCached = value;
+                System.Console.WriteLine("DBGH cached set " + GetHashCode() + " thread " + System.Environment.CurrentManagedThreadId);
                 OnPropertyChanged(nameof(IsShipmentCached));
                 RefreshEnabledProperties();
             }
@@ -213,6 +214,7 @@ namespace EvlaTec.ViewModels.Controls
 
         private async void OpenDetails()
         {
+            System.Console.WriteLine("DBGH OpenDetails " + _parent.NavigationManager.CurrentAction);
             await _parent.NavigationManager.GoToAction(_parent.NavigationManager.CurrentAction, NavigationAction.Details, this);
         }
 

@@ -294,7 +294,7 @@ namespace EvlaTec.ViewModels.Pages
                     return;
                 }
 
-                else if (previousAction == NavigationAction.LicensePlateEditor && argument is LicensePlaterEditorParameter parameter)
+                else if ((previousAction == NavigationAction.LicensePlateEditor || previousAction == NavigationAction.Popup) && argument is LicensePlaterEditorParameter parameter)
                 {
                     HandleLicensePlatesValidation(parameter);
                     return;

@@ -28,7 +28,7 @@ namespace EvlaTec.ViewModels.Pages
     {
         private ObservableCollection<WebApiViewModel> _availableWebApis;
         private WebApiViewModel _webApiEntity;
-        private bool _isSendGeolocationEnabled;
+        private bool _isSendGeolocationEnabled = true;
         private int _pollingInterval;
         private string _user = string.Empty;
         private string _ulr = string.Empty;

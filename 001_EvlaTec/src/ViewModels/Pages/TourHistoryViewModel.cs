@@ -312,9 +312,11 @@ namespace EvlaTec.ViewModels.Pages
                 foreach (int id in e.NewItems)
                 {
                     ShipmentViewModel viewModel = this.ShipmentHistory.FirstOrDefault(p => p.ShipmentEntity.EvlaTecId == id);
+                    System.Console.WriteLine("DBGH id " + id + " vm " + (viewModel != null));
                     if (viewModel != null)
                     {
                         ShipmentContentEntity entity = this.GetContent(id, ShipmentHistoryId);
+                        System.Console.WriteLine("DBGH content " + (entity != null) + " wf " + string.Join(",", (IEnumerable<int>)this.ShipmentHistoryEntity.Workflows?.Keys ?? new List<int>()) + " order " + entity?.OrderId);
 
                         if (entity != null)
                         {

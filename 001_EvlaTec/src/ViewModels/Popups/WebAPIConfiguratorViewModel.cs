@@ -172,8 +172,9 @@ namespace EvlaTec.ViewModels.Popups
             base.PopupClosed();
 
             // The possibly edited list goes back to the opener each time the popup closes, whether
-            // or not anything changed.
-            await ServiceAccessor.NavigationManager.GoBackFromPopup(NavigationAction.Popup, PopupNavigationAction.WebApiConfigurator, AvailableWebApis);
+            // or not anything changed; once (going back closes the popup, which calls this again).
+            if (ServiceAccessor.NavigationManager.CurrentPopupAction == PopupNavigationAction.WebApiConfigurator)
+                await ServiceAccessor.NavigationManager.GoBackFromPopup(ServiceAccessor.NavigationManager.CurrentAction, PopupNavigationAction.WebApiConfigurator, AvailableWebApis);
         }
         #endregion
     }
