@@ -219,6 +219,8 @@ namespace EvlaTec.Core.BLL
                 return operationResult;
             }
 
+            // After a change of user no token is stored: the new one is taken whole.
+            CurrentWebApi.EvlaTecWebApiTokenEntity = CurrentWebApi.EvlaTecWebApiTokenEntity ?? gettedWebApiEntity.Result.EvlaTecWebApiTokenEntity;
             CurrentWebApi.EvlaTecWebApiTokenEntity.ExpirationDate =
                 gettedWebApiEntity.Result.EvlaTecWebApiTokenEntity.ExpirationDate;
             CurrentWebApi.EvlaTecWebApiTokenEntity.Token =

@@ -78,6 +78,7 @@ namespace Phone
                     case "pick": result = OnUi(() => Touch.Pick(rest)); break;
                     case "back": result = OnUi(Touch.Back); break;
                     case "draw": result = OnUi(() => Touch.Draw(rest)); break;
+                    case "pull": result = OnUi(() => Touch.Pull(rest)); break;
                     case "sleep": ActivityThread.MoveToBackground(); result = "app in background"; break;
                     case "resume":
                         // From the launcher: the running activity comes back, or a new one starts when the app was closed.
@@ -120,7 +121,7 @@ namespace Phone
                         result = "waited " + rest + " s";
                         break;
                     default:
-                        result = "unknown command " + verb + " (screen, tap, type, pick, draw, back, sleep, resume, gps, photo, push, notifications, open-notification, wait, quit)";
+                        result = "unknown command " + verb + " (screen, tap, type, pick, draw, pull, back, sleep, resume, gps, photo, push, notifications, open-notification, wait, quit)";
                         break;
                 }
             }

@@ -104,6 +104,20 @@ namespace Phone
             Send("Released", 0.9, 0.5);
         }
 
+        /// <summary>pull [name]: pulls a list down to refresh it, as the platform does when pull-to-refresh is on.</summary>
+        public static string Pull(string query)
+        {
+            var nodes = Touchable(Screen.Walk()).Where(n => n.Target is ListView).ToList();
+            var node = query.Length == 0 ? nodes.FirstOrDefault() : Find(nodes, query, n => true, null, out _);
+            if (node == null)
+                return "no list" + (query.Length == 0 ? "" : " matches \"" + query + "\"") + " on the screen";
+            var list = (ListView)node.Target;
+            if (!list.IsPullToRefreshEnabled || !list.IsEnabled)
+                return "the list does not refresh on a pull";
+            ((IListViewController)list).SendRefreshing();
+            return "pulled " + Describe(node) + " to refresh";
+        }
+
         /// <summary>The back key: an open dialog is cancelled; otherwise the activity gets it (the app hands it to its popups and pages).</summary>
         public static string Back()
         {

@@ -152,13 +152,20 @@ namespace EvlaTec.Core.DAL.Database.WebApi
             if (entity.AppSpedWebApiSettingsEntity != null)
             {
                 entity.AppSpedWebApiSettingsEntity.AppSpedWebApiEntityId = entity.EvlaTecId;
-                m_WebApiSettingsDatabaseDal.Update(entity.AppSpedWebApiSettingsEntity);
+                // A child not stored yet (id 0) is created.
+                if (entity.AppSpedWebApiSettingsEntity.EvlaTecId == 0)
+                    m_WebApiSettingsDatabaseDal.Create(entity.AppSpedWebApiSettingsEntity);
+                else
+                    m_WebApiSettingsDatabaseDal.Update(entity.AppSpedWebApiSettingsEntity);
             }
 
             if (entity.EvlaTecWebApiTokenEntity != null)
             {
                 entity.EvlaTecWebApiTokenEntity.AppSpedWebApiEntityId = entity.EvlaTecId;
-                m_WebApiTokenDatabaseDal.Update(entity.EvlaTecWebApiTokenEntity);
+                if (entity.EvlaTecWebApiTokenEntity.EvlaTecId == 0)
+                    m_WebApiTokenDatabaseDal.Create(entity.EvlaTecWebApiTokenEntity);
+                else
+                    m_WebApiTokenDatabaseDal.Update(entity.EvlaTecWebApiTokenEntity);
             }
         }
     }

@@ -72,7 +72,6 @@ namespace EvlaTec.ViewModels.Controls
             set
             {
                 _isShipmentCached = value;
-                System.Console.WriteLine("DBGH cached set " + GetHashCode() + " thread " + System.Environment.CurrentManagedThreadId);
                 OnPropertyChanged(nameof(IsShipmentCached));
                 RefreshEnabledProperties();
             }
@@ -214,7 +213,6 @@ namespace EvlaTec.ViewModels.Controls
 
         private async void OpenDetails()
         {
-            System.Console.WriteLine("DBGH OpenDetails " + _parent.NavigationManager.CurrentAction);
             await _parent.NavigationManager.GoToAction(_parent.NavigationManager.CurrentAction, NavigationAction.Details, this);
         }
 

@@ -198,9 +198,9 @@ namespace EvlaTec.ViewModels.Pages
         #region Navigation Methods
         public override void OnNavigatedFrom(NavigationAction previousAction, object argument, bool isBackAction)
         {
-            // Only navigation from the chat details action carries a ConversationViewModel; other
-            // actions leave the current conversation as it is.
-            if (previousAction == NavigationAction.ChatDetails)
+            // Only navigation from the chat list carries a ConversationViewModel; other actions
+            // leave the current conversation as it is.
+            if (previousAction == NavigationAction.Chat)
             {
                 Conversation = (ConversationViewModel)argument;
                 LoadParameters();

@@ -33,6 +33,7 @@ namespace EvlaTec.ViewModels.Pages
         /// </summary>
         private List<ChatMessageEntity> _pendingChatMessages;
         private bool _isCachingInProgress;
+        private NavigationAction _previousAction;
 
         public ChatPageViewModel(ServiceAccessor serviceAccessor) : base(serviceAccessor)
         {
@@ -93,6 +94,7 @@ namespace EvlaTec.ViewModels.Pages
                 foreach (int id in e.NewItems)
                 {
                     var cvm = Conversations.FirstOrDefault(p => p.ConversationEntity.EvlaTecId == id);
+                    System.Console.WriteLine("DBGC cached " + id + " cvm " + (cvm != null) + " count " + Conversations.Count);
 
                     if (cvm != null)
                     {
@@ -100,7 +102,9 @@ namespace EvlaTec.ViewModels.Pages
                         {
                             // Loading runs off the main thread, while the busy and cached flags
                             // are set on the main thread for binding.
-                            var chatPartnerEntity = GetConversationMessages(id);
+                            ChatPartnerEntity chatPartnerEntity = null;
+                            try { chatPartnerEntity = GetConversationMessages(id); } catch (Exception ex) { System.Console.WriteLine("DBGC " + ex); }
+                            System.Console.WriteLine("DBGC filled " + id + " msgs " + chatPartnerEntity?.Messages?.Count);
                             cvm.ConversationEntity = chatPartnerEntity;
 
                             
@@ -119,7 +123,7 @@ namespace EvlaTec.ViewModels.Pages
         private void CachingCompleted(object sender, EventArgs e)
         {
 
-            // ToList takes a snapshot so the busy flags can change while iterating.
+            System.Console.WriteLine("DBGC completed count " + Conversations.Count);
             foreach (var cvm in Conversations.Where(p => p.IsBusy).ToList())
             {
                 cvm.IsBusy = false;
@@ -208,9 +212,9 @@ namespace EvlaTec.ViewModels.Pages
 
                 if (conversationsResult.Success)
                 {
-                    // The list is filled on the main thread, while caching is started straight
-                    // from the worker, so cache events may come before the list is filled.
-                    Device.BeginInvokeOnMainThread(() => AddEntitiesAsViewModels(conversationsResult.Result));
+                    // The list is filled on the main thread before caching starts, so each cache
+                    // event finds its row.
+                    await Device.InvokeOnMainThreadAsync(() => AddEntitiesAsViewModels(conversationsResult.Result));
                     ServiceAccessor.ChatBLL.StartCaching(conversationsResult.Result);
                 }
                 else
@@ -240,6 +244,7 @@ namespace EvlaTec.ViewModels.Pages
         #region Navigation Methods
         public override void OnNavigatedFrom(NavigationAction previousAction, object argument, bool isBackAction)
         {
+                _previousAction = previousAction;
                 base.OnNavigatedFrom(previousAction, argument, false);
         }
 
@@ -247,7 +252,7 @@ namespace EvlaTec.ViewModels.Pages
         {
             // Reloads only when returning from chat details and no caching is running; otherwise
             // it only refreshes the markers.
-            if (ServiceAccessor.NavigationManager.MainAction == NavigationAction.ChatDetails && !IsCachingInProgress)
+            if (_previousAction == NavigationAction.ChatDetails && !IsCachingInProgress)
             {
                 LoadData();
             }

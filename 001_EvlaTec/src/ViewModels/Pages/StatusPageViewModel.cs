@@ -369,6 +369,7 @@ namespace EvlaTec.ViewModels.Pages
             entity.Receipt = User ?? string.Empty;
             entity.StatusDate = dateTime.Date;
             entity.StatusTime = dateTime;
+            entity.GeoPosDate = dateTime;
             entity.StatusType = WorkflowStatusType;
             entity.ExternalOrderFields = shipment.ShipmentContentEntity?.ExtOrderFields;
 

@@ -285,11 +285,14 @@ namespace EvlaTec.ViewModels.Pages
         /// <param name="entity">The entity containing content over this shipment</param>
         private void UpdateContentWithWorkflow(ShipmentContentEntity entity)
         {
-            // Workflows is indexed by the content's OrderId, and ShipmentHistoryEntity must
-            // already be set by LoadData.
-            entity.AppSpedWorkflowEntity = this.ShipmentHistoryEntity.Workflows[entity.OrderId];
-
-            this.ServiceAccessor.ShipmentHistoryBLL.UpdateShipmentContent(entity);
+            // Workflows is indexed by the content's OrderId; offline (no Workflows) the content
+            // keeps the workflow stored with it.
+            ShipmentWorkflowEntity workflow;
+            if (this.ShipmentHistoryEntity.Workflows != null && this.ShipmentHistoryEntity.Workflows.TryGetValue(entity.OrderId, out workflow))
+            {
+                entity.AppSpedWorkflowEntity = workflow;
+                this.ServiceAccessor.ShipmentHistoryBLL.UpdateShipmentContent(entity);
+            }
         }
 
         #endregion
@@ -312,11 +315,9 @@ namespace EvlaTec.ViewModels.Pages
                 foreach (int id in e.NewItems)
                 {
                     ShipmentViewModel viewModel = this.ShipmentHistory.FirstOrDefault(p => p.ShipmentEntity.EvlaTecId == id);
-                    System.Console.WriteLine("DBGH id " + id + " vm " + (viewModel != null));
                     if (viewModel != null)
                     {
                         ShipmentContentEntity entity = this.GetContent(id, ShipmentHistoryId);
-                        System.Console.WriteLine("DBGH content " + (entity != null) + " wf " + string.Join(",", (IEnumerable<int>)this.ShipmentHistoryEntity.Workflows?.Keys ?? new List<int>()) + " order " + entity?.OrderId);
 
                         if (entity != null)
                         {

@@ -159,7 +159,7 @@ namespace EvlaTec.ViewModels.Popups
                 MenuEntries.Remove(menuEntry);
             }
 
-            if (!args.Entity.AppSpedWebApiSettingsEntity.LegalNoticeURL.IsNullOrEmpty())
+            if (!(args.Entity.AppSpedWebApiSettingsEntity?.LegalNoticeURL).IsNullOrEmpty())
             {
                 // The re-created entry is added at the end of the list, not where it was before.
                 MenuEntries.Add(_menuEntryFactory.Create(new NavigationFlow(NavigationAction.MenuPage,
