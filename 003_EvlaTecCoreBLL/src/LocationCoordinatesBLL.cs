@@ -30,11 +30,12 @@ namespace EvlaTec.Core.BLL
         }
 
         /// <summary>
-        /// The latest position row was already sent; it is kept only to stamp statuses.
+        /// The latest position row was already sent; it is kept only to stamp statuses. Stop
+        /// coordinates share the table but belong to no web API: they are not positions to send.
         /// </summary>
         protected override IReadOnlyList<LocationCoordinatesEntity> GetDataToSynchronize()
         {
-            return base.GetDataToSynchronize()?.Where(s => !s.IsLatestGeoposition).ToList();
+            return base.GetDataToSynchronize()?.Where(s => !s.IsLatestGeoposition && s.AppSpedWebApiEntityId != 0).ToList();
         }
 
         /// <summary>

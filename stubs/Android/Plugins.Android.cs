@@ -81,6 +81,16 @@ namespace Plugin.FirebasePushNotification
         {
             if (createDefaultNotificationChannel && context.GetSystemService(Context.NotificationService) is NotificationManager manager)
                 manager.CreateNotificationChannel(new NotificationChannel(DefaultNotificationChannelId, "General", NotificationImportance.Default));
+            // Registration hands out the installation's token (kept with the app's data), a new one when reset.
+            if (autoRegistration)
+                CrossFirebasePushNotification.Current.SetToken(resetToken ? null : InstallationToken());
+        }
+
+        private static string InstallationToken()
+        {
+            var folder = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+            using (var md5 = System.Security.Cryptography.MD5.Create())
+                return new Guid(md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(folder))).ToString("N");
         }
 
         public static void ProcessIntent(Activity activity, Intent intent, bool enableDelayedResponse = true)

@@ -92,6 +92,13 @@ namespace Phone
                         OnUi(() => { Plugin.Geolocator.CrossGeolocator.Current.SetPosition(lat, lon); return ""; });
                         result = "position " + lat.ToString(CultureInfo.InvariantCulture) + " " + lon.ToString(CultureInfo.InvariantCulture);
                         break;
+                    case "activity":
+                        // The phone's activity recognition: in-vehicle, on-bicycle, on-foot, still, unknown, tilting, walking, running.
+                        var kind = typeof(Android.Gms.Location.DetectedActivity).GetField(rest.Replace("-", ""), System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.IgnoreCase);
+                        if (kind == null) { result = "no activity " + rest; break; }
+                        Android.Gms.Location.ActivityRecognitionClient.Detect((int)kind.GetValue(null));
+                        result = "activity " + kind.Name;
+                        break;
                     case "photo":
                         var path = Path.GetFullPath(rest);
                         if (!File.Exists(path)) { result = "no file " + path; break; }
@@ -104,6 +111,12 @@ namespace Phone
                         // Firebase hands data messages to the app on a worker thread.
                         Task.Run(() => Plugin.FirebasePushNotification.CrossFirebasePushNotification.Current.Deliver(payload)).GetAwaiter().GetResult();
                         result = "push delivered";
+                        break;
+                    case "network":
+                        // Flight mode: off cuts the network, on gives it back (the machine's state).
+                        if (rest != "on" && rest != "off") { result = "bad arguments for network: on or off"; break; }
+                        Plugin.Connectivity.CrossConnectivity.Current.SetConnected(rest == "on" ? (bool?)null : false);
+                        result = "network " + rest;
                         break;
                     case "notifications":
                         result = string.Join(Environment.NewLine, NotificationManager.Posted.Select((n, i) => (i + 1) + ". " + n.Notification.Title + " | " + n.Notification.Text + " (id " + n.Id + ")").DefaultIfEmpty("no notifications"));
@@ -121,7 +134,7 @@ namespace Phone
                         result = "waited " + rest + " s";
                         break;
                     default:
-                        result = "unknown command " + verb + " (screen, tap, type, pick, draw, pull, back, sleep, resume, gps, photo, push, notifications, open-notification, wait, quit)";
+                        result = "unknown command " + verb + " (screen, tap, type, pick, draw, pull, back, sleep, resume, gps, activity, photo, network, push, notifications, open-notification, wait, quit)";
                         break;
                 }
             }

@@ -297,8 +297,9 @@ public class Store
         };
     }).ToArray());
 
+    // Newest first: the conversation list shows the time of the first message it gets.
     public JsonNode ChatMessages(string user, string partnerId, bool onlyUnread) =>
-        new JsonArray(Conversation(user, partnerId).Where(m => !onlyUnread || (Incoming(m) && !(bool)m["IsRead"])).Select(m => (JsonNode)new JsonObject
+        new JsonArray(Conversation(user, partnerId).Reverse().Where(m => !onlyUnread || (Incoming(m) && !(bool)m["IsRead"])).Select(m => (JsonNode)new JsonObject
         {
             ["WebSpedChatMessageId"] = I(m["Id"]), ["MessageText"] = Web(S(m["MessageText"])), ["SenderId"] = S(m["SenderId"]),
             ["CreatedOn"] = S(m["CreatedOn"]), ["IsRead"] = (bool)m["IsRead"]

@@ -130,7 +130,6 @@ namespace EvlaTec.Helpers
 
         private void SetTemplate<T>(NavigationAction action) where T : PageViewBase, new()
         {
-            System.Console.WriteLine("DBG SetTemplate " + typeof(T).Name + " " + _cachedTemplates.ContainsKey(typeof(T)));
             if (_cachedTemplates.ContainsKey(typeof(T)))
             {
                 try
@@ -145,7 +144,6 @@ namespace EvlaTec.Helpers
                 {
                     // On a parse failure a new page of the same type is built, bound to the page's
                     // view model, and the error is logged.
-                    System.Console.WriteLine("DBG SetTemplate fail " + exception);
                     new T { BindingContext = this._navigationManager.GetPageViewModel(action) };
                     this._eventLogger.Error(new Exception($"XAML parsing failed; Ex: {exception.Message}"), nameof(SetTemplate));
                 }

@@ -309,14 +309,9 @@ namespace EvlaTec.ViewModels.Base
         /// </summary>
         public void OnTourLoadingCompleted(ShipmentViewModel shipmentViewModel)
         {
-            System.Console.WriteLine("DBG OnTourLoadingCompleted " + GetHashCode() + " sh=" + (shipmentViewModel==null) + " content=" + (shipmentViewModel?.ShipmentContentEntity==null)+ " thread=" + System.Environment.CurrentManagedThreadId);
-            try { OnTourLoadingCompleted2(shipmentViewModel); } catch (System.Exception e) { System.Console.WriteLine("DBG " + e); }
-        }
-        public void OnTourLoadingCompleted2(ShipmentViewModel shipmentViewModel)
-        {
             if(shipmentViewModel!=null)
             {
-                IsValidationForLicensePlatesRequired = (shipmentViewModel != null && shipmentViewModel.ShipmentContentEntity.AppSpedWorkflowEntity != null) ? shipmentViewModel.ShipmentContentEntity.AppSpedWorkflowEntity.VerifyLicensePlates : false;
+                IsValidationForLicensePlatesRequired = (shipmentViewModel != null && shipmentViewModel.ShipmentContentEntity?.AppSpedWorkflowEntity != null) ? shipmentViewModel.ShipmentContentEntity.AppSpedWorkflowEntity.VerifyLicensePlates : false;
                 TrailerLicensePlate = shipmentViewModel != null ? shipmentViewModel.ShipmentEntity.TrailerLicensePlate : TrailerLicensePlate;
                 TruckLicensePlate = shipmentViewModel != null ? shipmentViewModel.ShipmentEntity.TruckLicensePlate : TruckLicensePlate;
 

@@ -63,6 +63,7 @@ namespace EvlaTec.ViewModels.Popups
 
         public void UpdateNotifications()
         {
+            MenuEntries.ForEach(p => p.RefresNotifications());
         }
 
         private void Initialize()

@@ -26,13 +26,15 @@ namespace EvlaTec.Droid.Services.IntentServices
         }
 
         /// <summary>
-        /// IntentService runs this on a worker thread, one intent at a time. ExtractResult returns
-        /// null for an intent without a recognition result.
+        /// IntentService runs this on a worker thread, one intent at a time. An intent without a
+        /// recognition result changes nothing.
         /// </summary>
         protected override void OnHandleIntent(Intent intent)
         {
             var result = ActivityRecognitionResult.ExtractResult(intent);
-            var activity = result.MostProbableActivity;
+            var activity = result?.MostProbableActivity;
+            if (activity == null)
+                return;
 
             // Only the most probable type is kept and its confidence is dropped. Any type code not
             // listed maps to Unknown.
