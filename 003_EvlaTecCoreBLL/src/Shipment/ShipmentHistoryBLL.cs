@@ -155,15 +155,17 @@ namespace EvlaTec.Core.BLL.Shipment
 
             using (new PerformanceMonitor($"Inserts shipment content for OrderId: {overview.OrderInternalNo}", nameof(GetContentByOverviewFromApiAsync)))
             {
-                // Existing content for this history id is deleted even when the web returns
-                // nothing, so a failed fetch leaves no stale content behind.
-                ShipmentContentDatabaseDAL.Delete(historyId.ToString(), nameof(ShipmentContentEntity.AppSpedShipmentHistoryId));
+                // The order's existing history content is deleted even when the web returns
+                // nothing, so a failed fetch leaves no stale content behind; the other shipments of
+                // this history keep theirs.
+                var oldContent = ShipmentContentDatabaseDAL.ReadByOrderId(overview.OrderInternalNo, TourType.History);
+                if (oldContent != null)
+                    ShipmentContentDatabaseDAL.Delete(oldContent);
 
                 if (shipmentContent != null)
                 {
                     shipmentContent.TourType = TourType.History;
-                    // The history id is set again on the new row so that the next fetch deletes
-                    // and replaces it.
+                    // The history id is set again on the new row.
                     shipmentContent.AppSpedShipmentHistoryId = historyId;
                     ShipmentContentDatabaseDAL.Create(shipmentContent);
                     isSuccessful = true;

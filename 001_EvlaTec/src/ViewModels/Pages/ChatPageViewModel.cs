@@ -94,7 +94,6 @@ namespace EvlaTec.ViewModels.Pages
                 foreach (int id in e.NewItems)
                 {
                     var cvm = Conversations.FirstOrDefault(p => p.ConversationEntity.EvlaTecId == id);
-                    System.Console.WriteLine("DBGC cached " + id + " cvm " + (cvm != null) + " count " + Conversations.Count);
 
                     if (cvm != null)
                     {
@@ -102,9 +101,7 @@ namespace EvlaTec.ViewModels.Pages
                         {
                             // Loading runs off the main thread, while the busy and cached flags
                             // are set on the main thread for binding.
-                            ChatPartnerEntity chatPartnerEntity = null;
-                            try { chatPartnerEntity = GetConversationMessages(id); } catch (Exception ex) { System.Console.WriteLine("DBGC " + ex); }
-                            System.Console.WriteLine("DBGC filled " + id + " msgs " + chatPartnerEntity?.Messages?.Count);
+                            var chatPartnerEntity = GetConversationMessages(id);
                             cvm.ConversationEntity = chatPartnerEntity;
 
                             
@@ -123,7 +120,7 @@ namespace EvlaTec.ViewModels.Pages
         private void CachingCompleted(object sender, EventArgs e)
         {
 
-            System.Console.WriteLine("DBGC completed count " + Conversations.Count);
+            // ToList takes a snapshot so the busy flags can change while iterating.
             foreach (var cvm in Conversations.Where(p => p.IsBusy).ToList())
             {
                 cvm.IsBusy = false;

@@ -1,0 +1,32 @@
+using System;
+using System.IO;
+using Xunit;
+
+namespace EvlaTec.Tests
+{
+    /// <summary>Issue 13: set a pickup status with sub-status, photo and signature on a station.</summary>
+    public class Job13StatusTests
+    {
+        [Fact]
+        public void PickupWithPhotoAndSignatureReachesTheBackEnd()
+        {
+            var photo = Path.Combine(Path.GetTempPath(), "job13-cmr.png");
+            File.WriteAllBytes(photo, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGP4z8AAAAMBAQDJ/pLvAAAAAElFTkSuQmCC"));
+            using (var session = new PhoneSession().StartServer())
+            {
+                session.Phone(PhoneSession.Login);
+                var output = session.Phone("tap Status", "type Entry 1001", "tap ic_refresh_button.png", "tap Save",
+                    "tap ic_pickup.png", "pick Select Loaded", "tap Switch[1]", "type Editor at ramp 4", "photo " + photo,
+                    "tap ic_camera_add.png", "draw", "tap Pickup", "screen");
+
+                Assert.Contains("OverviewPageView", Job01FirstStartTests.Step(output, "screen"));
+                var state = session.ServerState();
+                Assert.Contains("\"OrderId\":70001,\"OrderStatusId\":10,\"Text\":\"at ramp 4\"", state);
+                Assert.Contains("\"OrderId\":70001,\"OrderStatusId\":11", state);
+                Assert.Contains("\"DMSDocTypeId\":100", state);
+                Assert.Contains("\"FileName\":\"Signature.png\"", state);
+                Assert.Contains("\"HasPickupStatus\":true", state);
+            }
+        }
+    }
+}

@@ -1,0 +1,29 @@
+using System.Linq;
+using Xunit;
+
+namespace EvlaTec.Tests
+{
+    /// <summary>Issue 14: accept a pending tour onto the overview; the history lists the back end's past shipments.</summary>
+    public class Job14PendingHistoryTests
+    {
+        [Fact]
+        public void AcceptedPendingTourIsLoadedAndHistoryListsPastShipments()
+        {
+            using (var session = new PhoneSession().StartServer())
+            {
+                var output = session.Phone(PhoneSession.Login.Concat(new[] { "tap Pending tours", "wait 1", "screen", "tap 1003", "tap Confirm", "wait 1", "screen", "back",
+                    "tap ic_menu.png", "tap History", "wait 1", "screen", "pull", "wait 1", "tap Details", "screen" }).ToArray());
+
+                Assert.Contains("DE-Hamburg - DE-Hanover", Job01FirstStartTests.Step(output, "screen", 1));
+                var overview = Job01FirstStartTests.Step(output, "screen", 2);
+                Assert.Contains("Entry \"1003\"", overview);
+                Assert.Contains("Zeta Hafen GmbH", overview);
+                var history = Job01FirstStartTests.Step(output, "screen", 3);
+                Assert.Contains("1690001 / REF-69001 / LS-69001", history);
+                Assert.Contains("1690002 / REF-69002", history);
+                Assert.Contains("pulled ListView to refresh", output);
+                Assert.Contains("DetailsPageView", Job01FirstStartTests.Step(output, "screen", 4));
+            }
+        }
+    }
+}

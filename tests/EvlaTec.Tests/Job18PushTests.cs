@@ -1,0 +1,33 @@
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace EvlaTec.Tests
+{
+    /// <summary>Issue 18: the push token reaches the back end; a chat push becomes a notification that opens the chat.</summary>
+    public class Job18PushTests
+    {
+        [Fact]
+        public async Task ChatPushShowsANotificationThatOpensTheChat()
+        {
+            using (var session = new PhoneSession().StartServer())
+            using (var http = new HttpClient())
+            {
+                session.Phone(PhoneSession.Login);
+                var posted = await http.PostAsync(session.Url + "/stub/chat", new StringContent("{\"User\":\"+491701234567\",\"PartnerId\":\"dispo-munich\",\"MessageText\":\"Gate 4 please\"}", Encoding.UTF8, "application/json"));
+                var id = await posted.Content.ReadAsStringAsync();
+                var output = session.Phone("sleep", "push {\"MessageType\":\"\\\"Unknown\\\"\"}",
+                    "push {\"MessageType\":\"2\",\"WebSpedChatMessageId\":\"" + id + "\",\"SentOn\":\"\\\"2026-12-14T09:00:00\\\"\",\"SenderId\":\"\\\"dispo-munich\\\"\",\"ReceiverId\":\"\\\"+491701234567\\\"\",\"MessageText\":\"%22Gate%204%20please%22\",\"IsRead\":\"false\"}",
+                    "notifications", "open-notification 2", "screen");
+
+                Assert.Contains("\"MessagingKeys\":[{\"MessagingKey\":\"", session.ServerState());
+                Assert.Contains("2. dispo-munich | Gate 4 please", output);
+                var chat = Job01FirstStartTests.Step(output, "screen");
+                Assert.Contains("ChatPageView", chat);
+                Assert.Contains("Image image=ic_notification_circle.png\n      Label \"Gate 4 please\"", chat);
+            }
+        }
+    }
+}
