@@ -219,8 +219,10 @@ namespace EvlaTec.Core.BLL
                 return operationResult;
             }
 
-            // After a change of user no token is stored: the new one is taken whole.
+            // After a change of user no token is stored, and a server added in Settings has no
+            // settings yet: the new ones are taken whole.
             CurrentWebApi.EvlaTecWebApiTokenEntity = CurrentWebApi.EvlaTecWebApiTokenEntity ?? gettedWebApiEntity.Result.EvlaTecWebApiTokenEntity;
+            CurrentWebApi.AppSpedWebApiSettingsEntity = CurrentWebApi.AppSpedWebApiSettingsEntity ?? gettedWebApiEntity.Result.AppSpedWebApiSettingsEntity;
             CurrentWebApi.EvlaTecWebApiTokenEntity.ExpirationDate =
                 gettedWebApiEntity.Result.EvlaTecWebApiTokenEntity.ExpirationDate;
             CurrentWebApi.EvlaTecWebApiTokenEntity.Token =

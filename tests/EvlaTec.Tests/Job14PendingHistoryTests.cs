@@ -3,7 +3,7 @@ using Xunit;
 
 namespace EvlaTec.Tests
 {
-    /// <summary>Issue 14: accept a pending tour onto the overview; the history lists the back end's past shipments.</summary>
+    /// <summary>Issue 14: accept a pending tour onto the overview; the history lists the back end's past shipments, offline from the cache.</summary>
     public class Job14PendingHistoryTests
     {
         [Fact]
@@ -23,6 +23,12 @@ namespace EvlaTec.Tests
                 Assert.Contains("1690002 / REF-69002", history);
                 Assert.Contains("pulled ListView to refresh", output);
                 Assert.Contains("DetailsPageView", Job01FirstStartTests.Step(output, "screen", 4));
+
+                session.StopServer();
+                output = session.Phone("tap History", "wait 1", "screen", "tap Details", "screen");
+                Assert.Contains("1690002 / REF-69002", Job01FirstStartTests.Step(output, "screen", 1));
+                Assert.Contains("The application is offline", Job01FirstStartTests.Step(output, "screen", 1));
+                Assert.Contains("DetailsPageView", Job01FirstStartTests.Step(output, "screen", 2));
             }
         }
     }

@@ -21,7 +21,9 @@ namespace EvlaTec.Tests
                 Assert.Equal(1, Queued(session));
 
                 session.Phone("network off", "network on", "wait 2");
-                Assert.Contains("\"Latitude\":52.8,\"Longitude\":13.7,\"TourNo\":1001,\"ActivityType\":0", session.ServerState().Replace(" ", ""));
+                var state = session.ServerState().Replace(" ", "");
+                Assert.Contains("\"Latitude\":52.8,\"Longitude\":13.7,\"TourNo\":1001,\"ActivityType\":0", state);
+                Assert.DoesNotContain("\"TourNo\":null", state);
                 Assert.Equal(0, Queued(session));
             }
         }

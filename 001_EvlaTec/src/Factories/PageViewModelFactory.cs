@@ -26,9 +26,10 @@ namespace EvlaTec.Factories
             {
                 case NavigationAction.Overview:
                     {
-                        // Multiple-station mode is the default when no web API is current.
+                        // Multiple-station mode is the default when no web API (or its settings, for a
+                        // server added in Settings) is current.
                         var pageMode = StationDisplayMode.MultipleStation;
-                        if (serviceAccessor.WebApiBLL.CurrentWebApi!=null)
+                        if (serviceAccessor.WebApiBLL.CurrentWebApi?.AppSpedWebApiSettingsEntity!=null)
                             pageMode = serviceAccessor.WebApiBLL.CurrentWebApi.AppSpedWebApiSettingsEntity.ApiStopMode;
                         // A mode value with no case here leaves viewModel null, and the null check
                         // below then skips setting NextAction.
