@@ -89,6 +89,8 @@ namespace EvlaTec.Tests
         public void Dispose()
         {
             StopServer();
+            if (Directory.Exists(Data))
+                Directory.Delete(Data, true);
         }
     }
 }
