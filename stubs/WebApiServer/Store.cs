@@ -1,11 +1,13 @@
 // Stands in for the back end's data: users and tokens, tours with stations and shipments (details, workflow,
 // statuses), chat partners and messages, loaded from seed.json, plus everything the app posts, kept in memory.
+// A token is its expiry and an HMAC of user and expiry under a key derived from the seed, so a restart keeps it valid.
 // Every reply is built from what is held here; the JSON shapes are the ones 005_EvlaTecCoreDALWeb reads.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Net;
+using System.Security.Cryptography;
 using System.Text;
 using System.Text.Encodings.Web;
 using System.Text.Json;
@@ -25,6 +27,7 @@ public class Store
     };
 
     readonly JsonObject seed;
+    readonly byte[] key;
     readonly Dictionary<string, (string User, DateTime Expiry)> tokens = new Dictionary<string, (string, DateTime)>();
     readonly Dictionary<string, string> lastPartner = new Dictionary<string, string>();
     readonly JsonObject received = new JsonObject
@@ -38,6 +41,7 @@ public class Store
     public Store(string seedJson)
     {
         seed = JsonNode.Parse(seedJson).AsObject();
+        key = SHA256.HashData(Encoding.UTF8.GetBytes(seedJson));
         nextMessageId = Messages.Select(m => I(m["Id"]) ?? 0).DefaultIfEmpty().Max() + 1;
     }
 
@@ -69,16 +73,22 @@ public class Store
 
     public (string Token, DateTime Expiry) Login(JsonObject user)
     {
-        string token = Guid.NewGuid().ToString("N");
-        DateTime expiry = DateTime.UtcNow.AddMinutes(I(seed["TokenLifetimeMinutes"]) ?? 720);
+        long until = DateTimeOffset.UtcNow.AddMinutes(I(seed["TokenLifetimeMinutes"]) ?? 720).ToUnixTimeSeconds();
+        string token = until + "." + Sign(S(user["Phone"]), until);
+        DateTime expiry = DateTimeOffset.FromUnixTimeSeconds(until).UtcDateTime;
         tokens[token] = (S(user["Phone"]), expiry);
         return (token, expiry);
     }
 
     public string UserOfToken(string userId, string token)
     {
-        return tokens.TryGetValue(token, out var t) && t.Expiry > DateTime.UtcNow && S(FindUser(userId)?["Phone"]) == t.User ? t.User : null;
+        string user = S(FindUser(userId)?["Phone"]);
+        string[] parts = token.Split('.');
+        return user != null && parts.Length == 2 && long.TryParse(parts[0], out long until) && until > DateTimeOffset.UtcNow.ToUnixTimeSeconds()
+            && parts[1] == Sign(user, until) ? user : null;
     }
+
+    string Sign(string user, long until) => Convert.ToHexString(HMACSHA256.HashData(key, Encoding.UTF8.GetBytes(user + "|" + until)));
 
     /// <summary>The settings body of a login: the seed settings with every XAML template Base64-encoded as the client decodes it.</summary>
     public JsonNode Settings()
