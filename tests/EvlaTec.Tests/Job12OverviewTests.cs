@@ -1,3 +1,6 @@
+using System;
+using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace EvlaTec.Tests
@@ -31,6 +34,22 @@ namespace EvlaTec.Tests
                 Assert.Contains("Packages total: 4", details);
                 Assert.Contains("Beverages", details);
                 Assert.Contains("Receiver open 8-16", Job01FirstStartTests.Step(output, "screen", 4));
+            }
+        }
+
+        [Fact]
+        public void SingleStationServerShowsShipmentsOnFirstLogin()
+        {
+            var seed = Path.Combine(Path.GetTempPath(), "job12-single-station.json");
+            File.WriteAllText(seed, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/WebApiServer/seed.json"))
+                .Replace("\"ApiStopMode\": 1", "\"ApiStopMode\": 0"));
+            using (var session = new PhoneSession().StartServer(seed))
+            {
+                var output = session.Phone(PhoneSession.Login.Concat(new[] { "tap Status", "type Entry 1001", "tap ic_refresh_button.png", "screen" }).ToArray());
+
+                var overview = Job01FirstStartTests.Step(output, "screen");
+                Assert.Contains("Label \"1700001 / REF-70001 / LS-70001\"", overview);
+                Assert.Contains("Label \"Details\" #lblText", overview);
             }
         }
     }

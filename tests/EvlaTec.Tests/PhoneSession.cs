@@ -19,7 +19,7 @@ namespace EvlaTec.Tests
         public string Url { get; private set; }
         public string Data { get; } = Path.Combine(Path.GetTempPath(), "EvlaTecPhone-" + Guid.NewGuid().ToString("N"));
 
-        public PhoneSession StartServer()
+        public PhoneSession StartServer(string seed = null)
         {
             if (Url == null)
             {
@@ -29,7 +29,7 @@ namespace EvlaTec.Tests
                 listener.Stop();
             }
             var dll = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/WebApiServer/bin/Debug/net10.0/WebApiServer.dll"));
-            _server = Start(dll, "--urls", Url);
+            _server = seed == null ? Start(dll, "--urls", Url) : Start(dll, "--urls", Url, "--seed", seed);
             using (var http = new HttpClient())
                 for (var i = 0; i < 100; i++)
                 {

@@ -139,6 +139,7 @@ namespace EvlaTec.Helpers
         {
             await InitializeConnectivityService();
             StartServices();
+            NavigationManager.InitializePageViewModel(NavigationAction.Overview, true);
             StartCaching();
 
             TemplateManager.Initialize(WebApiBLL.CurrentWebApi, NavigationManager);

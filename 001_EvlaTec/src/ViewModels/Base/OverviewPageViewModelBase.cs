@@ -452,6 +452,8 @@ namespace EvlaTec.ViewModels.Base
                         entity.OrderStatusId = tourAcknowledgeStatusId;
                         entity.StatusDate = dateTime.Date;
                         entity.StatusTime = dateTime;
+                        entity.GeoPosDate = dateTime;
+                        entity.Receipt = string.Empty;
                         entity.TourNo = TourNo.Value;
 
                         await ServiceAccessor.StatusBLL.InsertAsync(overview, entity);
