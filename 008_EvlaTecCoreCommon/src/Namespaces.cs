@@ -5,13 +5,9 @@ namespace EvlaTec.Core.Common.Resources { internal static class NamespaceMarker 
 namespace EvlaTec.Core.Common.Utils { internal static class NamespaceMarker { } }
 namespace EvlaTec.Core.Common.Tools { internal static class NamespaceMarker { } }
 namespace EvlaTec.Core.Common.Models.Pages { internal static class NamespaceMarker { } }
-namespace EvlaTec.Core.Common.Helpers { internal static class NamespaceMarker { } }
-namespace EvlaTec.Core.Common.Config { public static class Enums { } }
 namespace EvlaTec.Core.Interfaces { internal static class NamespaceMarker { } }
 namespace EvlaTec.Core.Interfaces.Core { internal static class NamespaceMarker { } }
 namespace EvlaTec.Core.Interfaces.DataAccess { internal static class NamespaceMarker { } }
-namespace EvlaTec.Core.Interfaces.LineOfService { internal static class NamespaceMarker { } }
-namespace EvlaTec.Core.Interfaces.Services { internal static class NamespaceMarker { } }
 namespace EvlaTec.Core.Enums { internal static class NamespaceMarker { } }
 namespace EvlaTec.Core.InversionOfControl { internal static class NamespaceMarker { } }
 namespace EvlaTec.Core.Localization { internal static class NamespaceMarker { } }

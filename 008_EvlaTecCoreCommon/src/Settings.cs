@@ -10,7 +10,7 @@ namespace EvlaTec.Core.Common
     /// </summary>
     public static class Settings
     {
-        public const string FileName = "EvlaTecSettings.json";
+        private const string FileName = "EvlaTecSettings.json";
 
         private static readonly object s_Lock = new object();
         private static Dictionary<string, string> s_Values;

@@ -52,7 +52,6 @@ namespace Android.App
     {
         public IntentFilterAttribute(string[] actions) { Actions = actions; }
         public string[] Actions { get; }
-        public string[] Categories { get; set; }
         public string DataScheme { get; set; }
     }
 
@@ -65,7 +64,6 @@ namespace Android.App
         public static Context Context => ActivityThread.Application;
 
         public virtual void OnCreate() { }
-        public virtual void OnTerminate() { }
     }
 
     internal enum LifecycleState { Initialized, Created, Started, Resumed, Paused, Stopped, Destroyed }
@@ -77,11 +75,10 @@ namespace Android.App
         public Intent Intent { get; set; }
         public Android.Views.Window Window { get; } = new Android.Views.Window();
         public Application Application => ActivityThread.Application;
-        public int ThemeResId { get; private set; }
         public bool IsFinishing { get; internal set; }
         public bool IsDestroyed => State == LifecycleState.Destroyed;
 
-        public virtual void SetTheme(int resid) { ThemeResId = resid; }
+        public virtual void SetTheme(int resid) { }
         public virtual void Finish() => ActivityThread.Finish(this);
 
         protected virtual void OnCreate(Bundle savedInstanceState) { }
@@ -185,10 +182,7 @@ namespace Android.App
         public string ChannelId { get; internal set; }
         public string Title { get; internal set; }
         public string Text { get; internal set; }
-        public string Group { get; internal set; }
-        public int SmallIcon { get; internal set; }
         public PendingIntent ContentIntent { get; set; }
-        public NotificationDefaults Defaults { get; set; }
         public NotificationFlags Flags { get; set; }
 
         public class Builder : Java.Lang.Object
@@ -201,12 +195,11 @@ namespace Android.App
             public Builder SetContentTitle(string title) { m_Notification.Title = title; return this; }
             public Builder SetContentText(string text) { m_Notification.Text = text; return this; }
             public Builder SetGroupSummary(bool isGroupSummary) => SetFlag(NotificationFlags.GroupSummary, isGroupSummary);
-            public Builder SetAutoCancel(bool autoCancel) => SetFlag(NotificationFlags.AutoCancel, autoCancel);
             public Builder SetOngoing(bool ongoing) => SetFlag(NotificationFlags.OngoingEvent, ongoing);
             public Builder SetOnlyAlertOnce(bool onlyAlertOnce) => SetFlag(NotificationFlags.OnlyAlertOnce, onlyAlertOnce);
-            public Builder SetDefaults(NotificationDefaults defaults) { m_Notification.Defaults = defaults; return this; }
-            public Builder SetGroup(string groupKey) { m_Notification.Group = groupKey; return this; }
-            public Builder SetSmallIcon(int icon) { m_Notification.SmallIcon = icon; return this; }
+            public Builder SetDefaults(NotificationDefaults defaults) => this;
+            public Builder SetGroup(string groupKey) => this;
+            public Builder SetSmallIcon(int icon) => this;
             public Notification Build() => (Notification)m_Notification.MemberwiseClone();
 
             private Builder SetFlag(NotificationFlags flag, bool on)
@@ -219,23 +212,18 @@ namespace Android.App
 
     public class NotificationChannel : Java.Lang.Object
     {
-        public NotificationChannel(string id, string name, NotificationImportance importance) { Id = id; Name = name; Importance = importance; }
+        public NotificationChannel(string id, string name, NotificationImportance importance) { Id = id; }
         public string Id { get; }
-        public string Name { get; }
-        public NotificationImportance Importance { get; }
-        public bool ShowBadge { get; private set; } = true;
-        public Android.Net.Uri Sound { get; private set; }
-        public void SetShowBadge(bool showBadge) { ShowBadge = showBadge; }
-        public void SetSound(Android.Net.Uri sound, Android.Media.AudioAttributes audioAttributes) { Sound = sound; }
+        public void SetShowBadge(bool showBadge) { }
+        public void SetSound(Android.Net.Uri sound, Android.Media.AudioAttributes audioAttributes) { }
     }
 
     /// <summary>A posted notification as the status bar holds it.</summary>
     public class StatusBarNotification : Java.Lang.Object
     {
-        internal StatusBarNotification(int id, Notification notification) { Id = id; Notification = notification; PostTime = DateTime.Now; }
+        internal StatusBarNotification(int id, Notification notification) { Id = id; Notification = notification; }
         public int Id { get; }
         public Notification Notification { get; }
-        public DateTime PostTime { get; }
     }
 
     /// <summary>The status bar of the phone: Posted lists what is shown, Open taps one.</summary>
@@ -248,9 +236,6 @@ namespace Android.App
         private NotificationManager() { }
 
         public static IReadOnlyList<StatusBarNotification> Posted { get { lock (s_Posted) return s_Posted.ToArray(); } }
-        public static IReadOnlyList<NotificationChannel> Channels { get { lock (s_Posted) return s_Channels.Values.ToArray(); } }
-
-        public StatusBarNotification[] GetActiveNotifications() => Posted.ToArray();
 
         public void CreateNotificationChannel(NotificationChannel channel)
         {
@@ -289,7 +274,7 @@ namespace Android.App
 
     public sealed class PendingIntent : Java.Lang.Object
     {
-        private enum Kind { Activity, Service, Broadcast }
+        private enum Kind { Activity, Service }
         private static readonly List<PendingIntent> s_Active = new List<PendingIntent>();
         private readonly Kind m_Kind;
         private readonly int m_RequestCode;
@@ -308,7 +293,6 @@ namespace Android.App
 
         public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => Get(Kind.Activity, requestCode, intent, flags);
         public static PendingIntent GetService(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => Get(Kind.Service, requestCode, intent, flags);
-        public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => Get(Kind.Broadcast, requestCode, intent, flags);
 
         // Android hands back the existing PendingIntent for an equal intent (extras not compared) and request code.
         private static PendingIntent Get(Kind kind, int requestCode, Intent intent, PendingIntentFlags flags)
@@ -354,7 +338,6 @@ namespace Android.App
             {
                 case Kind.Activity: ActivityThread.StartActivity(intent.AddFlags(ActivityFlags.NewTask)); break;
                 case Kind.Service: ActivityThread.StartService(intent); break;
-                case Kind.Broadcast: ActivityThread.SendBroadcast(intent); break;
             }
         }
     }
@@ -374,7 +357,6 @@ namespace Android.App
         private static readonly List<Activity> s_Activities = new List<Activity>();
         private static readonly List<ServiceRecord> s_Services = new List<ServiceRecord>();
         private static readonly List<(BroadcastReceiver Receiver, IntentFilter Filter)> s_Receivers = new List<(BroadcastReceiver, IntentFilter)>();
-        private static readonly List<Intent> s_ExternalIntents = new List<Intent>();
         private static Application s_Application;
         private static int s_StartId;
         private static bool s_Foreground = true;
@@ -393,8 +375,6 @@ namespace Android.App
         public static Activity TopActivity { get { lock (s_Lock) return s_Activities.LastOrDefault(); } }
         public static IReadOnlyList<Activity> Activities { get { lock (s_Lock) return s_Activities.ToArray(); } }
         public static IReadOnlyList<Service> Services { get { lock (s_Lock) return s_Services.Where(r => r.Service != null).Select(r => r.Service).ToArray(); } }
-        /// <summary>Intents for activities outside this app (settings screens, browser, maps ...), in the order started.</summary>
-        public static IReadOnlyList<Intent> ExternalIntents { get { lock (s_Lock) return s_ExternalIntents.ToArray(); } }
         public static bool InForeground => s_Foreground;
 
         /// <summary>Reads package, versionName and versionCode from an AndroidManifest.xml.</summary>
@@ -458,7 +438,7 @@ namespace Android.App
             {
                 if (intent.Component != null || intent.Package != null)
                     throw new ActivityNotFoundException($"No Activity found to handle {intent}");
-                lock (s_Lock) s_ExternalIntents.Add(intent);
+                // An activity outside this app (settings screen, browser, maps ...): nothing of it shows here.
                 return;
             }
             Looper.MainLooper.Post(() => LaunchActivity(type, intent));

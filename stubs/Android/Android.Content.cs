@@ -19,7 +19,6 @@ namespace Android.Content
 
         public virtual string PackageName => ActivityThread.PackageName;
         public virtual PackageManager PackageManager => PackageManager.Instance;
-        public virtual Context ApplicationContext => Application.Context;
 
         public virtual void StartActivity(Intent intent)
         {
@@ -29,7 +28,6 @@ namespace Android.Content
         }
 
         public virtual ComponentName StartService(Intent intent) => ActivityThread.StartService(intent);
-        public virtual ComponentName StartForegroundService(Intent intent) => ActivityThread.StartService(intent);
         public virtual bool StopService(Intent intent) => ActivityThread.StopService(intent.Component?.Type);
         public virtual void SendBroadcast(Intent intent) => ActivityThread.SendBroadcast(intent);
         public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter) { ActivityThread.RegisterReceiver(receiver, filter); return null; }
@@ -103,10 +101,7 @@ namespace Android.Content
         public Intent PutExtras(Bundle extras) { foreach (var kv in extras.Values) Put(kv.Key, kv.Value); return this; }
         internal Intent Put(string name, object value) { (Extras ??= new Bundle()).Values[name] = value; return this; }
 
-        public bool HasExtra(string name) => Extras?.ContainsKey(name) == true;
         public string GetStringExtra(string name) => Extras?.Get(name) as string;
-        public int GetIntExtra(string name, int defaultValue) => Extras?.Get(name) is int i ? i : defaultValue;
-        public bool GetBooleanExtra(string name, bool defaultValue) => Extras?.Get(name) is bool b ? b : defaultValue;
 
         /// <summary>Android's filterEquals: action, data, component and package match; extras do not count.</summary>
         public bool FilterEquals(Intent other) =>
@@ -128,14 +123,13 @@ namespace Android.Content.PM
     public enum ConfigChanges { Orientation = 0x80, ScreenSize = 0x400, UiMode = 0x200, ScreenLayout = 0x100, SmallestScreenSize = 0x800 }
     public enum LaunchMode { Multiple = 0, SingleTop = 1, SingleTask = 2, SingleInstance = 3 }
     [Flags]
-    public enum PackageInfoFlags { Activities = 1, MetaData = 128 }
+    public enum PackageInfoFlags { }
     public enum Permission { Denied = -1, Granted = 0 }
 
     public class PackageInfo : Java.Lang.Object
     {
         public string PackageName { get; internal set; }
         public string VersionName { get; internal set; }
-        public long LongVersionCode { get; internal set; }
     }
 
     public class PackageManager : Java.Lang.Object
@@ -152,7 +146,7 @@ namespace Android.Content.PM
         {
             if (packageName != ActivityThread.PackageName)
                 throw new NameNotFoundException(packageName);
-            return new PackageInfo { PackageName = packageName, VersionName = ActivityThread.VersionName, LongVersionCode = ActivityThread.VersionCode };
+            return new PackageInfo { PackageName = packageName, VersionName = ActivityThread.VersionName };
         }
     }
 }

@@ -24,12 +24,9 @@ namespace Android.OS
         internal readonly Dictionary<string, object> Values = new Dictionary<string, object>();
         public Bundle() { }
         public Bundle(Bundle other) { if (other != null) foreach (var kv in other.Values) Values[kv.Key] = kv.Value; }
-        public ICollection<string> KeySet() => Values.Keys;
         public bool ContainsKey(string key) => Values.ContainsKey(key);
         public object Get(string key) => Values.TryGetValue(key, out var v) ? v : null;
-        public void PutString(string key, string value) => Values[key] = value;
         public string GetString(string key) => Get(key) as string;
-        public bool IsEmpty => Values.Count == 0;
     }
 
     /// <summary>The message loop of one thread. MainLooper is the UI thread: lifecycle calls, intents and Forms' main-thread work run there.</summary>

@@ -19,8 +19,7 @@ namespace Android.Views
 
     public class Window : Java.Lang.Object
     {
-        public WindowFeatures Features { get; private set; }
-        public bool RequestFeature(WindowFeatures featureId) { Features |= featureId; return true; }
+        public bool RequestFeature(WindowFeatures featureId) => true;
     }
 
     public class View : Java.Lang.Object
@@ -30,7 +29,6 @@ namespace Android.Views
         public int Id { get; set; }
         public int Width { get; protected set; }
         public int Height { get; protected set; }
-        public Color BackgroundColor { get; private set; }
         public ViewGroup Parent { get; internal set; }
 
         /// <summary>A finger on the view: DispatchTouchEvent hands the event to the Touch handlers.</summary>
@@ -44,7 +42,7 @@ namespace Android.Views
             public MotionEvent Event { get; }
         }
 
-        public void SetBackgroundColor(Color color) { BackgroundColor = color; }
+        public void SetBackgroundColor(Color color) { }
         public void Layout(int l, int t, int r, int b) { Width = r - l; Height = b - t; }
         public T FindViewById<T>(int id) where T : View => FindView(id) as T;
         internal virtual View FindView(int id) => Id == id ? this : null;
@@ -62,7 +60,6 @@ namespace Android.Views
         public MotionEvent(MotionEventActions action, int actionIndex, params (int Id, float X, float Y)[] pointers) { ActionMasked = action; ActionIndex = actionIndex; m_Pointers = pointers; }
         public MotionEventActions ActionMasked { get; }
         public int ActionIndex { get; }
-        public int PointerCount => m_Pointers.Length;
         public int GetPointerId(int pointerIndex) => m_Pointers[pointerIndex].Id;
         public float GetX(int pointerIndex) => m_Pointers[pointerIndex].X;
         public float GetY(int pointerIndex) => m_Pointers[pointerIndex].Y;
@@ -157,9 +154,8 @@ namespace Android.Widget
         public string Text { get; set; }
         public Android.Views.GravityFlags Gravity { get; set; }
         public Android.Text.InputTypes InputType { get; set; }
-        public Typeface Typeface { get; private set; }
         public void SetText(string text, BufferType type) { Text = text; }
-        public void SetTypeface(Typeface tf, TypefaceStyle style) { Typeface = Typeface.Create(tf, style); }
+        public void SetTypeface(Typeface tf, TypefaceStyle style) { }
     }
 
     public class EditText : TextView { public EditText(Context context) : base(context) { } }
@@ -175,11 +171,10 @@ namespace Android.Widget
 
         public Android.Views.View View { get; set; }
         public ToastLength Duration { get; set; }
-        public Android.Views.GravityFlags Gravity { get; private set; }
         /// <summary>The texts of the toast's text views, in layout order.</summary>
         public IEnumerable<string> Texts => TextsOf(View);
 
-        public void SetGravity(Android.Views.GravityFlags gravity, int xOffset, int yOffset) { Gravity = gravity; }
+        public void SetGravity(Android.Views.GravityFlags gravity, int xOffset, int yOffset) { }
         public void Show() { lock (s_Shown) s_Shown.Add(this); }
 
         private static IEnumerable<string> TextsOf(Android.Views.View view) =>
@@ -196,7 +191,6 @@ namespace Android.Graphics
         public byte G { get; }
         public byte B { get; }
         public byte A { get; }
-        public int ToArgb() => (A << 24) | (R << 16) | (G << 8) | B;
         public override string ToString() => $"#{A:X2}{R:X2}{G:X2}{B:X2}";
     }
 
@@ -204,10 +198,7 @@ namespace Android.Graphics
 
     public class Typeface : Java.Lang.Object
     {
-        private Typeface(TypefaceStyle style) { Style = style; }
-        public TypefaceStyle Style { get; }
-        public static Typeface DefaultFromStyle(TypefaceStyle style) => new Typeface(style);
-        public static Typeface Create(Typeface family, TypefaceStyle style) => new Typeface(style);
+        public static Typeface DefaultFromStyle(TypefaceStyle style) => new Typeface();
     }
 
     public class Shader : Java.Lang.Object
@@ -217,26 +208,18 @@ namespace Android.Graphics
 
     public class LinearGradient : Shader
     {
-        public LinearGradient(float x0, float y0, float x1, float y1, Color color0, Color color1, TileMode tile)
-        {
-            X0 = x0; Y0 = y0; X1 = x1; Y1 = y1; Color0 = color0; Color1 = color1; Tile = tile;
-        }
-        public float X0 { get; } public float Y0 { get; } public float X1 { get; } public float Y1 { get; }
-        public Color Color0 { get; } public Color Color1 { get; } public TileMode Tile { get; }
+        public LinearGradient(float x0, float y0, float x1, float y1, Color color0, Color color1, TileMode tile) { }
     }
 
     public class Paint : Java.Lang.Object
     {
         public bool Dither { get; set; }
-        public Shader Shader { get; private set; }
-        public Shader SetShader(Shader shader) { Shader = shader; return shader; }
+        public Shader SetShader(Shader shader) => shader;
     }
 
-    /// <summary>Records what is drawn on it.</summary>
     public class Canvas : Java.Lang.Object
     {
-        public List<Paint> Paints { get; } = new List<Paint>();
-        public void DrawPaint(Paint paint) => Paints.Add(paint);
+        public void DrawPaint(Paint paint) { }
     }
 }
 

@@ -55,8 +55,6 @@ namespace Android.Gms.Tasks
         private readonly List<Action> m_Waiting = new List<Action>();
         private bool m_Complete;
 
-        public bool IsComplete { get { lock (m_Waiting) return m_Complete; } }
-        public bool IsSuccessful => IsComplete && Exception == null;
         public Java.Lang.Object Result { get; private set; }
         public Java.Lang.Exception Exception { get; private set; }
 
@@ -96,14 +94,11 @@ namespace Android.Gms.Location
         private const string Extra = "com.google.android.location.internal.EXTRA_ACTIVITY_RESULT";
         public ActivityRecognitionResult(IList<DetectedActivity> probableActivities, long time, long elapsedRealtimeMillis)
         {
-            ProbableActivities = probableActivities; Time = time; ElapsedRealtimeMillis = elapsedRealtimeMillis;
+            ProbableActivities = probableActivities;
         }
         public IList<DetectedActivity> ProbableActivities { get; }
-        public long Time { get; }
-        public long ElapsedRealtimeMillis { get; }
         public DetectedActivity MostProbableActivity { get { DetectedActivity best = null; foreach (var a in ProbableActivities) if (best == null || a.Confidence > best.Confidence) best = a; return best; } }
 
-        public static bool HasResult(Intent intent) => intent?.Extras?.Get(Extra) is ActivityRecognitionResult;
         public static ActivityRecognitionResult ExtractResult(Intent intent) => intent?.Extras?.Get(Extra) as ActivityRecognitionResult;
         internal Intent ToIntent() => new Intent().Put(Extra, this);
     }

@@ -39,8 +39,6 @@ namespace Plugin.CurrentActivity
 {
     public interface ICurrentActivity
     {
-        Activity Activity { get; set; }
-        Context AppContext { get; }
         void Init(Android.App.Application application);
         void Init(Activity activity, Bundle bundle);
     }
@@ -49,33 +47,21 @@ namespace Plugin.CurrentActivity
     {
         public static ICurrentActivity Current { get; } = new CurrentActivityImplementation();
 
+        // Nothing here asks the plugin for the current activity (Xamarin.Essentials' Platform answers that).
         private sealed class CurrentActivityImplementation : ICurrentActivity
         {
-            private Activity m_Activity;
-            private bool m_Tracking;
-
-            // Once initialised the plugin follows the activity on top; setting it overrides until the next one comes up.
-            public Activity Activity
-            {
-                get => m_Tracking && ActivityThread.TopActivity is Activity top && top != m_Activity && !top.IsFinishing ? top : m_Activity;
-                set => m_Activity = value;
-            }
-
-            public Context AppContext => Android.App.Application.Context;
-            public void Init(Android.App.Application application) { m_Tracking = true; }
-            public void Init(Activity activity, Bundle bundle) { m_Tracking = true; m_Activity = activity; }
+            public void Init(Android.App.Application application) { }
+            public void Init(Activity activity, Bundle bundle) { }
         }
     }
 }
 
 namespace Plugin.FirebasePushNotification
 {
-    /// <summary>The Android entry points of the push plugin. A tapped push notification's extras are raised as NotificationOpened.</summary>
+    /// <summary>The Android entry points of the push plugin.</summary>
     public static class FirebasePushNotificationManager
     {
         public const string DefaultNotificationChannelId = "FirebasePushNotificationChannel";
-
-        public static event EventHandler<IDictionary<string, object>> NotificationOpened;
 
         public static void Initialize(Context context, bool resetToken, bool createDefaultNotificationChannel = true, bool autoRegistration = true)
         {
@@ -93,13 +79,8 @@ namespace Plugin.FirebasePushNotification
                 return new Guid(md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(folder))).ToString("N");
         }
 
-        public static void ProcessIntent(Activity activity, Intent intent, bool enableDelayedResponse = true)
-        {
-            var extras = intent?.Extras;
-            if (extras == null || extras.IsEmpty)
-                return;
-            NotificationOpened?.Invoke(activity, extras.KeySet().ToDictionary(k => k, k => extras.Get(k)));
-        }
+        // A tapped push notification's extras would be raised as OnNotificationOpened, which nothing here listens to.
+        public static void ProcessIntent(Activity activity, Intent intent, bool enableDelayedResponse = true) { }
     }
 }
 
@@ -107,8 +88,7 @@ namespace Rg.Plugins.Popup
 {
     public static class Popup
     {
-        public static Context Context { get; private set; }
-        public static void Init(Context context) { Context = context; }
+        public static void Init(Context context) { }
 
         /// <summary>Back goes to the top popup (closed unless it handles it); with no popup open the handler runs.</summary>
         public static bool SendBackPressed(Action backPressedHandler = null)

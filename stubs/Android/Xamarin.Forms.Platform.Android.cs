@@ -254,7 +254,6 @@ namespace Xamarin.Forms.Platform.Android
     {
         // The phone's density (AndroidDeviceInfo.ScalingFactor): 3 pixels a dp.
         public static double FromPixels(this Context self, double pixels) => pixels / Device.Info.ScalingFactor;
-        public static double ToPixels(this Context self, double dp) => dp * Device.Info.ScalingFactor;
     }
 
     public abstract class PlatformEffect : PlatformEffect<global::Android.Views.ViewGroup, global::Android.Views.View> { }

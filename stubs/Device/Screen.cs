@@ -83,8 +83,6 @@ namespace Phone
             IEnumerable<Page> children = page switch
             {
                 NavigationPage navigation => navigation.Navigation.NavigationStack,
-                TabbedPage tabbed => tabbed.Children,
-                FlyoutPage flyout => new[] { flyout.Flyout, flyout.Detail },
                 _ => Enumerable.Empty<Page>(),
             };
             if (page == Application.Current?.MainPage)
@@ -112,25 +110,8 @@ namespace Phone
                 case NavigationPage navigation when navigation.CurrentPage != null:
                     WalkPage(navigation.CurrentPage, nodes, layer);
                     return;
-                case FlyoutPage flyout:
-                    WalkPage(flyout.IsPresented ? flyout.Flyout : flyout.Detail, nodes, layer);
-                    return;
-                case TabbedPage tabbed:
-                    nodes.Add(new Node { Target = tabbed, Kind = "Page", Text = tabbed.Title ?? "", Extra = tabbed.GetType().Name, Layer = layer });
-                    foreach (var child in tabbed.Children)
-                        nodes.Add(new Node { Target = child, Kind = "Tab", Text = child.Title, Extra = child == tabbed.CurrentPage ? "(selected)" : null, Depth = 1, Layer = layer, Tap = () => tabbed.CurrentPage = child });
-                    if (tabbed.CurrentPage != null)
-                        WalkPage(tabbed.CurrentPage, nodes, layer);
-                    return;
             }
             nodes.Add(new Node { Target = page, Kind = "Page", Text = page.Title ?? "", Extra = page.GetType().Name, Layer = layer });
-            for (Element e = page; e != null; e = e.Parent)
-                if (e is Page p)
-                    foreach (var item in p.ToolbarItems)
-                        nodes.Add(new Node { Target = item, Kind = "Toolbar", Text = item.Text, Extra = ImageName(item.IconImageSource), Names = NamesOf(item), Depth = 1, Layer = layer, Enabled = item.IsEnabled, Tap = () => ((IMenuItemController)item).Activate() });
-            var titleView = NavigationPage.GetTitleView(page);
-            if (titleView != null)
-                WalkElement(titleView, nodes, 1, layer, null);
             if (page is ContentPage content)
                 WalkElement(content.Content, nodes, 1, layer, null);
         }
@@ -163,14 +144,9 @@ namespace Phone
                     node.Extra = ImageName(button.ImageSource);
                     node.Tap = button.SendClicked;
                     break;
-                case ImageButton imageButton:
-                    node.Kind = "ImageButton";
-                    node.Extra = ImageName(imageButton.Source);
-                    node.Tap = imageButton.SendClicked;
-                    break;
                 case Entry entry:
                     node.Kind = "Entry";
-                    node.Text = entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text ?? "";
+                    node.Text = entry.Text ?? "";
                     node.Extra = Placeholder(entry.Placeholder);
                     node.Type = text => entry.Text = text;
                     break;
@@ -180,50 +156,15 @@ namespace Phone
                     node.Extra = Placeholder(editor.Placeholder);
                     node.Type = text => editor.Text = text;
                     break;
-                case SearchBar search:
-                    node.Kind = "SearchBar";
-                    node.Text = search.Text ?? "";
-                    node.Extra = Placeholder(search.Placeholder);
-                    node.Type = text => search.Text = text;
-                    break;
                 case Picker picker:
                     node.Kind = "Picker";
                     node.Text = picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "";
                     node.Extra = string.IsNullOrEmpty(picker.Title) ? null : "title=\"" + picker.Title + "\"";
                     break;
-                case DatePicker date:
-                    node.Kind = "DatePicker";
-                    node.Text = date.Date.ToString(date.Format);
-                    break;
-                case TimePicker time:
-                    node.Kind = "TimePicker";
-                    node.Text = DateTime.Today.Add(time.Time).ToString(time.Format);
-                    break;
                 case Switch toggle:
                     node.Kind = "Switch";
                     node.Text = toggle.IsToggled ? "on" : "off";
                     node.Tap = () => toggle.IsToggled = !toggle.IsToggled;
-                    break;
-                case CheckBox check:
-                    node.Kind = "CheckBox";
-                    node.Text = check.IsChecked ? "on" : "off";
-                    node.Tap = () => check.IsChecked = !check.IsChecked;
-                    break;
-                case RadioButton radio:
-                    node.Kind = "RadioButton";
-                    node.Text = radio.Content?.ToString();
-                    node.Extra = radio.IsChecked ? "(checked)" : null;
-                    node.Tap = () => radio.IsChecked = true;
-                    break;
-                case Slider slider:
-                    node.Kind = "Slider";
-                    node.Text = slider.Value.ToString();
-                    node.Type = text => slider.Value = double.Parse(text);
-                    break;
-                case Stepper stepper:
-                    node.Kind = "Stepper";
-                    node.Text = stepper.Value.ToString();
-                    node.Type = text => stepper.Value = double.Parse(text);
                     break;
                 case Image image:
                     node.Kind = "Image";
@@ -236,10 +177,6 @@ namespace Phone
                         return;
                     node.Kind = "ActivityIndicator";
                     node.Text = "busy";
-                    break;
-                case ProgressBar progress:
-                    node.Kind = "ProgressBar";
-                    node.Text = progress.Progress.ToString("0.##");
                     break;
                 case WebView web:
                     node.Kind = "WebView";
@@ -274,64 +211,25 @@ namespace Phone
             node.Extra = list.IsRefreshing ? "(refreshing)" : null;
             node.Tap = null;
             nodes.Add(node);
-            WalkElement(list.HeaderElement, nodes, depth + 1, layer, null);
             var rows = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
-            if (list.IsGroupingEnabled)
+            for (var i = 0; i < rows.Count; i++)
             {
-                for (var g = 0; g < rows.Count; g++)
-                {
-                    var group = rows.GetGroup(g);
-                    if (group.HeaderContent != null)
-                        WalkCell(group.HeaderContent, "group " + (g + 1), nodes, depth + 1, layer, null);
-                    for (var i = 0; i < group.Count; i++)
-                    {
-                        int gi = g, ii = i;
-                        var cell = group[i];
-                        WalkCell(cell, "row " + (g + 1) + "." + (i + 1), nodes, depth + 1, layer, () => list.NotifyRowTapped(gi, ii, cell));
-                    }
-                }
+                int index = i;
+                var cell = rows[i];
+                WalkCell(cell, "row " + (i + 1), nodes, depth + 1, layer, () => list.NotifyRowTapped(index, cell));
             }
-            else
-            {
-                for (var i = 0; i < rows.Count; i++)
-                {
-                    int index = i;
-                    var cell = rows[i];
-                    WalkCell(cell, "row " + (i + 1), nodes, depth + 1, layer, () => list.NotifyRowTapped(index, cell));
-                }
-            }
-            WalkElement(list.FooterElement, nodes, depth + 1, layer, null);
         }
 
         private static void WalkCell(Cell cell, string row, List<Node> nodes, int depth, int layer, Action tap)
         {
-            var node = new Node { Target = cell, Kind = row, Names = NamesOf(cell), Depth = depth, Layer = layer, Enabled = cell.IsEnabled, Tap = cell.IsEnabled ? tap : null };
-            var selected = tap != null && cell.Parent is ListView list && list.SelectedItem != null && Equals(list.SelectedItem, cell.BindingContext) ? "(selected)" : null;
-            switch (cell)
-            {
-                case TextCell text:
-                    node.Text = text.Text;
-                    node.Extra = string.IsNullOrEmpty(text.Detail) ? null : "\"" + text.Detail + "\"";
-                    if (cell is ImageCell image) node.Extra += " " + ImageName(image.ImageSource);
-                    break;
-                case SwitchCell toggle:
-                    node.Text = toggle.Text;
-                    node.Extra = toggle.On ? "on" : "off";
-                    node.Tap = () => toggle.On = !toggle.On;
-                    break;
-                case EntryCell entry:
-                    node.Text = entry.Label;
-                    node.Extra = "\"" + entry.Text + "\"";
-                    node.Type = text => entry.Text = text;
-                    break;
-            }
-            node.Extra = string.Join(" ", new[] { node.Extra, selected }.Where(x => x != null));
+            var selected = cell.Parent is ListView list && list.SelectedItem != null && Equals(list.SelectedItem, cell.BindingContext);
+            var node = new Node { Target = cell, Kind = row, Extra = selected ? "(selected)" : null, Names = NamesOf(cell), Depth = depth, Layer = layer, Enabled = cell.IsEnabled, Tap = cell.IsEnabled ? tap : null };
             nodes.Add(node);
             if (cell is ViewCell viewCell)
                 WalkElement(viewCell.View, nodes, depth + 1, layer, node.Tap);
         }
 
-        // CollectionView/CarouselView: one view per item from the item template, kept while the item stays, as the platform recycles them.
+        // CollectionView: one view per item from the item template, kept while the item stays, as the platform recycles them.
         private static void WalkItems(ItemsView items, Node node, List<Node> nodes, int depth, int layer)
         {
             node.Kind = items.GetType().Name;
@@ -345,16 +243,14 @@ namespace Phone
                     continue;
                 if (!known.TryGetValue(item, out var view))
                 {
-                    var template = items.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, items) : items.ItemTemplate;
-                    var content = template?.CreateContent();
-                    view = content as View ?? (content as ViewCell)?.View ?? new Label { Text = item.ToString() };
+                    view = (View)items.ItemTemplate.CreateContent();
                     view.BindingContext = item;
                     items.AddLogicalChild(view);
                 }
                 current[item] = view;
                 var row = item;
-                Action tap = items is SelectableItemsView selectable && selectable.SelectionMode != SelectionMode.None ? () => Select(selectable, row) : (Action)null;
-                var selected = items is SelectableItemsView chosen && (Equals(chosen.SelectedItem, item) || chosen.SelectedItems?.Contains(item) == true);
+                Action tap = items is SelectableItemsView selectable && selectable.SelectionMode != SelectionMode.None ? () => selectable.SelectedItem = row : (Action)null;
+                var selected = items is SelectableItemsView chosen && Equals(chosen.SelectedItem, item);
                 nodes.Add(new Node { Target = item, Kind = "row " + ++index, Extra = selected ? "(selected)" : null, Depth = depth + 1, Layer = layer, Tap = tap });
                 WalkElement(view, nodes, depth + 2, layer, tap);
             }
@@ -363,18 +259,6 @@ namespace Phone
             known.Clear();
             foreach (var kv in current)
                 known[kv.Key] = kv.Value;
-            if (index == 0 && items.EmptyView != null)
-                WalkElement(items.EmptyView as View ?? new Label { Text = items.EmptyView.ToString() }, nodes, depth + 1, layer, null);
-        }
-
-        private static void Select(SelectableItemsView items, object item)
-        {
-            if (items.SelectionMode == SelectionMode.Single)
-                items.SelectedItem = item;
-            else if (items.SelectedItems.Contains(item))
-                items.SelectedItems.Remove(item);
-            else
-                items.SelectedItems.Add(item);
         }
 
         /// <summary>x:Name, AutomationId, StyleId and ClassId, each once.</summary>
@@ -391,7 +275,6 @@ namespace Phone
         {
             FileImageSource file => "image=" + file.File,
             UriImageSource uri => "image=" + uri.Uri,
-            FontImageSource font => "glyph=" + font.Glyph,
             null => null,
             _ => "image=" + source.GetType().Name,
         };

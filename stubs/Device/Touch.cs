@@ -49,33 +49,23 @@ namespace Phone
             return "typed \"" + text + "\" into " + field;
         }
 
-        /// <summary>pick &lt;picker&gt; &lt;item&gt;: chooses the item (or a date/time) as the picker's dialog does.</summary>
+        /// <summary>pick &lt;picker&gt; &lt;item&gt;: chooses the item as the picker's dialog does.</summary>
         public static string Pick(string args)
         {
-            var nodes = Touchable(Screen.Walk()).Where(n => n.Target is Picker || n.Target is DatePicker || n.Target is TimePicker).ToList();
+            var nodes = Touchable(Screen.Walk()).Where(n => n.Target is Picker).ToList();
             var (node, item, error) = Split(nodes, args);
             if (node == null)
                 return error;
             if (!node.Enabled)
                 return node.Kind + " is disabled: nothing happens";
-            switch (node.Target)
-            {
-                case Picker picker:
-                    var items = picker.Items.ToList();
-                    var index = items.FindIndex(i => string.Equals(i, item, StringComparison.OrdinalIgnoreCase));
-                    if (index < 0) index = items.FindIndex(i => i != null && i.IndexOf(item, StringComparison.OrdinalIgnoreCase) >= 0);
-                    if (index < 0)
-                        return "no item \"" + item + "\" in " + Describe(node) + "; items: " + string.Join(" | ", items);
-                    picker.SelectedIndex = index;
-                    return "picked \"" + items[index] + "\" in " + Describe(node);
-                case DatePicker date:
-                    date.Date = DateTime.Parse(item, CultureInfo.CurrentCulture).Date;
-                    return "picked " + date.Date.ToString(date.Format) + " in " + Describe(node);
-                case TimePicker time:
-                    time.Time = TimeSpan.Parse(item, CultureInfo.CurrentCulture);
-                    return "picked " + time.Time + " in " + Describe(node);
-            }
-            return null;
+            var picker = (Picker)node.Target;
+            var items = picker.Items.ToList();
+            var index = items.FindIndex(i => string.Equals(i, item, StringComparison.OrdinalIgnoreCase));
+            if (index < 0) index = items.FindIndex(i => i != null && i.IndexOf(item, StringComparison.OrdinalIgnoreCase) >= 0);
+            if (index < 0)
+                return "no item \"" + item + "\" in " + Describe(node) + "; items: " + string.Join(" | ", items);
+            picker.SelectedIndex = index;
+            return "picked \"" + items[index] + "\" in " + Describe(node);
         }
 
         /// <summary>draw [name]: a finger stroke across a touch area (a signature pad), sent as the platform's touch effect reports it.</summary>

@@ -18,10 +18,6 @@ namespace Plugin.Media
 
         internal MediaImplementation() { }
 
-        public bool IsCameraAvailable => true;
-        public bool IsTakePhotoSupported => true;
-        public bool IsPickPhotoSupported => true;
-
         public Task<bool> Initialize() => Task.FromResult(true);
 
         // The photo the user takes or picks next; without one the camera or gallery is cancelled.

@@ -1,6 +1,3 @@
-using System;
-using System.Diagnostics;
-using System.IO;
 using Xunit;
 
 namespace EvlaTec.Tests
@@ -14,21 +11,12 @@ namespace EvlaTec.Tests
         [Fact]
         public void FirstStartThroughMainActivityShowsLanguagePage()
         {
-            var data = Path.Combine(Path.GetTempPath(), "EvlaTecPhone-" + Guid.NewGuid().ToString("N"));
-            var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
-            start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Device.dll"));
-            start.ArgumentList.Add("--data");
-            start.ArgumentList.Add(data);
-
-            using (var phone = Process.Start(start))
+            using (var session = new PhoneSession())
             {
-                phone.StandardInput.WriteLine("screen");
-                phone.StandardInput.WriteLine("quit");
-                var output = phone.StandardOutput.ReadToEndAsync();
-                Assert.True(phone.WaitForExit(120000));
+                var output = session.Phone("screen");
 
-                Assert.Contains("started MainActivity", output.Result);
-                Assert.Contains("LanguagePageView", output.Result);
+                Assert.Contains("started MainActivity", output);
+                Assert.Contains("LanguagePageView", output);
             }
         }
     }

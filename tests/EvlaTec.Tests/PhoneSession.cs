@@ -63,7 +63,10 @@ namespace EvlaTec.Tests
                     phone.StandardInput.WriteLine(command.Replace("{url}", Url));
                 phone.StandardInput.WriteLine("quit");
                 if (!phone.WaitForExit(180000))
+                {
                     phone.Kill(true);
+                    throw new TimeoutException("the phone did not quit");
+                }
                 return output.Result;
             }
         }

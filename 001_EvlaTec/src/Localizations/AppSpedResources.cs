@@ -10,7 +10,7 @@ namespace EvlaTec.Localizations
     {
         private static ResourceManager _resourceManager;
 
-        protected AppSpedResources()
+        internal AppSpedResources()
         {
         }
 
@@ -51,12 +51,5 @@ namespace EvlaTec.Localizations
         public static string UploadEventsGroupPrompt => ResourceManager.GetString("UploadEventsGroupPrompt", Culture);
         public static string UploadEventsGroupSuccessAlert => ResourceManager.GetString("UploadEventsGroupSuccessAlert", Culture);
         public static string WorkflowStatusMessagesTitleText => ResourceManager.GetString("WorkflowStatusMessagesTitleText", Culture);
-    }
-
-    /// <summary>
-    /// The same texts under the newer name.
-    /// </summary>
-    public class EvlaTecResources : AppSpedResources
-    {
     }
 }

@@ -38,7 +38,7 @@ namespace EvlaTec.Core.DAL.Database.Core
 
         public bool IsAnyByWebApi(int webApiEntityId)
         {
-            return WebApiBoundedDatabaseDALExtensions.IsAnyByWebApi(this, webApiEntityId);
+            return QueryExecutor.Execute(s => s.ExecuteScalar<int>($"SELECT COUNT(*) FROM {typeof(TEntity).Name} WHERE {"AppSpedWebApiEntityId"} = ?", webApiEntityId) > 0, nameof(IsAnyByWebApi));
         }
     }
 }

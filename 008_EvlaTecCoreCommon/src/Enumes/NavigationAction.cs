@@ -9,7 +9,6 @@ namespace EvlaTec.Core.Common.Enumes
         Start,
         AlertWithOkOnly,
         MessageDialog,
-        Message,
         Popup,
         AvailableWebApis = Popup,
         PushAsync,

@@ -12,7 +12,7 @@ namespace EvlaTec.Interfaces.Helpers
         /// <summary>
         /// Versão mínima suportada pelo webservice
         /// </summary>
-        /// <param name="isBase"></param>
+        /// <param name="appVersion"></param>
         double GetMinimumApplicationSupportedVersion(bool appVersion);
 
         string GetApplicationVersion();

@@ -64,7 +64,7 @@ namespace EvlaTec.ViewModels.Pages
         /// </summary>
         public async void OnClearAsync(object obj)
         {
-            if (await ServiceAccessor.DialogManager.DisplayPromptAsync(CurrentAction, EvlaTecResources.ClearEventsGroupPrompt))
+            if (await ServiceAccessor.DialogManager.DisplayPromptAsync(CurrentAction, AppSpedResources.ClearEventsGroupPrompt))
             {
                 SetIsBusy(true);
                 await Task.Factory.StartNew(() =>

@@ -58,7 +58,7 @@ namespace EvlaTec.ViewModels.Pages
 
         private async void OnClearAsync(object obj)
         {
-            if (await ServiceAccessor.DialogManager.DisplayPromptAsync(CurrentAction, EvlaTecResources.ClearEventsGroupPrompt))
+            if (await ServiceAccessor.DialogManager.DisplayPromptAsync(CurrentAction, AppSpedResources.ClearEventsGroupPrompt))
             {
                 SetIsBusy(true);
                 await Task.Factory.StartNew(() =>
@@ -81,7 +81,7 @@ namespace EvlaTec.ViewModels.Pages
         /// </summary>
         private async void OnUploadAsync(object obj)
         {
-            if (await ServiceAccessor.DialogManager.DisplayPromptAsync(CurrentAction, EvlaTecResources.UploadEventsGroupPrompt))
+            if (await ServiceAccessor.DialogManager.DisplayPromptAsync(CurrentAction, AppSpedResources.UploadEventsGroupPrompt))
             {
                 SetIsBusy(true);
                 await Task.Factory.StartNew(async () =>
@@ -96,7 +96,7 @@ namespace EvlaTec.ViewModels.Pages
                     Device.BeginInvokeOnMainThread(async () =>
                     {
                         SetIsBusy(false);
-                        await ServiceAccessor.DialogManager.DisplayAlert(CurrentAction, success ? EvlaTecResources.UploadEventsGroupSuccessAlert : EvlaTecResources.UploadEventsGroupFailAlert);
+                        await ServiceAccessor.DialogManager.DisplayAlert(CurrentAction, success ? AppSpedResources.UploadEventsGroupSuccessAlert : AppSpedResources.UploadEventsGroupFailAlert);
                         GoBack();
                     });
                 });

@@ -22,11 +22,5 @@ namespace EvlaTec.Core.DAL.Database.Core.Extensions
         {
             return dal.ReadAll($"SELECT * FROM {typeof(TEntity).Name} WHERE {nameof(IWebApiBoundedBaseEntity.AppSpedWebApiEntityId)} = ? AND {propertyName} = ?", webApiEntityId, value);
         }
-
-        public static bool IsAnyByWebApi<TEntity>(this DatabaseDAL<TEntity> dal, int webApiEntityId)
-            where TEntity : IWebApiBoundedBaseEntity, new()
-        {
-            return dal.QueryExecutor.Execute(s => s.ExecuteScalar<int>($"SELECT COUNT(*) FROM {typeof(TEntity).Name} WHERE {nameof(IWebApiBoundedBaseEntity.AppSpedWebApiEntityId)} = ?", webApiEntityId) > 0, nameof(IsAnyByWebApi));
-        }
     }
 }

@@ -6,7 +6,6 @@ namespace EvlaTec.Core.Interfaces.Helpers
     public interface IWebApiConnectivity : IDisposable
     {
         bool IsWebServiceReachable { get; }
-        bool Initialized { get; }
 
         event EventHandler<bool> WebServiceConnectivityChanged;
 

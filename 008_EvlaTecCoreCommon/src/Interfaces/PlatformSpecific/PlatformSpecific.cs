@@ -30,8 +30,6 @@ namespace EvlaTec.Core.Interfaces.PlatformSpecific
 
     public interface IDeviceSettingsService
     {
-        void OpenAppPermissionSettings();
-        void TurnOnLocationPrompt();
     }
 
     public interface IDataSharing
