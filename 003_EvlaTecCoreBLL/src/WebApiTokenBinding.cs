@@ -124,7 +124,7 @@ namespace EvlaTec.Core.BLL
         {
             if (newEntity.AppSpedWebApiSettingsEntity != null)
             {
-                // A missing stored child gives ID 0, which presumably lets AddOrUpdateWebApi
+                // A missing stored child gives ID 0, which lets AddOrUpdateWebApi
                 // insert it as new.
                 newEntity.AppSpedWebApiSettingsEntity.EvlaTecId = oldEntity.AppSpedWebApiSettingsEntity?.EvlaTecId ?? 0;
                 newEntity.AppSpedWebApiSettingsEntity.AppSpedWebApiEntityId = oldEntity.EvlaTecId;

@@ -165,7 +165,6 @@ namespace EvlaTec.Core.BLL.Shipment
                 if (shipmentContent != null)
                 {
                     shipmentContent.TourType = TourType.History;
-                    // The history id is set again on the new row.
                     shipmentContent.AppSpedShipmentHistoryId = historyId;
                     ShipmentContentDatabaseDAL.Create(shipmentContent);
                     isSuccessful = true;

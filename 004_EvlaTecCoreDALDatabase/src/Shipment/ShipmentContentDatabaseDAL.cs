@@ -47,7 +47,6 @@ namespace EvlaTec.Core.DAL.Database.Shipment
         /// </summary>
         public ShipmentContentEntity ReadByOrderId(int? orderId, TourType tourType)
         {
-            // TourType.All reads the order's content whatever its tour type.
             var entities = Dal.ReadAll("SELECT * FROM ShipmentContentEntity WHERE OrderId = ? AND (? OR TourType = ?) LIMIT 1", orderId, tourType == TourType.All, (int)tourType);
             var entity = entities?.FirstOrDefault();
 

@@ -104,7 +104,7 @@ namespace EvlaTec.Core.Services.Firebase
 
         /// <summary>
         /// Empty or null payloads are dropped before reaching the resolver. A payload the resolver
-        /// cannot map (null result or a throw, which is logged) raises no event.
+        /// cannot map (null result or a throw) raises no event and is logged.
         /// </summary>
         private void ProcessIncomingNotification(IDictionary<string, object> data, [CallerMemberName]string callerName = null)
         {
@@ -121,7 +121,11 @@ namespace EvlaTec.Core.Services.Firebase
                     DependencyService.Get<IEventLogger>().Error(ex, nameof(ProcessIncomingNotification));
                 }
 
-                if (notification != null)
+                if (notification == null)
+                {
+                    DependencyService.Get<IEventLogger>().Warning("Push notification dropped, MessageType: " + (data.TryGetValue("MessageType", out object type) ? type : "none"), nameof(ProcessIncomingNotification));
+                }
+                else
                 {
                     // Each event receives the notification through an "as" cast. If its runtime
                     // type does not match the reported type, listeners get null.
