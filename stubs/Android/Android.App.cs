@@ -365,7 +365,6 @@ namespace Android.App
 
         public static string PackageName { get; set; } = Assembly.GetEntryAssembly()?.GetName().Name;
         public static string VersionName { get; set; } = Assembly.GetEntryAssembly()?.GetName().Version?.ToString();
-        public static long VersionCode { get; set; } = 1;
 
         public static Application Application
         {
@@ -377,14 +376,13 @@ namespace Android.App
         public static IReadOnlyList<Service> Services { get { lock (s_Lock) return s_Services.Where(r => r.Service != null).Select(r => r.Service).ToArray(); } }
         public static bool InForeground => s_Foreground;
 
-        /// <summary>Reads package, versionName and versionCode from an AndroidManifest.xml.</summary>
+        /// <summary>Reads package and versionName from an AndroidManifest.xml.</summary>
         public static void LoadManifest(string path)
         {
             XNamespace android = "http://schemas.android.com/apk/res/android";
             var manifest = XDocument.Load(path).Root;
             PackageName = (string)manifest.Attribute("package") ?? PackageName;
             VersionName = (string)manifest.Attribute(android + "versionName") ?? VersionName;
-            VersionCode = long.TryParse((string)manifest.Attribute(android + "versionCode"), out var code) ? code : VersionCode;
         }
 
         /// <summary>Starts the process: creates the app's Application subclass and calls its OnCreate on the main thread.</summary>

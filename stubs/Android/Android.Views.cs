@@ -127,9 +127,10 @@ namespace Android.Views
     }
 }
 
+// Namespace named by a using in 002; nothing from it is called.
 namespace Android.Views.InputMethods
 {
-    public class InputMethodManager : Java.Lang.Object { }
+    internal class InputMethodManager { }
 }
 
 namespace Android.Content.Res

@@ -36,12 +36,10 @@ namespace AndroidX.Core.App
     }
 }
 
+// Namespace named by a using in 002; nothing from it is called.
 namespace Android.Gms.Common
 {
-    public static class ConnectionResult
-    {
-        public const int Success = 0;
-    }
+    internal static class ConnectionResult { }
 }
 
 namespace Android.Gms.Tasks

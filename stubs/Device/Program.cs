@@ -105,6 +105,7 @@ namespace Phone
                         Plugin.Media.CrossMedia.Current.SetNextPhoto(path);
                         result = "the camera will take " + path;
                         break;
+                    case "scan": result = OnUi(() => ZXing.Net.Mobile.Forms.ZXingScannerPage.Scan(rest) ? "scanned " + rest : "no scanner is open"); break;
                     case "push":
                         var payload = JsonDocument.Parse(rest).RootElement.EnumerateObject()
                             .ToDictionary(p => p.Name, p => (object)(p.Value.ValueKind == JsonValueKind.String ? p.Value.GetString() : p.Value.GetRawText()));

@@ -192,7 +192,7 @@ namespace Phone
                     // Containers draw only what they hold; a tappable one is listed so that it can be touched, and so is one that follows the finger.
                     var touch = element.Effects.FirstOrDefault(e => e.GetType().GetMethod("OnTouchAction") != null);
                     if (touch != null)
-                        nodes.Add(new Node { Target = element, Kind = "TouchArea", Names = node.Names, Depth = depth, Layer = layer, Draw = () => Touch.Stroke((VisualElement)element, touch) });
+                        nodes.Add(new Node { Target = element, Kind = "TouchArea", Names = node.Names, Depth = depth, Layer = layer, Draw = () => Touch.Stroke((VisualElement)element) });
                     else if (tap != null && (node.Names.Length > 0 || !(element is Layout)))
                     {
                         node.Kind = element.GetType().Name;

@@ -79,19 +79,16 @@ namespace Phone
             return "drew on " + Describe(node);
         }
 
-        // Pressed, a zigzag of moves across the middle of the area, released: locations in the element's own units.
-        internal static void Stroke(VisualElement element, Effect effect)
+        // Down, a zigzag of moves across the middle of the area, up: motion events in pixels to the element's native view.
+        internal static void Stroke(VisualElement element)
         {
-            var send = effect.GetType().GetMethod("OnTouchAction");
-            var argsType = send.GetParameters()[1].ParameterType;
-            var ctor = argsType.GetConstructors().First(c => c.GetParameters().Length == 4);
-            var kind = ctor.GetParameters()[1].ParameterType;
-            double w = element.Width > 0 ? element.Width : 200, h = element.Height > 0 ? element.Height : 200;
-            void Send(string type, double x, double y) => send.Invoke(effect, new[] { element, ctor.Invoke(new object[] { 1L, Enum.Parse(kind, type), new Point(w * x, h * y), type != "Released" }) });
-            Send("Pressed", 0.1, 0.5);
+            var view = (Android.Views.View)element.EffectControlProvider;
+            double w = element.Width > 0 ? element.Width : 200, h = element.Height > 0 ? element.Height : 200, px = Device.Info.ScalingFactor;
+            void Send(Android.Views.MotionEventActions action, double x, double y) => view.DispatchTouchEvent(new Android.Views.MotionEvent(action, 0, (0, (float)(w * x * px), (float)(h * y * px))));
+            Send(Android.Views.MotionEventActions.Down, 0.1, 0.5);
             for (var i = 1; i <= 8; i++)
-                Send("Moved", 0.1 + 0.1 * i, i % 2 == 0 ? 0.4 : 0.6);
-            Send("Released", 0.9, 0.5);
+                Send(Android.Views.MotionEventActions.Move, 0.1 + 0.1 * i, i % 2 == 0 ? 0.4 : 0.6);
+            Send(Android.Views.MotionEventActions.Up, 0.9, 0.5);
         }
 
         /// <summary>pull [name]: pulls a list down to refresh it, as the platform does when pull-to-refresh is on.</summary>

@@ -23,35 +23,30 @@ namespace Plugin.Media
         // The photo the user takes or picks next; without one the camera or gallery is cancelled.
         public void SetNextPhoto(string path) => _nextPhoto = path;
 
-        // The camera saves the shot under the app's Pictures folder (options.Directory / options.Name).
+        // The camera saves the shot under the app's Pictures folder.
         public Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options, CancellationToken token = default)
         {
             string source = Interlocked.Exchange(ref _nextPhoto, null);
             if (source == null)
                 return Task.FromResult<MediaFile>(null);
-            string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Pictures", options?.Directory ?? string.Empty);
+            string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Pictures");
             Directory.CreateDirectory(folder);
-            string path = Path.Combine(folder, options?.Name ?? $"IMG_{DateTime.Now:yyyyMMdd_HHmmss}{Path.GetExtension(source)}");
+            string path = Path.Combine(folder, $"IMG_{DateTime.Now:yyyyMMdd_HHmmss}{Path.GetExtension(source)}");
             File.Copy(source, path, true);
-            return Task.FromResult(new MediaFile(path, () => File.OpenRead(path), albumPath: options?.SaveToAlbum == true ? source : null));
+            return Task.FromResult(new MediaFile(path, () => File.OpenRead(path)));
         }
 
         public Task<MediaFile> PickPhotoAsync(PickMediaOptions options = null, CancellationToken token = default)
         {
             string source = Interlocked.Exchange(ref _nextPhoto, null);
-            return Task.FromResult(source == null ? null : new MediaFile(source, () => File.OpenRead(source), albumPath: source));
+            return Task.FromResult(source == null ? null : new MediaFile(source, () => File.OpenRead(source), source));
         }
     }
 }
 
 namespace Plugin.Media.Abstractions
 {
-    public class StoreCameraMediaOptions
-    {
-        public string Directory { get; set; }
-        public string Name { get; set; }
-        public bool SaveToAlbum { get; set; }
-    }
+    public class StoreCameraMediaOptions { }
 
     public class PickMediaOptions { }
 
@@ -59,7 +54,7 @@ namespace Plugin.Media.Abstractions
     {
         readonly Func<Stream> _streamGetter;
 
-        public MediaFile(string path, Func<Stream> streamGetter, Func<Stream> streamGetterForExternalStorage = null, string albumPath = null)
+        public MediaFile(string path, Func<Stream> streamGetter, string albumPath = null)
         {
             Path = path;
             AlbumPath = albumPath;

@@ -28,7 +28,6 @@ public class Store
 
     readonly JsonObject seed;
     readonly byte[] key;
-    readonly Dictionary<string, (string User, DateTime Expiry)> tokens = new Dictionary<string, (string, DateTime)>();
     readonly Dictionary<string, string> lastPartner = new Dictionary<string, string>();
     readonly JsonObject received = new JsonObject
     {
@@ -75,9 +74,7 @@ public class Store
     {
         long until = DateTimeOffset.UtcNow.AddMinutes(I(seed["TokenLifetimeMinutes"]) ?? 720).ToUnixTimeSeconds();
         string token = until + "." + Sign(S(user["Phone"]), until);
-        DateTime expiry = DateTimeOffset.FromUnixTimeSeconds(until).UtcDateTime;
-        tokens[token] = (S(user["Phone"]), expiry);
-        return (token, expiry);
+        return (token, DateTimeOffset.FromUnixTimeSeconds(until).UtcDateTime);
     }
 
     public string UserOfToken(string userId, string token)
@@ -373,8 +370,7 @@ public class Store
         }).ToArray());
         return new JsonObject
         {
-            ["Received"] = got, ["Tours"] = tours, ["ChatMessages"] = seed["ChatMessages"].DeepClone(),
-            ["Tokens"] = new JsonArray(tokens.Values.Select(t => (JsonNode)new JsonObject { ["User"] = t.User, ["Expiry"] = t.Expiry.ToString("o") }).ToArray())
+            ["Received"] = got, ["Tours"] = tours, ["ChatMessages"] = seed["ChatMessages"].DeepClone()
         };
     }
 }

@@ -19,8 +19,8 @@ namespace EvlaTec.Tests
             using (var session = new PhoneSession().StartServer())
             {
                 var first = session.Phone("tap English", "tap Next", "type Phone 1709999999", "screen", "type Server {url}",
-                    "tap Login", "screen", "tap OK", "type Phone 1701234567", "tap Login", "tap Disagree", "screen",
-                    "back", "tap Deutsch", "tap Weiter", "tap Login", "tap Zustimmen", "screen", "back");
+                    "tap Login", "wait 2", "screen", "tap OK", "type Phone 1701234567", "tap Login", "wait 2", "tap Disagree", "screen",
+                    "back", "tap Deutsch", "tap Weiter", "tap Login", "wait 2", "tap Zustimmen", "screen", "back");
 
                 Assert.Contains("Button \"Login\" (disabled)", Step(first, "screen", 1));
                 Assert.Contains("Popup MessageBox", Step(first, "screen", 2));

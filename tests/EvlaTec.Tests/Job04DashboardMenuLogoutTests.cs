@@ -11,7 +11,7 @@ namespace EvlaTec.Tests
             using (var session = new PhoneSession().StartServer())
             {
                 var output = session.Phone(PhoneSession.Login);
-                output = session.Phone("tap Pending", "screen", "back", "screen", "tap ic_menu.png", "screen",
+                output = session.Phone("tap Pending", "wait 2", "screen", "back", "screen", "tap ic_menu.png", "screen",
                     "tap History", "screen", "tap ic_menu.png", "tap Settings", "tap Logout", "tap Confirm", "screen");
 
                 Assert.Contains("1003", Job01FirstStartTests.Step(output, "screen", 1));

@@ -14,8 +14,8 @@ namespace EvlaTec.Tests
             using (var session = new PhoneSession().StartServer())
             {
                 session.Phone(PhoneSession.Login);
-                var output = session.Phone("tap Status", "type Entry 1001", "tap ic_refresh_button.png", "screen",
-                    "type B-EV 1001 B-XY 11", "tap Save", "tap ic_refresh_button.png", "screen",
+                var output = session.Phone("tap Status", "type Entry 1001", "tap ic_refresh_button.png", "wait 2", "screen",
+                    "type B-EV 1001 B-XY 11", "tap Save", "tap ic_refresh_button.png", "wait 2", "screen",
                     "tap 1700001", "screen", "tap Delivery information", "screen");
 
                 var loaded = Job01FirstStartTests.Step(output, "screen", 1);
@@ -45,7 +45,7 @@ namespace EvlaTec.Tests
                 .Replace("\"ApiStopMode\": 1", "\"ApiStopMode\": 0"));
             using (var session = new PhoneSession().StartServer(seed))
             {
-                var output = session.Phone(PhoneSession.Login.Concat(new[] { "tap Status", "type Entry 1001", "tap ic_refresh_button.png", "screen" }).ToArray());
+                var output = session.Phone(PhoneSession.Login.Concat(new[] { "tap Status", "type Entry 1001", "tap ic_refresh_button.png", "wait 2", "screen" }).ToArray());
 
                 var overview = Job01FirstStartTests.Step(output, "screen");
                 Assert.Contains("Label \"1700001 / REF-70001 / LS-70001\"", overview);

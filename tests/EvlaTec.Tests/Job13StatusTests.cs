@@ -15,7 +15,7 @@ namespace EvlaTec.Tests
             using (var session = new PhoneSession().StartServer())
             {
                 session.Phone(PhoneSession.Login);
-                var output = session.Phone("tap Status", "type Entry 1001", "tap ic_refresh_button.png", "tap Save",
+                var output = session.Phone("tap Status", "type Entry 1001", "tap ic_refresh_button.png", "wait 2", "tap Save",
                     "tap ic_pickup.png", "pick Select Loaded", "tap Switch[1]", "type Editor at ramp 4", "photo " + photo,
                     "tap ic_camera_add.png", "draw", "tap Pickup", "screen");
 

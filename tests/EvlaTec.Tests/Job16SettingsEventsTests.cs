@@ -14,11 +14,11 @@ namespace EvlaTec.Tests
         {
             using (var session = new PhoneSession().StartServer())
             {
-                var online = session.Phone(PhoneSession.Login.Concat(ToSettings).Concat(new[] { "tap ic_wifi.png", "screen" }).ToArray());
+                var online = session.Phone(PhoneSession.Login.Concat(ToSettings).Concat(new[] { "tap ic_wifi.png", "wait 2", "screen" }).ToArray());
                 Assert.Contains("The connection to the server works.", Step(online, "screen"));
 
                 session.StopServer();
-                var offline = session.Phone(ToSettings.Concat(new[] { "tap ic_wifi.png", "screen" }).ToArray());
+                var offline = session.Phone(ToSettings.Concat(new[] { "tap ic_wifi.png", "wait 2", "screen" }).ToArray());
                 Assert.Contains("The server could not be reached:", Step(offline, "screen"));
             }
         }
@@ -44,8 +44,8 @@ namespace EvlaTec.Tests
             using (var session = new PhoneSession().StartServer())
             {
                 // API tracing (double tap on the header) logs the connection test's request as an event.
-                var output = session.Phone(PhoneSession.Login.Concat(ToSettings).Concat(new[] { "tap General settings", "tap ic_wifi.png", "tap OK",
-                    "tap Menu", "tap Events", "screen", "tap Upload", "tap Confirm", "screen", "tap OK", "tap Menu", "tap Events", "screen" }).ToArray());
+                var output = session.Phone(PhoneSession.Login.Concat(ToSettings).Concat(new[] { "tap General settings", "tap ic_wifi.png", "wait 2", "tap OK",
+                    "tap Menu", "tap Events", "screen", "tap Upload", "tap Confirm", "wait 2", "screen", "tap OK", "tap Menu", "tap Events", "screen" }).ToArray());
 
                 Assert.Contains("toast: Developer options | APITracing enabled.", Step(output, "tap General settings"));
                 Assert.Contains("#lblCreationDate", Step(output, "screen", 1));

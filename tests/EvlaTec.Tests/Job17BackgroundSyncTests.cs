@@ -14,7 +14,7 @@ namespace EvlaTec.Tests
         {
             using (var session = new PhoneSession().StartServer())
             {
-                var output = session.Phone(PhoneSession.Login.Concat(new[] { "notifications", "tap Status", "type Entry 1001", "tap ic_refresh_button.png",
+                var output = session.Phone(PhoneSession.Login.Concat(new[] { "notifications", "tap Status", "type Entry 1001", "tap ic_refresh_button.png", "wait 2",
                     "network off", "activity in-vehicle", "gps 52.8 13.7", "wait 1" }).ToArray());
                 Assert.Contains("EvlaTec is running", Step(output, "notifications"));
                 Assert.DoesNotContain("13.7", session.ServerState());

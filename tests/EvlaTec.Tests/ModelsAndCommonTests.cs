@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using EvlaTec.Core.Common.Enumes;
 using EvlaTec.Core.Models.Entities.Chat;
+using EvlaTec.Core.Models.Entities.Events;
 using EvlaTec.Core.Models.Entities.Shipment;
 using EvlaTec.Core.Models.Entities.WebApi;
 using Newtonsoft.Json;
@@ -64,6 +65,25 @@ namespace EvlaTec.Tests
             b.AllowBackgroundUpdates = false;
             Assert.NotEqual(a, b);
             Assert.NotEqual(a.GetHashCode(), b.GetHashCode());
+        }
+
+        [Fact]
+        public void EnumsKeepTheNumbersTheyTravelAs()
+        {
+            Assert.Equal(0, (int)TourType.Fix);
+            Assert.Equal(TourType.Fix, TourType.Workflow);
+            Assert.Equal(TourType.Fix, TourType.Active);
+            Assert.Equal(ShipmentWorkflowStatusType.Pickup, ShipmentWorkflowStatusType.Ready);
+            Assert.Equal(ShipmentWorkflowStatusType.Delivery, ShipmentWorkflowStatusType.Loaded);
+            Assert.Equal(WebApiConfigurationType.Standard, default(WebApiConfigurationType));
+
+            Assert.Equal(FcmPushNotificationType.ROUTE, JsonConvert.DeserializeObject<FcmPushNotificationType>("\"Tour_was_updated\""));
+            Assert.Equal(FcmPushNotificationType.CHAT_MESSAGE, JsonConvert.DeserializeObject<FcmPushNotificationType>("2"));
+            Assert.Equal(FcmPushNotificationType.MESSAGE_READEN, System.Enum.Parse<FcmPushNotificationType>(FcmPushNotificationType.User_Sent_New_Message.ToString()));
+
+            string json = JsonConvert.SerializeObject(new EventEntity { EventType = EventType.Error, EvlaTecEventsGroupEntityId = 3 });
+            Assert.Contains("\"EventType\":2", json);
+            Assert.Contains("\"EvlaTecEventsGroupEntityId\":3", json);
         }
     }
 }

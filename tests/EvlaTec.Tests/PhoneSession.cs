@@ -74,7 +74,7 @@ namespace EvlaTec.Tests
         /// <summary>The commands that take a new phone from the language page to the dashboard.</summary>
         public static readonly string[] Login =
         {
-            "tap English", "tap Next", "type Phone 1701234567", "type Server {url}", "tap Login", "tap Agree",
+            "tap English", "tap Next", "type Phone 1701234567", "type Server {url}", "tap Login", "wait 2", "tap Agree",
         };
 
         private static Process Start(string dll, params string[] args)

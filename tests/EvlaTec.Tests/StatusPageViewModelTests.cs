@@ -22,7 +22,7 @@ namespace EvlaTec.Tests
             TestPlatform.Init();
         }
 
-        private static ShipmentViewModel NewShipment() => new ShipmentViewModel(
+        private static ShipmentViewModel NewShipment(bool isPickupActive) => new ShipmentViewModel(
             new ShipmentOverviewEntity { OrderNo = 90011, OrderInternalNo = 90001, TourNo = 4711, LoadingAddressId = 1 }, null)
         {
             ShipmentContentEntity = new ShipmentContentEntity
@@ -34,7 +34,7 @@ namespace EvlaTec.Tests
                     {
                         new ShipmentWorkflowStatusSettingsEntity
                         {
-                            WorkflowStatusType = ShipmentWorkflowStatusType.Pickup, IsActive = true,
+                            WorkflowStatusType = ShipmentWorkflowStatusType.Pickup, IsActive = isPickupActive,
                             IsSignatureEnabled = true, IsSignatureRequired = true,
                             ShipmentStatusTexts = new List<ShipmentWorkflowStatusEntity> { new ShipmentWorkflowStatusEntity { OrderStatusTextId = 3, Text = "Geladen" } },
                             PhotoSettings = new List<ShipmentWorkflowPhotoSettingsEntity> { new ShipmentWorkflowPhotoSettingsEntity { DocTypeId = 9051, DocTypeName = "CMR", IsPhotoRequired = true } }
@@ -46,13 +46,31 @@ namespace EvlaTec.Tests
         };
 
         [Fact]
+        public void ShipmentRowEnablesOnlyActiveStatusesOfCachedContent()
+        {
+            var row = NewShipment(true);
+
+            Assert.False(row.IsPickupEnabled);
+            Assert.False(row.IsDetailsEnabled);
+
+            row.IsShipmentCached = true;
+            Assert.True(row.IsPickupEnabled);
+            Assert.False(row.IsDeliveryEnabled);
+            Assert.True(row.IsDetailsEnabled);
+
+            row.ShipmentContentEntity = null;
+            Assert.False(row.IsPickupEnabled);
+            Assert.False(row.IsDetailsEnabled);
+        }
+
+        [Fact]
         public async Task SaveIsRefusedUntilStatusSignatureAndRequiredPhotosAreThere()
         {
             new ClientAssemblyInitializer().Initialize();
             var accessor = DependencyService.Get<ServiceAccessor>();
             accessor.Initialize();
             var page = (StatusPageViewModel)new PageViewModelFactory().Create(NavigationAction.Status, accessor);
-            var row = NewShipment();
+            var row = NewShipment(true);
             page.OnNavigatedFrom(NavigationAction.Overview, new StatusViewModelParameter(row, ShipmentWorkflowStatusType.Pickup) { SelectedShipments = { row } }, false);
 
             var result = new StatusViewModelValidator(page, accessor.ShipmentDocumentStateBLL).ValidateViewModel();
