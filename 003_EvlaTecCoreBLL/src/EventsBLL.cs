@@ -135,8 +135,8 @@ namespace EvlaTec.Core.BLL
         /// </summary>
         private void TrimEventsGroups()
         {
-            var events = m_EventsGroupDatabaseDal.ReadAllByWebApi(m_WebApiBll.CurrentWebApi?.EvlaTecId ?? 0, false).OrderBy(s => s.CreationTime).ToList();
-            while (events.Count > 25)
+            var events = m_EventsGroupDatabaseDal.ReadAllByWebApi(m_WebApiBll.CurrentWebApi?.EvlaTecId ?? 0, false)?.OrderBy(s => s.CreationTime).ToList();
+            while (events != null && events.Count > 25)
             {
                 var firstEvent = events.FirstOrDefault();
                 if(firstEvent == null)

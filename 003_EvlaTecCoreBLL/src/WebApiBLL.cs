@@ -178,8 +178,10 @@ namespace EvlaTec.Core.BLL
             if (getsWebApiResult.Success)
             {
                 // The databases are unlocked and the user id is set before anything is stored,
-                // which reverses the locking done in ClearDatacache.
+                // which reverses the locking done in ClearDatacache. An events group made while they
+                // were locked was never stored, so the next event starts a new one.
                 m_DatabaseManager.UnlockDatabases();
+                DependencyService.Get<EventsBLL>().ClearCachedEventsGroup();
                 Settings.UserId = phoneNumber;
                 Settings.SynchronizationInterval = System.TimeSpan.FromMinutes(getsWebApiResult.Result.AppSpedWebApiSettingsEntity.ApiSynchronisationIntervall);
                 AddOrUpdateWebApi(getsWebApiResult.Result);
