@@ -5,7 +5,7 @@ using Xunit;
 
 namespace EvlaTec.Tests
 {
-    /// <summary>Issue 12: load a tour, verify its licence plates, open a shipment's details.</summary>
+    /// <summary>Issue 12: load a tour, verify its licence plates, open a shipment's details; issue 22: scan a tour number.</summary>
     public class Job12OverviewTests
     {
         [Fact]
@@ -22,6 +22,7 @@ namespace EvlaTec.Tests
                 Assert.Contains("Alpha Logistik GmbH", loaded);
                 Assert.Contains("\"1700003\"", loaded);
                 Assert.Contains("Popup LicensePlateEditorView", loaded);
+                Assert.DoesNotContain("ic_qr_code.png", loaded);
                 var verified = Job01FirstStartTests.Step(output, "screen", 2);
                 Assert.Contains("\"B-XY 11\" #lblTruckLicensePlate", verified);
                 Assert.DoesNotContain("Popup", verified);
@@ -40,10 +41,7 @@ namespace EvlaTec.Tests
         [Fact]
         public void SingleStationServerShowsShipmentsOnFirstLogin()
         {
-            var seed = Path.Combine(Path.GetTempPath(), "job12-single-station.json");
-            File.WriteAllText(seed, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/WebApiServer/seed.json"))
-                .Replace("\"ApiStopMode\": 1", "\"ApiStopMode\": 0"));
-            using (var session = new PhoneSession().StartServer(seed))
+            using (var session = new PhoneSession().StartServer(SingleStationSeed()))
             {
                 var output = session.Phone(PhoneSession.Login.Concat(new[] { "tap Status", "type Entry 1001", "tap ic_refresh_button.png", "wait 2", "screen" }).ToArray());
 
@@ -51,6 +49,31 @@ namespace EvlaTec.Tests
                 Assert.Contains("Label \"1700001 / REF-70001 / LS-70001\"", overview);
                 Assert.Contains("Label \"Details\" #lblText", overview);
             }
+        }
+
+        [Fact]
+        public void ScannedTourNumberLoadsItsShipmentsAndOtherScansLoadNothing()
+        {
+            using (var session = new PhoneSession().StartServer(SingleStationSeed()))
+            {
+                var output = session.Phone(PhoneSession.Login.Concat(new[] { "tap Status", "tap ic_qr_code.png", "scan ABC", "wait 2", "screen",
+                    "tap ic_qr_code.png", "scan 1002", "wait 3", "screen" }).ToArray());
+
+                var notANumber = Job01FirstStartTests.Step(output, "screen", 1);
+                Assert.Contains("Entry \"\"", notANumber);
+                Assert.DoesNotContain("REF-", notANumber);
+                var scanned = Job01FirstStartTests.Step(output, "screen", 2);
+                Assert.Contains("Entry \"1002\"", scanned);
+                Assert.Contains("Label \"1700011 / REF-70011 / LS-70011\"", scanned);
+            }
+        }
+
+        private static string SingleStationSeed()
+        {
+            var seed = Path.Combine(Path.GetTempPath(), "job12-single-station.json");
+            File.WriteAllText(seed, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/WebApiServer/seed.json"))
+                .Replace("\"ApiStopMode\": 1", "\"ApiStopMode\": 0"));
+            return seed;
         }
     }
 }
