@@ -17,7 +17,7 @@ namespace EvlaTec.Tests
                 session.Phone(PhoneSession.Login);
                 var output = session.Phone("tap Status", "type Entry 1001", "tap ic_refresh_button.png", "wait 2", "tap Save",
                     "tap ic_pickup.png", "pick Select Loaded", "tap Switch[1]", "type Editor at ramp 4", "photo " + photo,
-                    "tap ic_camera_add.png", "draw", "tap Pickup", "screen");
+                    "tap ic_camera_add.png", "draw", "tap Pickup", "wait 2", "screen");
 
                 Assert.Contains("OverviewPageView", Job01FirstStartTests.Step(output, "screen"));
                 var state = session.ServerState();

@@ -20,7 +20,7 @@ namespace EvlaTec.Tests
                 var id = await posted.Content.ReadAsStringAsync();
                 var output = session.Phone("sleep", "push {\"MessageType\":\"\\\"Unknown\\\"\"}",
                     "push {\"MessageType\":\"2\",\"WebSpedChatMessageId\":\"" + id + "\",\"SentOn\":\"\\\"2026-12-14T09:00:00\\\"\",\"SenderId\":\"\\\"dispo-munich\\\"\",\"ReceiverId\":\"\\\"+491701234567\\\"\",\"MessageText\":\"%22Gate%204%20please%22\",\"IsRead\":\"false\"}",
-                    "notifications", "open-notification 2", "screen");
+                    "notifications", "open-notification 2", "wait 2", "screen");
 
                 Assert.Contains("\"MessagingKeys\":[{\"MessagingKey\":\"", session.ServerState());
                 Assert.Contains("2. dispo-munich | Gate 4 please", output);
