@@ -68,11 +68,25 @@ namespace EvlaTec.Tests
             }
         }
 
-        private static string SingleStationSeed()
+        [Fact]
+        public void ServerShipmentTemplateShowsOnEveryShipmentRow()
         {
-            var seed = Path.Combine(Path.GetTempPath(), "job12-single-station.json");
+            using (var session = new PhoneSession().StartServer(SingleStationSeed("job12-shipment-template", "{ \"ShipmentView\": \"<Label Text=\\\"{Binding IdentificationRow, StringFormat='Row {0}'}\\\" />\" }")))
+            {
+                var output = session.Phone(PhoneSession.Login.Concat(new[] { "tap Status", "type Entry 1001", "tap ic_refresh_button.png", "wait 2", "screen" }).ToArray());
+
+                var overview = Job01FirstStartTests.Step(output, "screen");
+                Assert.Contains("Label \"Row 1700001 / REF-70001 / LS-70001\"", overview);
+                Assert.Contains("Label \"Row 1700002 / REF-70002 / LS-70002\"", overview);
+                Assert.Contains("Label \"Row 1700003 / REF-70003 / LS-70003\"", overview);
+            }
+        }
+
+        private static string SingleStationSeed(string name = "job12-single-station", string partialTemplates = "{}")
+        {
+            var seed = Path.Combine(Path.GetTempPath(), name + ".json");
             File.WriteAllText(seed, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/WebApiServer/seed.json"))
-                .Replace("\"ApiStopMode\": 1", "\"ApiStopMode\": 0"));
+                .Replace("\"ApiStopMode\": 1", "\"ApiStopMode\": 0").Replace("\"PartialTemplates\": {}", "\"PartialTemplates\": " + partialTemplates));
             return seed;
         }
     }

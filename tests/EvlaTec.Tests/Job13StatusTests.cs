@@ -28,5 +28,28 @@ namespace EvlaTec.Tests
                 Assert.Contains("\"HasPickupStatus\":true", state);
             }
         }
+
+        [Fact]
+        public void StatusWhoseServerTemplateFailsGetsTheDefaultPageNotAnotherStatusTemplate()
+        {
+            var photo = Path.Combine(Path.GetTempPath(), "job13-note.png");
+            File.WriteAllBytes(photo, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGP4z8AAAAMBAQDJ/pLvAAAAAElFTkSuQmCC"));
+            var seed = Path.Combine(Path.GetTempPath(), "job13-broken-template.json");
+            File.WriteAllText(seed, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/WebApiServer/seed.json"))
+                .Replace("\"StatusExTemplates\": {", "\"StatusExTemplates\": { \"1_23\": \"<ContentPage xmlns=\\\"http://xamarin.com/schemas/2014/forms\\\"><Labl Text=\\\"Damage\\\" /></ContentPage>\","));
+            using (var session = new PhoneSession().StartServer(seed))
+            {
+                session.Phone(PhoneSession.Login);
+                var output = session.Phone("tap Status", "type Entry 1001", "tap ic_refresh_button.png", "wait 2", "tap Save",
+                    "tap ic_delivery.png", "pick Select Delivered", "photo " + photo, "tap ic_camera_add.png", "draw", "tap Delivery", "wait 1", "screen",
+                    "back", "pick Select Delivered damaged", "tap Delivery", "wait 1", "screen");
+
+                Assert.Contains("Label \"Weight (kg)\"", Job01FirstStartTests.Step(output, "screen", 1));
+                var damaged = Job01FirstStartTests.Step(output, "screen", 2);
+                Assert.Contains("ExternalTablesPage", damaged);
+                Assert.Contains("Default templates page.", damaged);
+                Assert.DoesNotContain("Weight (kg)", damaged);
+            }
+        }
     }
 }

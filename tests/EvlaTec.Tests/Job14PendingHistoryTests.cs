@@ -1,4 +1,7 @@
+using System;
 using System.Linq;
+using EvlaTec.Core.Models.Entities.Shipment;
+using EvlaTec.ViewModels.Controls;
 using Xunit;
 
 namespace EvlaTec.Tests
@@ -30,6 +33,16 @@ namespace EvlaTec.Tests
                 Assert.Contains("The application is offline", Job01FirstStartTests.Step(output, "screen", 1));
                 Assert.Contains("DetailsPageView", Job01FirstStartTests.Step(output, "screen", 2));
             }
+        }
+
+        [Fact]
+        public void PendingTourShowsTheDateItWasCachedOn()
+        {
+            var cachedOn = new DateTime(2026, 12, 1, 8, 30, 0);
+
+            var tour = new PendingTourViewModel(new PendingTourEntity { TourNo = 1003, Date = cachedOn }, null);
+
+            Assert.Equal(cachedOn, tour.CreationTime);
         }
     }
 }

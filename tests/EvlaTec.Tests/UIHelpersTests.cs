@@ -4,17 +4,21 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Resources;
+using System.Threading.Tasks;
 using EvlaTec.Converters;
 using EvlaTec.Core.BLL;
 using EvlaTec.Core.BLL.Chat;
 using EvlaTec.Core.Common.Enumes;
 using EvlaTec.Core.Interfaces.Models;
 using EvlaTec.Core.Interfaces.PlatformSpecific;
+using EvlaTec.Core.Models.Entities.WebApi;
 using EvlaTec.Core.Services.Firebase;
 using EvlaTec.Helpers;
 using EvlaTec.Interfaces.Helpers;
 using EvlaTec.Localizations;
 using EvlaTec.Validations;
+using EvlaTec.ViewModels.Popups;
+using EvlaTec.Views.Popups;
 using Plugin.FirebasePushNotification;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -137,6 +141,71 @@ namespace EvlaTec.Tests
             }
         }
 
+        [Fact]
+        public async Task ForcedLogoutReplacesAFormattedMessageBoxAndLogsOutWhenClosed()
+        {
+            new ClientAssemblyInitializer().Initialize();
+            var accessor = DependencyService.Get<ServiceAccessor>();
+            accessor.Initialize();
+            var navigation = accessor.NavigationManager;
+            navigation.AddPopupAction(PopupNavigationAction.MessageBox, new MessageBox { BindingContext = new MessageBoxViewModel(accessor) });
+            // The message box colours plain text with an application resource.
+            DependencyService.RegisterSingleton<ISystemResourcesProvider>(new SystemResources());
+            new Application().Resources["ShipmentTextColor"] = Color.Black;
+            bool loggedOut = false;
+            try
+            {
+                await accessor.DialogManager.DisplayAlert(new FormattedString { Spans = { new Span { Text = "Information" } } }, new FormattedString { Spans = { new Span { Text = "Receiver open 8-16" } } });
+                await accessor.DialogManager.DisplayForcedLogoutAlert(() => loggedOut = true);
+
+                var messageBox = (MessageBoxViewModel)navigation.GetPopupViewModel(PopupNavigationAction.MessageBox);
+                Assert.Equal(accessor.LocalizationManager.DynamicResourceLoader["ForcedLogoutMessage"], messageBox.Parameter.Message);
+                await navigation.ClosePopup(PopupNavigationAction.MessageBox, false);
+                Assert.True(loggedOut);
+            }
+            finally
+            {
+                navigation.ResetActions();
+                Application.Current = null;
+            }
+        }
+
+        [Fact]
+        public void MinorVersionTenRanksAboveMinorVersionNine()
+        {
+            new ClientAssemblyInitializer().Initialize();
+            var info = new SystemInfo { Version = "1.9.0.0" };
+            DependencyService.RegisterSingleton<ISystemInfo>(info);
+            var system = new SystemManager();
+            system.Initialize(DependencyService.Get<ServiceAccessor>());
+
+            var nine = system.GetBaseApplicationVersion();
+            info.Version = "1.10.0.0";
+
+            Assert.True(system.GetBaseApplicationVersion() > nine);
+        }
+
+        [Fact]
+        public void ExternalTableTemplatesOfTheNextLoginReplaceThoseOfTheLast()
+        {
+            var templates = new TemplateManager();
+
+            templates.Initialize(WebApi("first"), null);
+            templates.ClearTemplates();
+            templates.Initialize(WebApi("second"), null);
+
+            Assert.Equal("second", templates.GetExternalTablesTemplate(20, 1).XAML);
+        }
+
+        private static WebApiEntity WebApi(string externalTableXaml) => new WebApiEntity
+        {
+            AppSpedWebApiSettingsEntity = new WebApiSettingsEntity
+            {
+                NamedTemplates = new List<NamedTemplateEntity>(),
+                ExternalTableTemplates = new List<ExternalTableTemplateEntity> { new ExternalTableTemplateEntity(externalTableXaml, 20, 1) }
+            }
+        };
+
         private static void Deliver(Dictionary<string, object> data)
         {
             CrossFirebasePushNotification.Current.Deliver(data);
@@ -167,6 +236,17 @@ namespace EvlaTec.Tests
             public CultureInfo GetDefaultCulture() => new CultureInfo("en-US");
             public CultureInfo GetSavedCulture() => GetDefaultCulture();
             public void Initialize(ServiceAccessor accessor) { }
+        }
+
+        private class SystemResources : ISystemResourcesProvider
+        {
+            public IResourceDictionary GetSystemResources() => new ResourceDictionary();
+        }
+
+        private class SystemInfo : ISystemInfo
+        {
+            public string Version { get; set; }
+            public string GetApplicationVersion() => Version;
         }
 
         private class KeyResourceManager : ResourceManager

@@ -13,7 +13,7 @@ namespace EvlaTec.Controls
     {
         /* ****************************************************************************************
        * CLASS PROPERTIES */
-        private static Dictionary<string, View> TemplateViewCache = new Dictionary<string, View>();
+        private Dictionary<string, View> TemplateViewCache = new Dictionary<string, View>();
         public static readonly BindableProperty TemplateNameProperty = BindableProperty.Create("TemplateName", typeof(string), typeof(OBTELIOTemplateView), default(string), BindingMode.TwoWay, null, __TemplateNameChanged);
         public static readonly BindableProperty TemplateXamlProperty = BindableProperty.Create("TemplateXaml", typeof(string), typeof(OBTELIOTemplateView), default(string), BindingMode.TwoWay, null, __TemplateXamlChanged);
         public static readonly BindableProperty TemplateViewProperty = BindableProperty.Create("TemplateView", typeof(View), typeof(OBTELIOTemplateView), default(View), BindingMode.TwoWay, null, __TemplateViewChanged);
@@ -124,7 +124,9 @@ namespace EvlaTec.Controls
                 }
             }
             catch (Exception exc)
-            { }
+            {
+                DependencyService.Get<Core.Interfaces.Helpers.IEventLogger>()?.Error(exc, nameof(__RenderTemplate));
+            }
         }
 
         /// <summary>
@@ -157,9 +159,9 @@ namespace EvlaTec.Controls
         }
 
         /// <summary>
-        /// The cache is static and keyed by name only, so every instance shares it. Once a name is
-        /// cached, that view is returned without consulting the store again, even after the store's
-        /// templates change.
+        /// Each instance keeps its own cache, keyed by name only, because a view can have only one
+        /// parent. Once a name is cached, that view is returned without consulting the store again,
+        /// even after the store's templates change.
         /// </summary>
         private View __GetTemplateViewFromStore(string templateName)
         {

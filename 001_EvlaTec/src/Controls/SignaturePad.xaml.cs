@@ -20,6 +20,7 @@ namespace EvlaTec.Controls
 
         private SKPaint _brushPaint;
         private SKImage _signatureImage;
+        private SKBitmap _loadedSignature;
 
         private bool _isDataLoadedExternally = false;
         private bool _isSignaturePropertySuppressed = false;
@@ -113,6 +114,8 @@ namespace EvlaTec.Controls
             _completedPolyLines.Clear();
             _brushPaint.Dispose();
             _signatureImage?.Dispose();
+            _loadedSignature?.Dispose();
+            _loadedSignature = null;
             IsInitialized = false;
         }
 
@@ -203,10 +206,12 @@ namespace EvlaTec.Controls
             _inProgressPolyLines.Remove(args.Id);
             CanvasView.InvalidateSurface();
 
-            SKCanvas bufferCanvas = new SKCanvas(
-                new SKBitmap(new SKImageInfo(_signatureImage.Width, _signatureImage.Height)));
-            bufferCanvas.DrawImage(_signatureImage, new SKPoint(0, 0));
-            bufferCanvas.Save();
+            using (SKBitmap bufferBitmap = new SKBitmap(new SKImageInfo(_signatureImage.Width, _signatureImage.Height)))
+            using (SKCanvas bufferCanvas = new SKCanvas(bufferBitmap))
+            {
+                bufferCanvas.DrawImage(_signatureImage, new SKPoint(0, 0));
+                bufferCanvas.Save();
+            }
 
             // Raising the flag around the write keeps __OnSignatureChanged from treating the pad's
             // own output as an external load. Without it, the next paint would show the decoded
@@ -236,33 +241,33 @@ namespace EvlaTec.Controls
             canvas.Clear(BackgroundColor.ToSKColor());
             _signatureImage?.Dispose();
 
-            // A Signature set from outside is drawn once from its decoded PNG, and the flag is
-            // then cleared so later paints draw strokes again.
+            // A Signature set from outside replaces the finished strokes: its decoded PNG (none
+            // for an empty value) is kept and drawn under the strokes on every later paint.
             if (_isDataLoadedExternally)
             {
                 // Convert Image if we have a new Value
-                if (!Signature.IsNullOrEmpty())
-                    canvas.DrawBitmap(__ConvertToSKBitmap(Signature), 0, 0);
-                else
-                    canvas.Clear(BackgroundColor.ToSKColor());
+                _loadedSignature?.Dispose();
+                _loadedSignature = !Signature.IsNullOrEmpty() ? __ConvertToSKBitmap(Signature) : null;
+                _completedPolyLines.Clear();
                 _isDataLoadedExternally = false;
             }
-            else
+
+            if (_loadedSignature != null)
+                canvas.DrawBitmap(_loadedSignature, 0, 0);
+
+            foreach (var item in _completedPolyLines)
             {
-                foreach (var item in _completedPolyLines)
-                {
-                    // One shared paint is reset for every stroke, so each line keeps the colour
-                    // and width it had when pressed. Changing BrushColor affects only new strokes.
-                    _brushPaint.Color = item.StrokeColor.ToSKColor();
-                    _brushPaint.StrokeWidth = item.StrokeWidth;
-                    canvas.DrawPath(item.Path, _brushPaint);
-                }
-                foreach (var item in _inProgressPolyLines.Values)
-                {
-                    _brushPaint.Color = item.StrokeColor.ToSKColor();
-                    _brushPaint.StrokeWidth = item.StrokeWidth;
-                    canvas.DrawPath(item.Path, _brushPaint);
-                }
+                // One shared paint is reset for every stroke, so each line keeps the colour
+                // and width it had when pressed. Changing BrushColor affects only new strokes.
+                _brushPaint.Color = item.StrokeColor.ToSKColor();
+                _brushPaint.StrokeWidth = item.StrokeWidth;
+                canvas.DrawPath(item.Path, _brushPaint);
+            }
+            foreach (var item in _inProgressPolyLines.Values)
+            {
+                _brushPaint.Color = item.StrokeColor.ToSKColor();
+                _brushPaint.StrokeWidth = item.StrokeWidth;
+                canvas.DrawPath(item.Path, _brushPaint);
             }
 
             _signatureImage = args.Surface.Snapshot();
@@ -287,7 +292,8 @@ namespace EvlaTec.Controls
             if (signatureImage is null)
                 return string.Empty;
 
-            return Convert.ToBase64String(signatureImage.Encode(SKEncodedImageFormat.Png, 100).ToArray());
+            using (SKData encodedSignature = signatureImage.Encode(SKEncodedImageFormat.Png, 100))
+                return Convert.ToBase64String(encodedSignature.ToArray());
         }
 
         SKBitmap __ConvertToSKBitmap(string base64String) =>

@@ -63,8 +63,8 @@ namespace EvlaTec.Helpers
             if (NavigationManager.CurrentPopupAction == PopupNavigationAction.MessageBox)
             {
                 var messageBox = (MessageBoxViewModel)NavigationManager.GetPopupViewModel(PopupNavigationAction.MessageBox);
-                // Throws if the open message box has a null Message.
-                if (messageBox.Parameter.Message.Equals(message))
+                // A message box opened with formatted text only has a null Message.
+                if (string.Equals(messageBox.Parameter.Message, message))
                 {
                     return;
                 }

@@ -65,10 +65,10 @@ namespace EvlaTec.Helpers
             var versionArray = version.Split('.');
             if ((versionArray?.Count() ?? 0) == 4)
             {
-                // Joining the parts into one decimal compares minor numbers as fractions, so
-                // "1.10" (1.1) ranks below "1.9" (1.9). InvariantCulture keeps the dot as the
-                // decimal separator on every device locale.
-                returnValue = Convert.ToDouble(versionArray[mainIndex] + "." + versionArray[minorIndex], CultureInfo.InvariantCulture);
+                // The main number is scaled so that minor numbers (below a million) compare as
+                // whole numbers, so "1.10" ranks above "1.9". InvariantCulture reads the parts
+                // alike on every device locale.
+                returnValue = Convert.ToDouble(versionArray[mainIndex], CultureInfo.InvariantCulture) * 1000000 + Convert.ToDouble(versionArray[minorIndex], CultureInfo.InvariantCulture);
             }
 
             return returnValue;

@@ -64,10 +64,10 @@ namespace EvlaTec.Helpers
 
         public void ClearTemplates()
         {
-            // Only the page templates and the flag are reset; Initialize clears and reloads
-            // partial templates itself, but external table templates are appended again on the
-            // next Initialize.
+            // The page and external table templates and the flag are reset; Initialize clears and
+            // reloads partial templates itself.
             _cachedTemplates.Clear();
+            this._externalTablesTemplates.Clear();
             this._isInitialized = false;
         }
 
@@ -142,9 +142,13 @@ namespace EvlaTec.Helpers
                 }
                 catch (Exception exception)
                 {
-                    // On a parse failure a new page of the same type is built, bound to the page's
-                    // view model, and the error is logged.
-                    new T { BindingContext = this._navigationManager.GetPageViewModel(action) };
+                    // On a parse failure a new page of the same type, bound to the page's view
+                    // model, takes the page's place, and the error is logged. The template is
+                    // dropped, so a later start does not replace the page again.
+                    var fallbackPage = new T { BindingContext = this._navigationManager.GetPageViewModel(action), Theme = this._navigationManager.GetPage(action)?.Theme };
+                    this._navigationManager.DeleteAction(action);
+                    this._navigationManager.AddAction(action, fallbackPage);
+                    this._cachedTemplates.Remove(typeof(T));
                     this._eventLogger.Error(new Exception($"XAML parsing failed; Ex: {exception.Message}"), nameof(SetTemplate));
                 }
             }

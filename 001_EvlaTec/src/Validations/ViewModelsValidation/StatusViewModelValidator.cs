@@ -33,7 +33,7 @@ namespace EvlaTec.Validations.ViewModelsValidation
         _isSignatureValid = true;
 
         /// <summary>
-        /// Starts true. Once ValidateStatus sets it false, it stays false for this instance.
+        /// Starts true. Each ValidateStatus sets it to whether a status is selected.
         /// </summary>
         bool
         _IsStatusValid = true;
@@ -150,8 +150,7 @@ namespace EvlaTec.Validations.ViewModelsValidation
         
         public bool ValidateStatus()
         {
-            if (_viewModel.SelectedShipmentStatus == null)
-                _IsStatusValid = false;
+            _IsStatusValid = _viewModel.SelectedShipmentStatus != null;
 
             return _IsStatusValid;
         }

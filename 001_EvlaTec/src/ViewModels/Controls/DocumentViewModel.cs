@@ -232,8 +232,8 @@ namespace EvlaTec.ViewModels.Controls
         /// </summary>
         private async void TakePicture()
         {
-            // The flag is set before the camera opens and cleared only in AddPicture, so a
-            // cancelled photo leaves it set.
+            // The flag is set before the camera opens and cleared in AddPicture, or below when
+            // the photo is cancelled.
             this._parent.IsPhotoTakingInProgress = true;
 
             //Get Photo
@@ -244,6 +244,10 @@ namespace EvlaTec.ViewModels.Controls
             {
                 // Prefers the album path and falls back to the temporary file path for the name.
                 this.AddPicture(photo, (photo.AlbumPath != null) ? photo.AlbumPath : photo.Path);
+            }
+            else
+            {
+                this._parent.IsPhotoTakingInProgress = false;
             }
         }
 
@@ -262,6 +266,10 @@ namespace EvlaTec.ViewModels.Controls
             {
                 // A gallery pick always uses AlbumPath, which may be null.
                 this.AddPicture(photo, photo.AlbumPath);
+            }
+            else
+            {
+                this._parent.IsPhotoTakingInProgress = false;
             }
         }
 

@@ -174,13 +174,9 @@ namespace EvlaTec.ViewModels.Controls
         /// </value>
         public DateTime CreationTime
         {
-            // The getter returns the current time rather than the stored creation date; the stored
-            // value is never read.
-            get { return DateTime.Now; }
+            get { return _creationDate; }
             set
             {
-                // The setter still stores the entity date and raises a notification, but bindings
-                // see only the current time.
                 _creationDate = value;
                 OnPropertyChanged(nameof(CreationTime));
             }
