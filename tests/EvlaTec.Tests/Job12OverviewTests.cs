@@ -1,6 +1,21 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using EvlaTec.Core.BLL;
+using EvlaTec.Core.Common.Enumes;
+using EvlaTec.Core.DAL.Web.Core;
+using EvlaTec.Core.Interfaces.Helpers;
+using EvlaTec.Core.Interfaces.PlatformSpecific;
+using EvlaTec.DataClasses;
+using EvlaTec.Factories;
+using EvlaTec.Helpers;
+using EvlaTec.ViewModels.Pages;
+using Plugin.Connectivity;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 using Xunit;
 
 namespace EvlaTec.Tests
@@ -88,6 +103,79 @@ namespace EvlaTec.Tests
             File.WriteAllText(seed, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/WebApiServer/seed.json"))
                 .Replace("\"ApiStopMode\": 1", "\"ApiStopMode\": 0").Replace("\"PartialTemplates\": {}", "\"PartialTemplates\": " + partialTemplates));
             return seed;
+        }
+    }
+
+    /// <summary>Issue 12 through the overview and details view models.</summary>
+    [Collection(TestPlatform.Name)]
+    public class Job12OverviewViewModelTests
+    {
+        public Job12OverviewViewModelTests()
+        {
+            TestPlatform.Init();
+        }
+
+        [Fact]
+        public async Task LoadedStationsAreAddedOnTheMainThread()
+        {
+            var platform = Device.PlatformServices;
+            Device.PlatformServices = DispatchProxy.Create<IPlatformServices, TestPlatform.LooperPlatformServices>();
+            using (var session = new PhoneSession().StartServer())
+            {
+                try
+                {
+                    DependencyService.Register<ITokenBinding, WebApiTokenBinding>();
+                    if (!CrossConnectivity.Current.IsConnected)
+                        CrossConnectivity.Current.SetConnected(true);
+                    var webApiBll = DependencyService.Get<WebApiBLL>();
+                    webApiBll.ClearDatacache();
+                    Assert.True((await webApiBll.TryAddStandardWebApiAsync(new Uri(session.Url), "+491701234567")).Success);
+                    await DependencyService.Get<IWebApiConnectivity>().InitAsync();
+                    new ClientAssemblyInitializer().Initialize();
+                    var accessor = DependencyService.Get<ServiceAccessor>();
+                    accessor.Initialize();
+                    var overview = (OverviewPageMultipleStationViewModel)new PageViewModelFactory().Create(NavigationAction.Overview, accessor);
+                    var onMainThread = new ConcurrentQueue<bool>();
+                    overview.Stations.CollectionChanged += (s, e) => onMainThread.Enqueue(Android.OS.Looper.MainLooper.IsCurrentThread);
+
+                    Android.OS.Looper.MainLooper.Invoke(() =>
+                    {
+                        overview.TourNo = 1001;
+                        overview.LoadData();
+                    });
+                    for (int i = 0; i < 300 && overview.IsCachingInProgress; i++)
+                        await Task.Delay(50);
+                    Android.OS.Looper.MainLooper.Invoke(() => { });
+
+                    Assert.Equal(3, overview.Stations.Count);
+                    Assert.All(onMainThread, Assert.True);
+                }
+                finally
+                {
+                    Device.PlatformServices = platform;
+                }
+            }
+        }
+
+        [Fact]
+        public void PlatesSavedOnDetailsWithoutTourNumberAreTaken()
+        {
+            DependencyService.Register<IDataSharing, NoMapProvider>();
+            new ClientAssemblyInitializer().Initialize();
+            var accessor = DependencyService.Get<ServiceAccessor>();
+            accessor.Initialize();
+            var details = (DetailsPageViewModel)new PageViewModelFactory().Create(NavigationAction.Details, accessor);
+
+            details.OnNavigatedFrom(NavigationAction.Popup, new LicensePlaterEditorParameter { TruckLicensePlate = "B-XY 11", TrailerLicensePlate = "B-EV 2001", IsSaved = true }, false);
+
+            Assert.Equal("B-XY 11", details.TruckLicensePlate);
+        }
+
+        public class NoMapProvider : IDataSharing
+        {
+            public bool IsMapProviderInstalled() => false;
+            public bool ShareLocation(string lattitude, string longitude, string label) => false;
+            public bool OpenNavigation(string lattitude, string longitude) => false;
         }
     }
 }

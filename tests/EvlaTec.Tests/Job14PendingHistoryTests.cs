@@ -1,7 +1,16 @@
 using System;
+using System.Collections.Concurrent;
 using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using EvlaTec.Core.Common.Enumes;
 using EvlaTec.Core.Models.Entities.Shipment;
+using EvlaTec.Factories;
+using EvlaTec.Helpers;
 using EvlaTec.ViewModels.Controls;
+using EvlaTec.ViewModels.Pages;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 using Xunit;
 
 namespace EvlaTec.Tests
@@ -43,6 +52,39 @@ namespace EvlaTec.Tests
             var tour = new PendingTourViewModel(new PendingTourEntity { TourNo = 1003, Date = cachedOn }, null);
 
             Assert.Equal(cachedOn, tour.CreationTime);
+        }
+    }
+
+    /// <summary>Issue 14 through the pending tours view model.</summary>
+    [Collection(TestPlatform.Name)]
+    public class Job14PendingViewModelTests
+    {
+        [Fact]
+        public async Task PendingListIsChangedOnTheMainThread()
+        {
+            TestPlatform.Init();
+            var platform = Device.PlatformServices;
+            Device.PlatformServices = DispatchProxy.Create<IPlatformServices, TestPlatform.LooperPlatformServices>();
+            try
+            {
+                new ClientAssemblyInitializer().Initialize();
+                var accessor = DependencyService.Get<ServiceAccessor>();
+                accessor.Initialize();
+                var pending = (PendingPageViewModel)new PageViewModelFactory().Create(NavigationAction.Pending, accessor);
+                var onMainThread = new ConcurrentQueue<bool>();
+                pending.PendingRoutes.CollectionChanged += (s, e) => onMainThread.Enqueue(Android.OS.Looper.MainLooper.IsCurrentThread);
+
+                Android.OS.Looper.MainLooper.Invoke(() => pending.OnNavigatedFrom(NavigationAction.Main, null, false));
+                for (int i = 0; i < 200 && (onMainThread.IsEmpty || pending.IsBusy); i++)
+                    await Task.Delay(50);
+
+                Assert.NotEmpty(onMainThread);
+                Assert.All(onMainThread, Assert.True);
+            }
+            finally
+            {
+                Device.PlatformServices = platform;
+            }
         }
     }
 }

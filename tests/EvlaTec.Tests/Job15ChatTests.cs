@@ -1,4 +1,15 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
+using EvlaTec.Core.Common.Enumes;
+using EvlaTec.Core.Models.Entities.Chat;
+using EvlaTec.Core.Models.FCM;
+using EvlaTec.Factories;
+using EvlaTec.Helpers;
+using EvlaTec.ViewModels.Controls;
+using EvlaTec.ViewModels.Pages;
+using Xamarin.Forms;
 using Xunit;
 
 namespace EvlaTec.Tests
@@ -26,6 +37,54 @@ namespace EvlaTec.Tests
                 Assert.Contains("\"PartnerId\":\"dispo-berlin\",\"SenderId\":\"+491701234567\",\"MessageText\":\"Reached the ramp\"", state);
                 Assert.DoesNotContain("\"IsRead\":false}", state.Substring(0, state.IndexOf("dispo-munich")));
             }
+        }
+    }
+
+    /// <summary>Issue 15 through the chat view models: conversations whose messages are not loaded yet.</summary>
+    [Collection(TestPlatform.Name)]
+    public class Job15ChatViewModelTests
+    {
+        private readonly ServiceAccessor m_Accessor;
+
+        public Job15ChatViewModelTests()
+        {
+            TestPlatform.Init();
+            new ClientAssemblyInitializer().Initialize();
+            m_Accessor = DependencyService.Get<ServiceAccessor>();
+            m_Accessor.Initialize();
+        }
+
+        [Fact]
+        public async Task PushedMessagesWaitForTheirConversationsMessagesAndOthersAreSkipped()
+        {
+            var chat = (ChatPageViewModel)new PageViewModelFactory().Create(NavigationAction.Chat, m_Accessor);
+            var anna = new ConversationViewModel(new ChatPartnerEntity { SenderId = "dispo-berlin" }, m_Accessor.NavigationManager);
+            chat.Conversations.Add(anna);
+
+            chat.UpdateConversation(new ChatMessageEntity { SenderId = "dispo-munich", MessageText = "Receiver closes at 16:00." });
+            chat.UpdateConversation(new ChatMessageEntity { SenderId = "dispo-berlin", MessageText = "Gate 4 please" });
+            await m_Accessor.ChatBLL.StartCachingAsync(new List<ChatPartnerEntity>());
+            anna.ConversationEntity.Messages = new List<ChatMessageEntity>();
+            await m_Accessor.ChatBLL.StartCachingAsync(new List<ChatPartnerEntity>());
+
+            Assert.Equal("Gate 4 please", Assert.Single(anna.ConversationEntity.Messages).MessageText);
+        }
+
+        [Fact]
+        public void ConversationWithoutMessagesOpenedAfterAnotherClearsItsOwnNotificationsAndSends()
+        {
+            var details = (ChatDetailsViewModel)new PageViewModelFactory().Create(NavigationAction.ChatDetails, m_Accessor);
+            var anna = new ConversationViewModel(new ChatPartnerEntity { SenderId = "dispo-berlin", Messages = new List<ChatMessageEntity>() }, m_Accessor.NavigationManager);
+            var tom = new ConversationViewModel(new ChatPartnerEntity { SenderId = "dispo-munich" }, m_Accessor.NavigationManager);
+            m_Accessor.NotificationManager.GetMessageNotifications().Add(new ChatMessageFcmPushNotification(FcmPushNotificationType.ChatMessage, DateTime.Now) { SenderId = "dispo-munich" });
+
+            details.OnNavigatedFrom(NavigationAction.Chat, anna, false);
+            details.OnNavigatedFrom(NavigationAction.Chat, tom, false);
+            Assert.Empty(m_Accessor.NotificationManager.GetMessageNotifications("dispo-munich"));
+
+            details.UserMessage = "On my way";
+            details.SendMessageCommand.Execute(null);
+            Assert.Equal("On my way", Assert.Single(details.Messages).MessageText);
         }
     }
 }

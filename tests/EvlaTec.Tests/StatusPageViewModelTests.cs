@@ -138,6 +138,22 @@ namespace EvlaTec.Tests
             Assert.True(IsInked(pad, 150));
         }
 
+        [Fact]
+        public void ExtraOrderFieldsOfAShipmentWithoutOrderNumberShowOrderNumberZero()
+        {
+            new ClientAssemblyInitializer().Initialize();
+            var accessor = DependencyService.Get<ServiceAccessor>();
+            accessor.Initialize();
+            var page = (ExternalTablesViewModel)new PageViewModelFactory().Create(NavigationAction.ExternalTables, accessor);
+            var row = NewShipment(true);
+            row.ShipmentEntity.OrderNo = null;
+            row.ShipmentContentEntity.ExternalTableData = new List<ExternalTableDataEntity>();
+
+            page.OnNavigatedFrom(NavigationAction.Status, new StatusViewModelParameter(row, ShipmentWorkflowStatusType.Pickup), false);
+
+            Assert.Equal(0, page.OrderNo);
+        }
+
         private static SignaturePad NewPad()
         {
             var pad = new SignaturePad();

@@ -61,6 +61,23 @@ namespace EvlaTec.Tests
             }
         }
 
+        /// <summary>Main-thread work goes to the Android stand-in's main looper, as on the phone.</summary>
+        public class LooperPlatformServices : PlatformServices
+        {
+            protected override object Invoke(MethodInfo targetMethod, object[] args)
+            {
+                if (targetMethod.Name == "get_" + nameof(IPlatformServices.IsInvokeRequired))
+                    return !Android.OS.Looper.MainLooper.IsCurrentThread;
+                if (targetMethod.Name == nameof(IPlatformServices.BeginInvokeOnMainThread))
+                {
+                    new Android.OS.Handler(Android.OS.Looper.MainLooper).Post((Action)args[0]);
+                    return null;
+                }
+
+                return base.Invoke(targetMethod, args);
+            }
+        }
+
         public class SqliteConnectionResolver : ISqliteConnectionResolver
         {
             public string GetDatabasePath(string databaseName) => Path.Combine(DataFolder, databaseName);

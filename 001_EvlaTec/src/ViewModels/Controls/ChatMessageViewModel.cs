@@ -241,6 +241,12 @@ namespace EvlaTec.ViewModels.Controls
                 // classify this one with the rule above.
                 IsPreviousMessageAppSpedMessage = previousMessage.IsAppSpedMessage;
             }
+            else
+            {
+                // The first message starts a run, as if the sender had changed before it.
+                this.MessagePositionType = MessagePositionType.First;
+                IsPreviousMessageAppSpedMessage = !this.IsAppSpedMessage;
+            }
         }
 
         #endregion

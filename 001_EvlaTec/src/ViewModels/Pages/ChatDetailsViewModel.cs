@@ -152,7 +152,7 @@ namespace EvlaTec.ViewModels.Pages
         private void SendMessage()
         {
             var newMessage = ChatMessageEntity.CreateAppSpedMessage(Conversation.ConversationEntity, UserMessage, ServiceAccessor.WebApiBLL.UserID);
-            Conversation.ConversationEntity.Messages.Add(newMessage);
+            Conversation.ConversationEntity.Messages?.Add(newMessage);
             // The previous last message is passed to the new view model, likely for grouping
             // relative to it, and the collection stays within the size limit for this page.
             Messages.AddToRestrictedCollection(new ChatMessageViewModel(newMessage, Messages.LastOrDefault(), ServiceAccessor), CurrentAction);
@@ -167,6 +167,8 @@ namespace EvlaTec.ViewModels.Pages
             // A new collection replaces the old one, so empty or null input leaves the view empty
             // instead of keeping old messages.
             Messages = new ObservableCollection<ChatMessageViewModel>();
+            // Set before the null check, so SenderId always belongs to the conversation shown.
+            _senderId = Conversation.ConversationEntity.SenderId;
 
             if (messageEntities == null)
                 return;
@@ -178,9 +180,6 @@ namespace EvlaTec.ViewModels.Pages
                 var viewModel = new ChatMessageViewModel(entity, Messages.LastOrDefault(), ServiceAccessor);
                 Messages.Add(viewModel);
             }
-
-            // Not reached when messages are null, so SenderId then keeps its earlier value.
-            _senderId = Conversation.ConversationEntity.SenderId;
         }
 
         private void AppSpedUserChatMessageDeliveredEvent(object sender, int e)

@@ -133,14 +133,15 @@ namespace EvlaTec.ViewModels.Pages
             if (_pendingChatMessages.Count <= 0)
                 return;
 
-            foreach (var chatMessage in _pendingChatMessages)
+            // The list is copied and cleared before the messages are applied, so a message whose
+            // conversation still lacks messages goes back to it for the next caching run.
+            var pendingChatMessages = _pendingChatMessages.ToList();
+            _pendingChatMessages.Clear();
+
+            foreach (var chatMessage in pendingChatMessages)
             {
                 UpdateConversation(chatMessage);
             }
-
-            // Cleared only after all pending messages are applied; with a list still lacking
-            // messages, UpdateConversation adds to this same list during the loop, which throws.
-            _pendingChatMessages.Clear();
         }
 
         private ChatPartnerEntity GetConversationMessages(int conversationId)
@@ -183,6 +184,11 @@ namespace EvlaTec.ViewModels.Pages
         {
             // Update Chat DetailsView with Responses
             var cvm = Conversations.FirstOrDefault(p => p.ConversationEntity.SenderId == message.SenderId);
+
+            // A sender without a row in the list has nothing to update; the message is already
+            // stored and shows when its conversation is loaded.
+            if (cvm == null)
+                return;
 
             if(cvm.ConversationEntity.Messages != null)
             {

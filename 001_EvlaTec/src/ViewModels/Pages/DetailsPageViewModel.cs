@@ -309,8 +309,8 @@ namespace EvlaTec.ViewModels.Pages
 
         /// <summary>
         /// The order matters here. DetailsViewModel must be set before the statuses are looked up,
-        /// and RefreshProperties must come last so the flags use the new data. Details stay
-        /// unchanged when the shipment has none.
+        /// and RefreshProperties must come last so the flags use the new data. Details are
+        /// emptied when the shipment has none.
         /// </summary>
         private void HandleShipmentParameter(ShipmentViewModel shipmentViewModel)
         {
@@ -326,6 +326,10 @@ namespace EvlaTec.ViewModels.Pages
                     new ObservableCollection<ShipmentTrackAndTracePositionEntity>(
                         DetailsViewModel.ShipmentContentEntity.Details);
             }
+            else
+            {
+                ShipmentContentDetails = new ObservableCollection<ShipmentTrackAndTracePositionEntity>();
+            }
 
             DeliveryWorkflowStatus = ServiceAccessor.ShipmentStatusHelper.GetWorkflowStatus(DetailsViewModel, ShipmentWorkflowStatusType.Delivery);
             PickupWorkflowStatus = ServiceAccessor.ShipmentStatusHelper.GetWorkflowStatus(DetailsViewModel, ShipmentWorkflowStatusType.Pickup);
@@ -335,14 +339,14 @@ namespace EvlaTec.ViewModels.Pages
 
         /// <summary>
         /// Plates are always taken from the editor. The tour is only marked as verified when the
-        /// driver saved, and that call needs TourNo to have a value.
+        /// driver saved and TourNo has a value.
         /// </summary>
         private void HandleLicensePlatesValidation(LicensePlaterEditorParameter parameter)
         {
             TruckLicensePlate = parameter.TruckLicensePlate;
             TrailerLicensePlate = parameter.TrailerLicensePlate;
 
-            if (parameter.IsSaved)
+            if (parameter.IsSaved && TourNo.HasValue)
             {
                 ServiceAccessor.TruckAndTrailerBLL.SetLicensePlateVerifiedForTourNo(TourNo.Value);
             }

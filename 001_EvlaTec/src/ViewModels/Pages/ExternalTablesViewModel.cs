@@ -40,9 +40,9 @@ namespace EvlaTec.ViewModels.Pages
                     _statusViewModelParameter.SelectedShipment !=null && 
                     _statusViewModelParameter.SelectedShipment.ShipmentEntity != null)
                 {
-                    // OrderNo is nullable here and is read with .Value, so a shipment entity
-                    // without an order number throws instead of giving 0.
-                    orderNo = _statusViewModelParameter.SelectedShipment.ShipmentEntity.OrderNo.Value;
+                    // OrderNo is nullable here, so a shipment entity without an order number
+                    // gives 0.
+                    orderNo = _statusViewModelParameter.SelectedShipment.ShipmentEntity.OrderNo ?? 0;
                 }
 
                 return orderNo;

@@ -92,9 +92,9 @@ namespace EvlaTec.ViewModels.Pages
                         // before anything is shown.
                         await UpdateTourStatus(operationResult.Result.SelectMany(p => p.Shipments), TourAcknowledgeStatusId);
                         ServiceAccessor.WebApiBLL.UpdateCachedTourNo(ServiceAccessor.WebApiBLL.CurrentWebApi, TourNo);
-                        // Runs inside Task.Run, so stations are added to the bound collections off
-                        // the main thread.
-                        AddEntitiesAsViewModels(operationResult.Result.ToList());
+                        // The bound collections are filled on the main thread, and caching waits
+                        // until they are.
+                        await Device.InvokeOnMainThreadAsync(() => AddEntitiesAsViewModels(operationResult.Result.ToList()));
                         // Caching starts only after the view models exist, because cache
                         // notifications look stations up by id in Stations.
                         ServiceAccessor.StationBLL.StartCaching(operationResult.Result);

@@ -55,8 +55,8 @@ namespace EvlaTec.ViewModels.Pages
         #region Methods
 
         /// <summary>
-        /// The IsBusy check makes overlapping calls do nothing, not queue. The list is changed off
-        /// the UI thread inside Task.Run.
+        /// The IsBusy check makes overlapping calls do nothing, not queue. The tours are read inside
+        /// Task.Run, and the list is changed on the UI thread.
         /// </summary>
         public async void LoadData()
         {
@@ -66,8 +66,12 @@ namespace EvlaTec.ViewModels.Pages
                {
                    IsBusy = true;
 
-                   PendingRoutes.Clear();
-                   AddEntitiesAsViewModels(await ServiceAccessor.PendingShipmentBLL.GetPendingTours(GetDisplayMode()));
+                   var pendingTours = await ServiceAccessor.PendingShipmentBLL.GetPendingTours(GetDisplayMode());
+                   await Device.InvokeOnMainThreadAsync(() =>
+                   {
+                       PendingRoutes.Clear();
+                       AddEntitiesAsViewModels(pendingTours);
+                   });
 
                    // Reselects the tour whose number was last saved as cached, so the previous
                    // choice is highlighted again after a reload.
