@@ -66,7 +66,7 @@ namespace EvlaTec.Localizations
             {
                 notificationMessageType = NotificationMessageType.Single;
             }
-            else if (lastDigit == 1 ||
+            else if (lastDigit == 0 || lastDigit == 1 ||
                     (lastDigit >= 5 && lastDigit <= 9) ||
                     (twoLastDigits >= 10 && twoLastDigits <= 20))
             {

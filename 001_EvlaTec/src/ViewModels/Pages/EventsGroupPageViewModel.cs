@@ -108,7 +108,7 @@ namespace EvlaTec.ViewModels.Pages
             }
             else if (argument is EventsGroupEntity group)
             {
-                IsBusy = true;
+                SetIsBusy(true);
                 await Task.Factory.StartNew(() =>
                 {
                     ObservableCollection<EventViewModel> events = GetEventsGroupFromDatabase(argument as EventsGroupEntity);

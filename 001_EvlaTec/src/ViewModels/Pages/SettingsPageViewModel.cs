@@ -165,6 +165,7 @@ namespace EvlaTec.ViewModels.Pages
             OnPropertyChanged(nameof(AllowBackgroundUpdates));
             OnPropertyChanged(nameof(PauseLocationUpdatesAutomatically));
             OnPropertyChanged(nameof(ListenForSignificantChanges));
+            OnPropertyChanged(nameof(DeferLocationUpdates));
             OnPropertyChanged(nameof(DeferralDistanceMeters));
             OnPropertyChanged(nameof(DeferralTime));
         }
@@ -229,8 +230,8 @@ namespace EvlaTec.ViewModels.Pages
                 AvailableWebApis.Add(entity);
             }
 
-            // CurrentWebApi is null when the active entry is not in the stored list, and a later
-            // TestConnection would then fail on _webApiEntity.URL.
+            // CurrentWebApi is null when the active entry is not in the stored list; a later
+            // TestConnection then reports the server as unreachable.
             CurrentWebApi = AvailableWebApis.FirstOrDefault(p => p.EvlaTecId == webApi.EvlaTecId);
 
             // RefreshLanguageSelectorStateCommand has a public setter and is not set in
@@ -248,8 +249,9 @@ namespace EvlaTec.ViewModels.Pages
         private async void TestConnection()
         {
             // The URL is taken from the selected entry, which may differ from the active service,
-            // while the user ID still comes from the active configuration.
-            Uri uri = _webApiEntity.URL;
+            // while the user ID still comes from the active configuration. With no entry selected
+            // the URL is null, which the check reports as unreachable.
+            Uri uri = _webApiEntity?.URL;
 
             // All three actions are disabled together so that a test, a location send and a
             // service switch cannot overlap.
@@ -287,10 +289,10 @@ namespace EvlaTec.ViewModels.Pages
                 IsConnectionTestEnabled = false;
 
                 LocationCoordinatesEntity r1 = await ServiceAccessor.GeolocationService.GetCurrentLocationAsync();
-                // The default result is used when no position is available, so the failure alert
-                // is shown without contacting the service.
+                // The default result is used when no position is available or no entry is
+                // selected, so the failure alert is shown without contacting the service.
                 OperationResult<bool> result = new OperationResult<bool>(OperationResultSource.Remote);
-                if (r1 != null)
+                if (r1 != null && _webApiEntity != null)
                 {
                     result = await ServiceAccessor.DiagnosticWebApiBLL.SendLocationCoordinates(_webApiEntity, r1);
                 }
@@ -372,14 +374,14 @@ namespace EvlaTec.ViewModels.Pages
                     {
                     // The selection is captured by ID before clearing, because clearing can reset
                     // the bound selection.
-                    int selectedApiId = CurrentWebApi.EvlaTecId;
+                    int? selectedApiId = CurrentWebApi?.EvlaTecId;
                     AvailableWebApis.Clear();
 
                         foreach (WebApiViewModel apiViewModel in updatedEntities)
                             AvailableWebApis.Add(apiViewModel);
 
                         var match = AvailableWebApis.FirstOrDefault(p => p.EvlaTecId == selectedApiId);
-                        // If the previously selected entry is gone, the last entry is chosen
+                        // If no entry was selected or it is gone, the last entry is chosen
                         // instead, which is likely the most recently added one. An empty list
                         // gives null.
                         CurrentWebApi = match != null ? match : AvailableWebApis.LastOrDefault();

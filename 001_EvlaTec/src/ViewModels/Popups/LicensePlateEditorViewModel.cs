@@ -120,19 +120,17 @@ namespace EvlaTec.ViewModels.Popups
             await ServiceAccessor.NavigationManager.GoBackFromPopup(_returnAction,
                 PopupNavigationAction.CloseLicensePlateEditor, parameter);
 
-            // Skips the insert while an earlier one is still running. The flag is set inside the
-            // task, so two quick taps can both get past this check.
+            // Skips the insert while an earlier one is still running. The flag is set and cleared
+            // on the calling thread around the task, so a second quick tap sees it.
             if (_isTaskRunning == false)
             {
+                _isTaskRunning = true;
                 await Task.Run(() =>
                 {
-                    _isTaskRunning = true;
-
                     ((SynchronizableContentBLL<ShipmentTruckAndTrailerEntity>) ServiceAccessor.TruckAndTrailerBLL)
                         .Insert(licensePlatesRequest);
-
-                    _isTaskRunning = false;
                 });
+                _isTaskRunning = false;
             }
         }
 
