@@ -78,10 +78,11 @@ namespace EvlaTec.Core.Services
             }
             else if (m_CheckedWebApiEntityUrl != webApiEntity.URL)
             {
-                // Only re-checked when the URL differs from the last checked one, so repeated
-                // events for the same service do not re-query it.
+                // Only re-checked when the URL differs from the last one found reachable, so
+                // repeated events for a reachable service do not re-query it, and a failed check is
+                // tried again on the next event.
                 IsWebServiceReachable = (await m_DiagnosticWebApiBll.CheckWebApiIsReachable(webApiEntity.URL, m_WebApiBll.UserID)).Success;
-                m_CheckedWebApiEntityUrl = webApiEntity.URL;
+                m_CheckedWebApiEntityUrl = IsWebServiceReachable ? webApiEntity.URL : null;
             }
 
             if (oldValue != IsWebServiceReachable)

@@ -4,15 +4,19 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using Android.OS;
 using EvlaTec.Core.BLL;
 using EvlaTec.Core.BLL.Chat;
 using EvlaTec.Core.BLL.Core.Extensions;
 using EvlaTec.Core.BLL.Shipment;
+using EvlaTec.Core.Common;
 using EvlaTec.Core.DAL.Database.Chat;
 using EvlaTec.Core.DAL.Database.Core;
+using EvlaTec.Core.DAL.Database.Geolocation;
 using EvlaTec.Core.DAL.Database.Shipment;
 using EvlaTec.Core.DAL.Web.Core;
 using EvlaTec.Core.Database.DAL.Firebase;
@@ -24,7 +28,10 @@ using EvlaTec.Core.Models.Entities.Shipment;
 using EvlaTec.Core.Models.FCM;
 using EvlaTec.Core.Services;
 using EvlaTec.Core.Services.Firebase;
+using EvlaTec.Core.Services.Handlers;
+using EvlaTec.Droid.Services;
 using Plugin.Connectivity;
+using Plugin.Geolocator;
 using Plugin.FirebasePushNotification;
 using Xamarin.Forms;
 using Xunit;
@@ -44,6 +51,7 @@ namespace EvlaTec.Tests
         private Uri m_Url;
         private int m_Logins;
         private string m_FailingPath;
+        private readonly ManualResetEventSlim m_Answering = new ManualResetEventSlim(true);
         private WebApiBLL m_WebApiBll;
 
         public async Task InitializeAsync()
@@ -88,6 +96,7 @@ namespace EvlaTec.Tests
         {
             string path = context.Request.Url.AbsolutePath;
             m_Requests.Enqueue(context.Request.HttpMethod + " " + path);
+            m_Answering.Wait();
             string body = "";
             switch (path)
             {
@@ -174,6 +183,87 @@ namespace EvlaTec.Tests
             await sync.SynchronizeAsync();
             Assert.Equal("/api/TrackAndTrace/SaveTruckAndTrailer", Posts().Last());
             Assert.Single(Posts(), "/api/InputMessage/SaveInputMessage");
+        }
+
+        [Fact]
+        public async Task NoSyncRunFollowsTheForegroundServiceDestroyedDuringARun()
+        {
+            var interval = Settings.SynchronizationInterval;
+            m_FailingPath = "/api/InputMessage/SaveInputMessage";
+            DependencyService.Get<LocationCoordinatesBLL>().Insert(new LocationCoordinatesEntity { Date = DateTime.Now, Latitude = 52.5, Longitude = 13.4, TourNo = 4711 });
+            await WaitUntil(() => new LocationCoordinatesDatabaseDAL().ReadAll().Count == 1);
+
+            // The service as OnCreate and OnStartCommand leave it; each next run is posted at once.
+            var service = new AndroidForegroundService();
+            void Set(string field, object value) => typeof(AndroidForegroundService).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(service, value);
+            Set("m_CacheSynchronizationService", new CacheSynchronizationService());
+            Set("m_CacheSynchronizationHandler", new Handler(Looper.MainLooper));
+            Set("m_IsStarted", true);
+            Settings.SynchronizationInterval = TimeSpan.Zero;
+            try
+            {
+                m_Answering.Reset();
+                Looper.MainLooper.Invoke(() => typeof(AndroidForegroundService).GetMethod("SynchronizationAction", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(service, null));
+                await WaitUntil(() => Posts().Count == 2);
+                Looper.MainLooper.Invoke(service.OnDestroy);
+                m_Answering.Set();
+                await Task.Delay(1000);
+
+                // The refused position stays queued, so any later run would send it again.
+                Assert.Equal(2, Posts().Count);
+            }
+            finally
+            {
+                Settings.SynchronizationInterval = interval;
+                m_Answering.Set();
+            }
+        }
+
+        [Fact]
+        public async Task ServerFoundUnreachableWhileOnlineIsCheckedAgainOnTheNextConnectivityChange()
+        {
+            await SetOnlineAsync(false);
+            m_FailingPath = "/api/Authentication/Validate";
+            CrossConnectivity.Current.SetConnected(true);
+            await WaitUntil(() => m_Requests.Contains("GET " + m_FailingPath));
+            await Task.Delay(500);
+            Assert.False(DependencyService.Get<IWebApiConnectivity>().IsWebServiceReachable);
+
+            m_FailingPath = null;
+            await SetOnlineAsync(true);
+            Assert.True(DependencyService.Get<IWebApiConnectivity>().IsWebServiceReachable);
+        }
+
+        [Fact]
+        public async Task ListeningStartsWithTheSettingsOfAWebApiChangedWhileNoTourWasCached()
+        {
+            var arrived = new List<double>();
+            EventHandler<LocationCoordinatesEntity> onArrived = (s, e) => arrived.Add(e.Latitude);
+            var geolocation = DependencyService.Get<GeolocationListenerService>();
+            var handler = new GeolocationListenerServiceHandler();
+            CrossGeolocator.Current.SetPosition(48.1371, 11.5754);
+            await handler.StartAsync();
+            try
+            {
+                var webApi = m_WebApiBll.GetWebApiEntities().Single();
+                webApi.AppSpedWebApiSettingsEntity.MinimumDistance = 5000;
+                m_WebApiBll.AddOrUpdateWebApi(webApi);
+                geolocation.LocationArrived += onArrived;
+
+                await DependencyService.Get<ShipmentBLL>().GetShipmentOverviewsByRouteIdAsync(4711);
+                await WaitUntil(() => CrossGeolocator.Current.IsListening && arrived.Count == 1);
+                CrossGeolocator.Current.SetPosition(48.1471, 11.5754);
+                CrossGeolocator.Current.SetPosition(48.1571, 11.5754);
+
+                // The listener's first position is passed on; the next, about 1.1 km on, is less
+                // than the new minimum distance of 5000 m.
+                Assert.Equal(new[] { 48.1371, 48.1471 }, arrived);
+            }
+            finally
+            {
+                geolocation.LocationArrived -= onArrived;
+                handler.Dispose();
+            }
         }
 
         [Fact]

@@ -66,8 +66,9 @@ namespace EvlaTec.Droid.Helpers
         }
         private Intent GetLocationIntent(string lattitude, string longitude, string label)
         {
-            // For example, latitude "52.1" and longitude "21.0" give "geo:52.1,21.0".
-            var locationUri = Android.Net.Uri.Parse($"geo:{lattitude},{longitude}");
+            // For example, latitude "52.1" and longitude "21.0" give "geo:52.1,21.0", and with the
+            // label "Depot" "geo:0,0?q=52.1,21.0(Depot)", a pin that carries the label.
+            var locationUri = Android.Net.Uri.Parse(string.IsNullOrEmpty(label) ? $"geo:{lattitude},{longitude}" : $"geo:0,0?q={lattitude},{longitude}({System.Uri.EscapeDataString(label)})");
             var locationSharingIntent = new Intent(Intent.ActionView, locationUri);
             locationSharingIntent.SetFlags(ActivityFlags.NewTask);
             return locationSharingIntent;

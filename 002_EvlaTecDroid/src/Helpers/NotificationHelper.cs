@@ -62,9 +62,10 @@ namespace EvlaTec.Droid.Helpers
                 builder = new Notification.Builder(currentContext);
             }
 
-            // Request code 0 is shared by every notification. OneShot lets the intent be sent only
-            // once.
-            var pendingIntent = PendingIntent.GetActivity(currentContext, 0, mainIntent, PendingIntentFlags.OneShot);
+            // The request code is the notification's ID, so each shown notification keeps its own
+            // extras; UpdateCurrent gives a reused ID the new extras. OneShot lets the intent be sent
+            // only once.
+            var pendingIntent = PendingIntent.GetActivity(currentContext, GetNotificationId(), mainIntent, PendingIntentFlags.OneShot | PendingIntentFlags.UpdateCurrent);
             builder.SetContentIntent(pendingIntent);
             builder.SetContentTitle(title);
             builder.SetContentText(text);

@@ -72,7 +72,8 @@ namespace EvlaTec.Droid.Services
 
         public override void OnDestroy()
         {
-            // This removes only a callback that is still queued.
+            // This removes only a callback that is still queued; one posted by a run still in
+            // progress finds the service stopped.
             m_CacheSynchronizationHandler.RemoveCallbacks(SynchronizationAction);
             m_CacheSynchronizationService.Dispose();
             StopForeground(true);
@@ -91,10 +92,14 @@ namespace EvlaTec.Droid.Services
 
         /// <summary>
         /// The next run is posted from finally, so a failed sync still keeps the loop going. The
-        /// interval counts from the end of each sync.
+        /// interval counts from the end of each sync. A run that comes after OnDestroy does nothing
+        /// and posts no next one.
         /// </summary>
         private async void SynchronizationAction()
         {
+            if (!m_IsStarted)
+                return;
+
             await Task.Run(async() => 
             {
                 try

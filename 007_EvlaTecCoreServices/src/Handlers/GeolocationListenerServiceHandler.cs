@@ -72,6 +72,8 @@ namespace EvlaTec.Core.Services.Handlers
         {
             if (!m_ShipmentBll.IsAnyRouteDataInCache)
             {
+                // Kept for the start that follows when route data is cached.
+                m_WebApiSettings = e.Entity.AppSpedWebApiSettingsEntity;
                 m_GeolocationListenerService.StopListening();
                 return;
             }
