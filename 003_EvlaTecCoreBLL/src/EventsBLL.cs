@@ -95,7 +95,7 @@ namespace EvlaTec.Core.BLL
             {
                 // Dropping the cached group makes the next InsertEvent start a fresh group rather
                 // than writing to a deleted one.
-                if (entityToDelete.EvlaTecId == ApplicationScopedEventsGroupEntity.EvlaTecId)
+                if (entityToDelete.EvlaTecId == s_ApplicationScopedEventsGroupEntity?.EvlaTecId)
                 {
                     ApplicationScopedEventsGroupEntity = null;
                 }

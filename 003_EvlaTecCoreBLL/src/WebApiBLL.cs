@@ -245,10 +245,10 @@ namespace EvlaTec.Core.BLL
             OperationResult<string> wepApiUrl = new OperationResult<string>();
 
             wepApiUrl = await m_WebApiWebDal.GetWebApiUrlByInfoNo(infoNo);
+            wepApiUrl.TransferOperationResultTo(operationResult);
 
             if (wepApiUrl.Success)
             {
-                wepApiUrl.TransferOperationResultTo(operationResult);
                 operationResult.Result = wepApiUrl.Result;
             }
 

@@ -13,18 +13,23 @@ using EvlaTec.Core.BLL;
 using EvlaTec.Core.BLL.Chat;
 using EvlaTec.Core.BLL.Core.Extensions;
 using EvlaTec.Core.BLL.Shipment;
+using EvlaTec.Core.BLL.Station;
 using EvlaTec.Core.Common;
+using EvlaTec.Core.Common.Enumes;
 using EvlaTec.Core.DAL.Database.Chat;
 using EvlaTec.Core.DAL.Database.Core;
 using EvlaTec.Core.DAL.Database.Geolocation;
 using EvlaTec.Core.DAL.Database.Shipment;
+using EvlaTec.Core.DAL.Database.Station;
 using EvlaTec.Core.DAL.Web.Core;
 using EvlaTec.Core.Database.DAL.Firebase;
 using EvlaTec.Core.Interfaces.Helpers;
+using EvlaTec.Core.Models.Entities;
 using EvlaTec.Core.Models.Entities.Chat;
 using EvlaTec.Core.Models.Entities.Firebase;
 using EvlaTec.Core.Models.Entities.Geolocation;
 using EvlaTec.Core.Models.Entities.Shipment;
+using EvlaTec.Core.Models.Entities.Station;
 using EvlaTec.Core.Models.FCM;
 using EvlaTec.Core.Services;
 using EvlaTec.Core.Services.Firebase;
@@ -52,6 +57,7 @@ namespace EvlaTec.Tests
         private int m_Logins;
         private string m_FailingPath;
         private readonly ManualResetEventSlim m_Answering = new ManualResetEventSlim(true);
+        private string m_SlowPath;
         private WebApiBLL m_WebApiBll;
 
         public async Task InitializeAsync()
@@ -97,6 +103,8 @@ namespace EvlaTec.Tests
             string path = context.Request.Url.AbsolutePath;
             m_Requests.Enqueue(context.Request.HttpMethod + " " + path);
             m_Answering.Wait();
+            if (path == m_SlowPath)
+                Thread.Sleep(100);
             string body = "";
             switch (path)
             {
@@ -312,6 +320,38 @@ namespace EvlaTec.Tests
 
             Assert.Equal(online ? 1 : 0, Posts().Count(p => p == "/api/TrackAndTrace/SaveOrderStatus"));
             Assert.Equal(online ? 0 : 1, new ShipmentStatusDatabaseDAL().ReadAll().Count);
+        }
+
+        [Fact]
+        public async Task DisposeStopsTheCachingOfManyOverviews()
+        {
+            // The back end answers every detail call slowly, with an error.
+            m_SlowPath = m_FailingPath = "/api/TrackAndTrace/GetShipmentDetail";
+            var shipmentBll = DependencyService.Get<ShipmentBLL>();
+            var overviews = Enumerable.Range(1, 10).Select(i => new ShipmentOverviewEntity { EvlaTecId = i, TourNo = 4711, OrderInternalNo = i }).ToList();
+
+            shipmentBll.StartCaching(overviews);
+            await WaitUntil(() => m_Requests.Contains("GET " + m_SlowPath));
+            shipmentBll.Dispose();
+
+            Assert.True(m_Requests.Count(r => r == "GET " + m_SlowPath) < overviews.Count);
+        }
+
+        [Fact]
+        public void StationsAndTheirShipmentsAreStoredUnderTheTourTypeAsked()
+        {
+            var container = new StationsContainerEntity
+            {
+                TourNo = 4712,
+                TourId = 9,
+                Stations = new List<StationEntity> { new StationEntity { StationsNo = 1, TransportSectionIds = new List<TransportSectionEntity> { new TransportSectionEntity { TransportSectionId = 1 } } } },
+                Shipments = new List<ShipmentOverviewEntity> { new ShipmentOverviewEntity { TourNo = 4712, OrderNo = 11, OrderInternalNo = 1 } },
+            };
+
+            DependencyService.Get<StationBLL>().CreateStations(container, TourType.Pending);
+
+            var station = Assert.Single(new StationDatabaseDAL().ReadByTourNo(4712, TourType.Pending));
+            Assert.Equal(TourType.Pending, Assert.Single(station.Shipments).TourType);
         }
     }
 }

@@ -58,6 +58,13 @@ namespace EvlaTec.Tests
             Assert.Contains(new ChatMessageEntity { EvlaTecId = 5, MessageText = "other" }, set);
             Assert.False(saved.Equals(new ChatPartnerEntity { EvlaTecId = 5 }));
 
+            // Two new rows are told apart: removing the second one leaves the first.
+            var first = new ChatMessageEntity { MessageText = "first" };
+            var second = new ChatMessageEntity { MessageText = "second" };
+            var rows = new List<ChatMessageEntity> { first, second };
+            Assert.True(rows.Remove(second));
+            Assert.Same(first, Assert.Single(rows));
+
             var a = new WebApiSettingsEntity { MinimumDistance = 5, MinimumTime = 7, AllowBackgroundUpdates = true, LegalNoticeURL = "a" };
             var b = new WebApiSettingsEntity { MinimumDistance = 5, MinimumTime = 7, AllowBackgroundUpdates = true, LegalNoticeURL = "b" };
             Assert.Equal(a, b);

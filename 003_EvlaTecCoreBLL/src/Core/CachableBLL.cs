@@ -55,6 +55,9 @@ namespace EvlaTec.Core.BLL.Core
             // CachingCompleted.
             try
             {
+                // A run still going is cancelled, so it adds no more ids to the new run's list.
+                m_CancellationTokenOfCachingTask?.Cancel();
+
                 // CachedIds is cleared on the calling thread, so it is empty before the caching
                 // task starts adding ids.
                 CachedIds.Clear();
@@ -63,7 +66,8 @@ namespace EvlaTec.Core.BLL.Core
                  
                 // Reachability is read once here, so the whole run uses either the web API or the
                 // database, even if connectivity changes midway.
-                m_ContentCachingTask = Task.Run(async () => { await GetContentByOverviewsAsync(overviews, IsWebServiceReachable); }, m_CancellationTokenOfCachingTask.Token);
+                CancellationToken cancellationToken = m_CancellationTokenOfCachingTask.Token;
+                m_ContentCachingTask = Task.Run(async () => { await GetContentByOverviewsAsync(overviews, IsWebServiceReachable, cancellationToken); }, cancellationToken);
 
             }
             catch (Exception ex)
@@ -82,9 +86,10 @@ namespace EvlaTec.Core.BLL.Core
             try
             {
                 CachedIds.Clear();
-                // A new token source is made, but it is not passed to the caching call.
+                // The run is kept with its token source, so Dispose can cancel it and wait for it.
                 m_CancellationTokenOfCachingTask = new CancellationTokenSource();
-                await GetContentByOverviewsAsync(overviews, IsWebServiceReachable);
+                m_ContentCachingTask = GetContentByOverviewsAsync(overviews, IsWebServiceReachable, m_CancellationTokenOfCachingTask.Token);
+                await m_ContentCachingTask;
             }
             catch (Exception ex)
             {
@@ -109,7 +114,8 @@ namespace EvlaTec.Core.BLL.Core
         /// Checks for each overview whether its content is available from the source (web api or database) and adds the ids of cached content.
         /// </summary>
         /// <param name="overviews">To cache entities by given ids.</param>
-        private async Task GetContentByOverviewsAsync(IReadOnlyList<TOverview> overviews, bool fromApi)
+        /// <param name="cancellationToken">Stops the run before the next id is added.</param>
+        private async Task GetContentByOverviewsAsync(IReadOnlyList<TOverview> overviews, bool fromApi, CancellationToken cancellationToken)
         {
             // CachingCompleted is raised in the finally block, so it fires after success,
             // cancellation or a logged error, and subscribers are not left waiting.
@@ -130,6 +136,8 @@ namespace EvlaTec.Core.BLL.Core
                         isCached = CheckIfDatabaseHasContent(overview);
                     }
 
+                    cancellationToken.ThrowIfCancellationRequested();
+
                     if (isCached)
                     {
                         // CachedIds is an ObservableCollection that is changed from a background
@@ -139,7 +147,7 @@ namespace EvlaTec.Core.BLL.Core
                     }
                 }
             }
-            catch (TaskCanceledException)
+            catch (OperationCanceledException)
             {
                 // Silent exception catch.
             }
@@ -158,8 +166,8 @@ namespace EvlaTec.Core.BLL.Core
         /// </summary>
         public void Dispose()
         {
-            // Cancels first and then blocks until the running task ends, so disposal can take as
-            // long as the remaining caching work.
+            // Cancels first and then blocks until the running task ends, which it does once the
+            // overview it is working on is done.
             m_CancellationTokenOfCachingTask?.Cancel();
             m_ContentCachingTask?.Wait();
         }

@@ -114,6 +114,8 @@ namespace EvlaTec.Core.BLL.Station
 				int webApiId = this.WebApiBLL.CurrentWebApi.EvlaTecId;
 				int tourNo = (int)stationsContainer.TourNo;
 
+				// The stations take the given tour type; FillStation passes it on to their shipments.
+				stationsContainer.Stations.ForEach(s => s.TourType = tourType);
 				result = CreateStations(stationsContainer, webApiId);
 			}
 			return result;

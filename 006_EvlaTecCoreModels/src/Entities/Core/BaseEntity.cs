@@ -10,7 +10,7 @@ namespace EvlaTec.Core.Models.Entities.Core
 
         /// <summary>
         /// Entities of the same runtime type are equal when their EvlaTecId values match; a
-        /// subclass never equals its base type.
+        /// subclass never equals its base type. Unsaved entities (id 0) equal only themselves.
         /// </summary>
         public override bool Equals(object obj)
         {
@@ -18,7 +18,7 @@ namespace EvlaTec.Core.Models.Entities.Core
             if(obj != null && obj.GetType() == GetType() && !result)
             {
                 var entity = (BaseEntity)obj;
-                result = entity.EvlaTecId.Equals(EvlaTecId);
+                result = EvlaTecId != 0 && entity.EvlaTecId.Equals(EvlaTecId);
             }
 
             return result;

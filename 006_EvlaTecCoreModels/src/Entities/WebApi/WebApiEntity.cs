@@ -51,9 +51,9 @@ namespace EvlaTec.Core.Models.Entities.WebApi
             if (base.Equals(obj) && obj.GetType() == GetType())
             {
                 var entity = (WebApiEntity)obj;
-                // Two entities with an unparsable URL are never equal, even when compared with
-                // themselves.
-                result = entity.URL != null && this.URL != null ? entity.URL.Equals(this.URL) : false;
+                // Two entities with an unparsable URL are equal only when they are the same
+                // instance.
+                result = entity.URL != null && this.URL != null ? entity.URL.Equals(this.URL) : ReferenceEquals(entity, this);
             }
             return result;
         }
