@@ -131,6 +131,39 @@ namespace EvlaTec.Tests
         }
 
         [Fact]
+        public void DeletesRemoveTheContentsOfTheirTourTypeAndTheChildrenOfEveryMatchingParent()
+        {
+            int webApiId = CreateWebApi().EvlaTecId;
+            var contentDal = new ShipmentContentDatabaseDAL();
+            var positionDal = new DatabaseDAL<ShipmentTrackAndTracePositionEntity>();
+            ShipmentContentEntity Content(int orderId, TourType tourType) => new ShipmentContentEntity
+            {
+                OrderId = orderId, TourNo = 4711, TourType = tourType, AppSpedWebApiEntityId = webApiId,
+                Details = new List<ShipmentTrackAndTracePositionEntity> { new ShipmentTrackAndTracePositionEntity { DetailId = orderId } }
+            };
+
+            // Refreshing the pending tours drops the pending contents and keeps those of the current tour.
+            contentDal.CreateAll(new[] { Content(301, TourType.Workflow), Content(401, TourType.Pending) });
+            new ShipmentOverviewDatabaseDAL().DeleteAll(webApiId, TourType.Pending);
+            Assert.NotNull(contentDal.ReadByOrderId(301, TourType.Workflow));
+            Assert.False(contentDal.CheckIfExistsByOrderId(401, TourType.Pending));
+            contentDal.Create(Content(402, TourType.Pending));
+            new StationDatabaseDAL().DeleteAll(webApiId, TourType.Pending);
+            Assert.NotNull(contentDal.ReadByOrderId(301, TourType.Workflow));
+            Assert.False(contentDal.CheckIfExistsByOrderId(402, TourType.Pending));
+
+            // A value that matches several contents removes the child rows of each of them.
+            contentDal.Create(Content(302, TourType.Workflow));
+            contentDal.Delete("4711", nameof(ShipmentContentEntity.TourNo));
+            Assert.Empty(positionDal.ReadAll());
+            contentDal.CreateAll(new[] { Content(303, TourType.Workflow), Content(304, TourType.Workflow) });
+            contentDal.DeleteAll("4711", nameof(ShipmentContentEntity.TourNo));
+            Assert.Empty(positionDal.ReadAll());
+            Assert.Empty(contentDal.ReadAll());
+            Assert.Empty(TestPlatform.Errors);
+        }
+
+        [Fact]
         public void StationsChatEventsAndPlatesComeBackWithTheirChildRows()
         {
             int webApiId = CreateWebApi().EvlaTecId;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Specialized;
+using System.Globalization;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -12,6 +13,7 @@ using EvlaTec.Core.DAL.Web.Core;
 using EvlaTec.Core.DAL.Web.Shipment;
 using EvlaTec.Core.DAL.Web.WebApi;
 using EvlaTec.Core.Models;
+using EvlaTec.Core.Models.Entities.Geolocation;
 using EvlaTec.Core.Models.Entities.WebApi;
 using Xamarin.Forms;
 using Xunit;
@@ -120,6 +122,25 @@ namespace EvlaTec.Tests
             login = await new WebApiWebDAL().ReadAsync(TokenBinding.Url, "4917012345");
             Assert.False(login.Success);
             Assert.Equal(OperationResultRaport.WebApiResponseWrongUserLogin, login.ResultRaport);
+        }
+
+        [Fact]
+        public async Task OverviewsByLocationSendTheCoordinatesWithADotUnderTheGermanCulture()
+        {
+            m_Respond = context => Write(context, 200, "[]");
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var overviews = await new ShipmentOverviewWebDAL().ReadAsync(new LocationCoordinatesEntity { Latitude = 52.52, Longitude = 13.405 }, 1);
+                Assert.True(overviews.Success);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+            Assert.True(m_Requests.TryPeek(out var request));
+            Assert.Equal("?Latitude=52.52&Longitude=13.405", request.Query);
         }
 
         public class TokenBinding : ITokenBinding

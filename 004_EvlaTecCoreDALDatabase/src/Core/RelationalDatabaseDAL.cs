@@ -47,17 +47,17 @@ namespace EvlaTec.Core.DAL.Database.Core
         }
 
         /// <summary>
-        /// The entity is read before the row is deleted, since afterwards its id is no longer
-        /// available to find the children.
+        /// The matching entities are read before the rows are deleted, since afterwards their ids
+        /// are no longer available to find the children.
         /// </summary>
         public virtual void Delete(string value, string propertyName)
         {
-            var entity = Read(value, propertyName);
+            var entities = ReadAll(value, propertyName);
 
             Dal.Delete(value, propertyName);
 
-            if (entity != null)
-                DeleteChildrens(entity);
+            if (entities != null)
+                entities.ForEach(s => DeleteChildrens(s));
         }
 
         /// <summary>
@@ -66,7 +66,7 @@ namespace EvlaTec.Core.DAL.Database.Core
         /// </summary>
         public virtual void DeleteAll(string value, string propertyName)
         {
-            var entities = Dal.ReadAll(value, propertyName);
+            var entities = ReadAll(value, propertyName);
 
             Dal.Delete(value, propertyName);
 

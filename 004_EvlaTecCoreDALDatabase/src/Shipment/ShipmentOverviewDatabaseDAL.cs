@@ -58,11 +58,10 @@ namespace EvlaTec.Core.DAL.Database.Shipment
 
         public void DeleteAll(int webApiEntityId, TourType tourType)
         {
-            // Overviews are removed for the given tour type, but contents are always removed for
-            // the Entload type.
+            // Overviews and their contents are removed for the given tour type.
             DeleteAllByWebApi(webApiEntityId, nameof(ShipmentOverviewEntity.TourType), ((int)tourType).ToString());
 
-            ShipmentContentDatabaseDAL.DeleteAll(webApiEntityId, TourType.Entload);
+            ShipmentContentDatabaseDAL.DeleteAll(webApiEntityId, tourType);
         }
 
         /// <summary>

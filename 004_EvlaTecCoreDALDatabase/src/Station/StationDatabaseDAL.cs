@@ -89,13 +89,13 @@ namespace EvlaTec.Core.DAL.Database.Station
         }
 
         /// <summary>
-        /// Deletes the stops of one tour type together with their children, then shipment contents;
-        /// the contents are always cleared for the Current tour type, whatever tourType was passed.
+        /// Deletes the stops of one tour type together with their children, then the shipment
+        /// contents of the same tour type.
         /// </summary>
         public void DeleteAll(int webApiEntityId, TourType tourType)
         {
             DeleteAllByWebApi(webApiEntityId, nameof(StationEntity.TourType), ((int)tourType).ToString(), true);
-            _shipmentContentDatabaseDAL.DeleteAll(webApiEntityId, TourType.Current);
+            _shipmentContentDatabaseDAL.DeleteAll(webApiEntityId, tourType);
         }
 
         protected override void CreateChildrens(StationEntity parent)

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using EvlaTec.Core.DAL.Web.Core;
@@ -19,9 +20,9 @@ namespace EvlaTec.Core.DAL.Web.Shipment
 
         public async Task<OperationResult<IReadOnlyList<ShipmentOverviewEntity>>> ReadAsync(LocationCoordinatesEntity locationCoordinates, int webApiEntityId)
         {
-            // The coordinates are formatted with the current culture, so a comma decimal separator
-            // could end up in the query.
-            return await ReadAsync($"api/TrackAndTrace/GetStatusOverview?Latitude={locationCoordinates.Latitude}&Longitude={locationCoordinates.Longitude}", webApiEntityId);
+            // The coordinates are formatted with the invariant culture, so the query always has a
+            // dot as decimal separator.
+            return await ReadAsync(FormattableString.Invariant($"api/TrackAndTrace/GetStatusOverview?Latitude={locationCoordinates.Latitude}&Longitude={locationCoordinates.Longitude}"), webApiEntityId);
         }
 
         private async Task<OperationResult<IReadOnlyList<ShipmentOverviewEntity>>> ReadAsync(string apiRequest, int webApiEntityId)

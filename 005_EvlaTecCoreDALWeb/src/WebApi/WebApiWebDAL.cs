@@ -39,8 +39,9 @@ namespace EvlaTec.Core.DAL.Web.WebApi
 
                 using (WebApiHttpClient httpClient = new WebApiHttpClient(webApiUri))
                 {
-                    // The user id goes into the query string as given, without URL encoding.
-                    string request = string.Format("api/Authentication/Validate?UserId={0}", userId);
+                    // The user id is URL encoded, so a '+' prefix or reserved characters reach the
+                    // server as typed.
+                    string request = string.Format("api/Authentication/Validate?UserId={0}", Uri.EscapeDataString(userId));
 
                     HttpResponseMessage responseMessage = await httpClient.GetAsync(request);
 
@@ -129,7 +130,7 @@ namespace EvlaTec.Core.DAL.Web.WebApi
                     {
                         // The authentication id is built fresh for each call, so two logins send
                         // different ids.
-                        string request = string.Format("api/Authentication/Login?AuthenticationId={0}", GetAuthenticationIdForGettingTheToken(userId));
+                        string request = string.Format("api/Authentication/Login?AuthenticationId={0}", Uri.EscapeDataString(GetAuthenticationIdForGettingTheToken(userId)));
 
                         HttpResponseMessage responseMessage = await httpClient.GetAsync(request);
 

@@ -25,12 +25,13 @@ namespace EvlaTec.Core.DAL.Database.Core.Provider
             m_ShouldLogExceptions = dbName != "AppSpedEvents";
 
             // Connections are cached process-wide, so every executor for the same name shares one
-            // connection; two racing constructors may each open one, with only the first kept.
+            // connection; when two racing constructors each open one, the second is closed again.
             if (Databases.ContainsKey(dbName) == false)
             {
                 var databaseAccessProvider = new DatabaseAccessProvider(dbName);
 
-                Databases.TryAdd(m_DbName, databaseAccessProvider);
+                if (Databases.TryAdd(m_DbName, databaseAccessProvider) == false)
+                    databaseAccessProvider.Dispose();
             }
         }
 
