@@ -17,7 +17,7 @@ namespace EvlaTec.Tests
                 session.Phone(PhoneSession.Login);
                 var output = session.Phone("tap Status", "type Entry 1001", "tap ic_refresh_button.png", "wait 2", "tap Save",
                     "tap ic_pickup.png", "pick Select Loaded", "tap Switch[1]", "type Editor at ramp 4", "photo " + photo,
-                    "tap ic_camera_add.png", "draw", "tap Pickup", "wait 2", "screen");
+                    "tap ic_camera_add.png", "draw", "tap Pickup", "wait 3", "screen");
 
                 Assert.Contains("OverviewPageView", Job01FirstStartTests.Step(output, "screen"));
                 var state = session.ServerState();
@@ -41,8 +41,8 @@ namespace EvlaTec.Tests
             {
                 session.Phone(PhoneSession.Login);
                 var output = session.Phone("tap Status", "type Entry 1001", "tap ic_refresh_button.png", "wait 2", "tap Save",
-                    "tap ic_delivery.png", "pick Select Delivered", "photo " + photo, "tap ic_camera_add.png", "draw", "tap Delivery", "wait 1", "screen",
-                    "back", "pick Select Delivered damaged", "tap Delivery", "wait 1", "screen");
+                    "tap ic_delivery.png", "pick Select Delivered", "photo " + photo, "tap ic_camera_add.png", "draw", "tap Delivery", "wait 3", "screen",
+                    "back", "pick Select Delivered damaged", "tap Delivery", "wait 3", "screen");
 
                 Assert.Contains("Label \"Weight (kg)\"", Job01FirstStartTests.Step(output, "screen", 1));
                 var damaged = Job01FirstStartTests.Step(output, "screen", 2);

@@ -23,8 +23,8 @@ namespace EvlaTec.Tests
         {
             using (var session = new PhoneSession().StartServer())
             {
-                var output = session.Phone(PhoneSession.Login.Concat(new[] { "tap Pending tours", "wait 1", "screen", "tap 1003", "tap Confirm", "wait 1", "screen", "back",
-                    "tap ic_menu.png", "tap History", "wait 1", "screen", "pull", "wait 1", "tap Details", "screen" }).ToArray());
+                var output = session.Phone(PhoneSession.Login.Concat(new[] { "tap Pending tours", "wait 3", "screen", "tap 1003", "tap Confirm", "wait 3", "screen", "back",
+                    "tap ic_menu.png", "tap History", "wait 3", "screen", "pull", "wait 3", "tap Details", "screen" }).ToArray());
 
                 Assert.Contains("DE-Hamburg - DE-Hanover", Job01FirstStartTests.Step(output, "screen", 1));
                 var overview = Job01FirstStartTests.Step(output, "screen", 2);
@@ -37,7 +37,7 @@ namespace EvlaTec.Tests
                 Assert.Contains("DetailsPageView", Job01FirstStartTests.Step(output, "screen", 4));
 
                 session.StopServer();
-                output = session.Phone("tap History", "wait 1", "screen", "tap Details", "screen");
+                output = session.Phone("tap History", "wait 3", "screen", "tap Details", "screen");
                 Assert.Contains("1690002 / REF-69002", Job01FirstStartTests.Step(output, "screen", 1));
                 Assert.Contains("The application is offline", Job01FirstStartTests.Step(output, "screen", 1));
                 Assert.Contains("DetailsPageView", Job01FirstStartTests.Step(output, "screen", 2));

@@ -22,8 +22,8 @@ namespace EvlaTec.Tests
         {
             using (var session = new PhoneSession().StartServer())
             {
-                var output = session.Phone(PhoneSession.Login.Concat(new[] { "tap Chat", "wait 1", "screen", "tap Anna", "wait 1", "screen",
-                    "type Entry Reached the ramp", "tap ic_send.png", "wait 1", "screen" }).ToArray());
+                var output = session.Phone(PhoneSession.Login.Concat(new[] { "tap Chat", "wait 3", "screen", "tap Anna", "wait 3", "screen",
+                    "type Entry Reached the ramp", "tap ic_send.png", "wait 3", "screen" }).ToArray());
 
                 var list = Job01FirstStartTests.Step(output, "screen", 1);
                 Assert.Contains("Label \"14. Dec   7:10\"", list);
